@@ -1,0 +1,10 @@
+namespace CustomerPanel.Data.Helpers
+{
+    public enum MailType
+    {
+        Order,
+        Inquiry,
+        Complaint,
+        Password
+    }
+}

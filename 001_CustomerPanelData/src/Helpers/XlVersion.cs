@@ -1,0 +1,8 @@
+namespace CustomerPanel.Data.Helpers
+{
+    public enum XlVersion
+    {
+        C5,
+        C8
+    }
+}

@@ -1,0 +1,68 @@
+using System.Threading.Tasks;
+using CustomerPanel.Data.Repositories.Interfaces;
+using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
+using CustomerPanel.Data.Helpers;
+
+namespace CustomerPanel.Data.Infrastructure.Configuration.Concrete
+{
+	/// <summary>
+	/// Loads settings from the repository into ConfigurationHolder. Every method logs and swallows
+	/// exceptions, leaving the cache unchanged on failure.
+	/// </summary>
+	public class ConfigurationSetter : IConfigurationSetter
+	{
+		private readonly IConfigurationRepository _configurationRepository;
+
+		public ConfigurationSetter(IConfigurationRepository configurationRepository)
+		{
+			_configurationRepository = configurationRepository;
+		}
+
+		public async Task SetCustomerConfigurationInHolder(CustomerIdentifier customerIdentifier)
+		{
+			try
+			{
+				var configuration = await _configurationRepository.GetCustomerConfiguration(customerIdentifier);
+				ConfigurationHolder.SetCustomerConfiguration(customerIdentifier,configuration);
+			}
+			catch (System.Exception ex)
+			{
+				Logger.Log(ex,true);
+			}
+		}
+
+		public async Task SetCustomerGroupConfigurationInHolder(int customerGroupId)
+		{
+			try
+			{
+				var configuration = await _configurationRepository.GetCustomerGroupConfiguration(customerGroupId);
+				ConfigurationHolder.SetCustomerGroupConfiguration(customerGroupId, configuration);
+			}
+			catch (System.Exception ex)
+			{
+				Logger.Log(ex, true);
+			}
+		}
+
+		/// <summary>
+		/// async void: callers cannot await completion, and the global config may still be null
+		/// when the first requests arrive.
+		/// </summary>
+		public async void SetGlobalConfigurationInHolder()
+		{
+			try
+			{
+				var globalConfiguration = await _configurationRepository.GetGlobalConfiguration();
+				var emailConfiguration = await _configurationRepository.GetEmailConfiguration();
+				// Email settings are stored before global settings. If the email fetch fails,
+				// neither value is set.
+				ConfigurationHolder.SetEmailConfiguration(emailConfiguration);
+				ConfigurationHolder.SetGlobalConfiguration(globalConfiguration);
+			}
+			catch (System.Exception ex)
+			{
+				Logger.Log(ex, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace CustomerPanel.Data.Infrastructure.Languages.Abstract
+{
+    /// <summary>
+    /// Loads the active languages into their holder; this has to happen before any lookup by code.
+    /// </summary>
+    public interface IActiveLanguageHolderFiller
+    {
+        void FillActiveLanguageHolder();
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Languages.Concrete;
+using CustomerPanel.Data.Repositories.Base;
+using CustomerPanel.IndexServiceInterface;
+using Insight.Database;
+using System.Linq;
+using CustomerPanel.Data.Security;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
+
+namespace CustomerPanel.Data.Repositories.Altum {
+    public partial class OrdersRepositoryAltum : OrdersRepositoryBase {
+        public override async Task<object> GetOrderList (byte languageId,
+            int customerId, int contactId, string document, int stateId,
+            DateTime dateFrom,
+            DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate) {
+            var orderListId = new List<ResultIds> ();
+            bool STOP_QUERY = false;
+
+            if (!String.IsNullOrWhiteSpace (document)) {
+                int searchHits;
+                // When a search text is given, matching order ids come from the full-text index;
+                // the out flag is passed on to the query as its stop argument.
+                orderListId = FilterHelper.SearchLucene (document, Category.Order, out searchHits, out STOP_QUERY);
+            }
+            var result = await Manager.Connection.GetOrderList (orderListId,
+                languageId,
+                customerId,
+                contactId,
+                stateId,
+                dateFrom.Date,
+                dateTo.Date,
+                skip,
+                take,
+                ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
+                IdentityService.GetIdentity().CustomerGroupId,
+                STOP_QUERY,600);
+
+            // hide next-page arrow 
+            var resultCount = result.Set1.Count;
+            // The query is expected to return up to take + 1 rows; the extra row only signals that
+            // another page exists and is dropped before returning, so at most take rows reach the
+            // caller.
+            if (resultCount > take) {
+                result.Set1.RemoveAt (resultCount - 1);
+            }
+
+            // get quotes for order
+            foreach (dynamic row in result.Set1) {
+                row["quotes"] = new List<FastExpando> ();
+                var middle = new List<dynamic>(result.Set2);
+                // Set2 holds quote rows for every order on the page; each order keeps only those
+                // whose documentId equals its id, as a list of Id and Number.
+                foreach (var x in middle.FindAll(x => x["documentId"] == row["id"]))
+                {
+                    var d = new FastExpando();
+                    ((IDictionary<string, object>)d).Add("Id", x["Id"]);
+                    ((IDictionary<string, object>)d).Add("Number", x["Number"]);
+                    row["quotes"].Add(d);
+                }
+            }
+
+            // next uses the count taken before the extra row was removed.
+            return new {
+                set1 = result,
+                next = resultCount > take
+            };
+        }
+
+    }
+}

@@ -1,0 +1,331 @@
+using CustomerPanel.Cdn.Helpers;
+using CustomerPanel.Cdn.Infrastructure.Application.Concrete;
+using CustomerPanel.Cdn.Infrastructure.Article.Abstract;
+using CustomerPanel.Cdn.Infrastructure.Article.Concrete;
+using CustomerPanel.Cdn.Infrastructure.StockLogger.Concrete;
+using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Alert.Abstract;
+using CustomerPanel.Data.Infrastructure.Cart.Abstract;
+using CustomerPanel.Data.Infrastructure.Cart.Concrete;
+using CustomerPanel.Data.Infrastructure.CartImportPermission.Abstract;
+using CustomerPanel.Data.Infrastructure.CartImportPermission.Concrete;
+using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
+using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
+using CustomerPanel.Data.Infrastructure.DiscountPermission.Concrete;
+using CustomerPanel.Data.Infrastructure.HistoryOrdersPermission.Concrete;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
+using CustomerPanel.Data.Infrastructure.Languages.Concrete;
+using CustomerPanel.Data.Infrastructure.Messages.Abstract;
+using CustomerPanel.Data.Infrastructure.NewOrdersPermission.Concrete;
+using CustomerPanel.Data.Infrastructure.OperationDisabling.Concrete;
+using CustomerPanel.Data.Infrastructure.Resources.Concrete;
+using CustomerPanel.Data.Model;
+using CustomerPanel.Data.Repositories.Base;
+using CustomerPanel.Data.Security;
+using CustomerPanel.Helpers;
+using CustomerPanel.Modules.SessionManager;
+using CustomerPanel.Security;
+using Insight.ComarchSqlDatabase.Table.Integer;
+using Insight.Database;
+using Insight.Database.Providers;
+using Insight.Database.Structure;
+using Insight.Database.StructuredParameters;
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Web;
+
+namespace CustomerPanel.Data.Repositories.XL
+{
+    public partial class CartRepositoryXL : CartRepositoryBase
+    {
+        public override async Task<Results<object, object, object>> GetCartItemDetails(byte languageId, int customerId, int contactId, byte cartId, int itemId)
+        {
+            int? erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
+
+            return await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, erpLanguageId, null, 600);
+        }
+
+        public override async Task<Results<object, object, object, object>> UpdateItemQuantity(
+            int customerId,
+            int contactId,
+            byte cartId,
+            int itemId,
+            decimal quantity)
+        {
+            {
+                var dic = await GetConfiguration();
+
+                Results<dynamic, dynamic, dynamic, dynamic> result;
+                // The warehouse comes from the header's second result set and is passed to the
+                // discount calculation; this throws when the cart has no header row.
+                var warehouseId = (await Manager.Connection.GetCartHeader(customerId, contactId, cartId, null, 600)).Set2[0].WarehouseID;
+                var cartItemDetails =
+                    (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600)).Set;
+                // Reading the first row assumes the item exists in the cart; an unknown item id
+                // throws here.
+                var bulkQuantity = cartItemDetails[0].BulkQuantity;
+                var itemWithTaxInfo = (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600)).Set;
+                bool calculateDiscount = Convert.ToBoolean(dic["CalculateDiscount"]);
+
+                CpIdentity identity = IdentityService.GetIdentity();
+
+                // A cart that came from a quote skips discount calculation in UpdateCartItem, and
+                // prices are then sent as null.
+                bool fromQuote = await Manager.Connection.CheckConvertToOrder(customerId, 0, identity.ContactId);
+
+                // Only a quantity above the bulk quantity goes through the update paths; any other
+                // value leaves the cart untouched and returns the current item details, with no
+                // cart message stored.
+                if (quantity > bulkQuantity)
+                {
+
+                    bool isOrder = await Manager.Connection.CheckAddToCart(customerId, contactId, (byte)CartType.Order, null, 600);
+                    bool calculateAvailableStock = itemWithTaxInfo[0].CalculateAvailableStock;
+
+                    // The reservation check runs only when the customer may add to an order-type
+                    // cart and the item is set to calculate available stock; otherwise the line is
+                    // updated through UpdateCartItem with no stock check here.
+                    if (isOrder && calculateAvailableStock)
+                    {
+                        // Stock left once the requested quantity is taken; with 10 available and a
+                        // request of 4, this is 6.
+                        decimal remainingFunctionQuantity = itemWithTaxInfo[0].QuantityAvailable - quantity;
+                        CartItem non = itemWithTaxInfo[0];
+                        // A copy of the item holds the bulk quantity and the remaining stock, so
+                        // the reservation impact is worked out on the copy and not on the loaded
+                        // item.
+                        CartItem cc = new CartItem(non);
+                        cc.WarehouseInfo.Quantity = bulkQuantity;
+                        cc.WarehouseInfo.QuantityAvailable = remainingFunctionQuantity;
+
+                        //Check the remaining quantity
+                        var checkIfAvailable = new ReservationBase<CartItem>(cc);
+                        // The update goes ahead only when the remaining stock covers the
+                        // reservation impact; otherwise the exception carries a freshly prepared
+                        // header so the caller can show the cart state.
+                        if (remainingFunctionQuantity >= checkIfAvailable.OverallImpact)
+                        {
+                            //Update stock
+                            var stockProvider = new CartStockProvider();
+                            var ccc = new List<CartItem>();
+                            ccc.Add(cc);
+
+                            result = await Manager.Connection.UpdateCartItemObject(cartId, customerId, contactId,
+                                (byte)CartType.Order, ccc, null, stockProvider, new CartQueriesWrapperXL(), null, 600);
+
+                            //Update header
+                            CartRepositoryBase.UpdateHeader(customerId, contactId);
+
+                        }
+                        else
+                        {
+                            throw new CartUpdateNotCompletedException(cartId)
+                            {
+                                Header = (new CartRepositoryBase()).GetPreparedHeader(customerId, contactId, cartId)
+                            };
+                        }
+
+
+                    }
+                    else
+                    {
+                        // The header id is read here because UpdateCartItem works out header
+                        // discounts only when this id is not null.
+                        int? headerId = (await Manager.Connection.GetCartHeader(customerId, contactId, cartId, null, 600)).Set[0].Id;
+
+                        var kpv = await UpdateCartItem(headerId, itemId, customerId, cartItemDetails[0].ArticleId, quantity, cartItemDetails[0].TradingCurrency, cartItemDetails[0].BasePriceNo, calculateDiscount, fromQuote, dic.ExtractInt32("DeliveryMethodId"), dic.ExtractInt16("PaymentFormId"), 0, Convert.ToInt32(dic["VatExport"]), Convert.ToDouble(dic["PurchaseCost"]), cartItemDetails[0].CompanyUnitPath, itemWithTaxInfo[0].ItemData.PriceWithoutKGO, warehouseId, 0, 0, dic.ExtractInt32("Precision"), dic.ExtractInt32("QuantityPriceValue"), dic.ExtractInt32("CalculateFromDeliveryValues"), dic.ExtractInt32("CalculateFromAccountantValues"), dic.ExtractInt32("Revenue"),
+                               dic.ExtractInt32("DiscountRevenue"),itemWithTaxInfo[0].ItemData.Numerator, itemWithTaxInfo[0].ItemData.Denominator, dic);
+
+                        // Both branches run the same query, so the result is the re-read item
+                        // details whatever the discount prices returned.
+                        result = kpv.Key.Length == 0 ? (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600)) : (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600));
+
+                    }
+
+
+                    // Stores the requested quantity with the quantity now on the line under a key
+                    // of customer, contact and cart, so the panel can tell the user when the two
+                    // differ. This needs a first row in the result set.
+                    await new SessionManagerFactory().GetStorageOut<ICartMessages>(new List<string>() { Convert.ToString(customerId), contactId.ToString(), cartId.ToString() }).Add(CartMessages.UPDATE_ITEM_QTY, new List<object>() { quantity, result.Set[0].AccountQuantity });
+
+                    return result;
+                }
+                else
+                {
+                    return await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600);
+                }
+            }
+        }
+
+        public override async Task<IEnumerable<Results<object, object, object>>> UpdateCartHeader(int customerId, int contactId, byte cartId, int skip, int take, byte changedField, int addressId, byte? completionEntirely, DateTime? receiptDate, string description, string descriptionSI, string deliveryMethod, string sourceNumber, string sourceNumberSI, byte? paymentFormId, DateTime? paymentDate, int? warehouseId)
+        {
+            return await Manager.Connection.UpdateCartHeader(customerId, contactId, cartId, completionEntirely, receiptDate, warehouseId, description, descriptionSI, deliveryMethod, sourceNumber, sourceNumberSI, paymentFormId, paymentDate, changedField, skip, take, addressId, 600);
+        }
+
+        private async Task<KeyValuePair<decimal[], bool>> UpdateCartItem(int? headerId, int itemId, int customerId, int articleId, decimal quantity, string currency, short basePriceNo, bool calculateDiscount, bool fromQuote, int deliveryMethodId, short paymentFormId, int paymentDate, int vatExport, double purchaseCost, string companyUnitPath, int priceWithoutKgo, int warehouseId, int reverseCharge, byte vatDirection, int precision, int quantityPriceValue, int priceCalculatedDiscount,
+           int calculateFromAccountantValues, int revenue, int discountRevenue, int numerator, int denominator, IReadOnlyDictionary<string, object> configuration)
+        {
+            // Converts the quantity into the base unit by the item's unit ratio before pricing and
+            // saving; with numerator 3 and denominator 2, a quantity of 4 becomes 6. A zero
+            // denominator throws here.
+            quantity = quantity * numerator / denominator;
+
+            // A conversion that comes out at zero is saved as 1, so the order line never carries a
+            // zero quantity from this path.
+            if (quantity == 0)
+            {
+                quantity = 1;
+            }
+
+            decimal[] discountPrice = new decimal[2];
+
+            Results<object, bool> result;
+            // Missing configuration values go to the database as null instead of a default.
+            int? companyUnitId = (configuration["CompanyUnitId"] != null) ? Convert.ToInt32(configuration["CompanyUnitId"]) : (int?)null;
+            bool? stockFromWarehouse = (configuration["StockFromWarehouse"] != null) ? Convert.ToBoolean(configuration["StockFromWarehouse"]) : (bool?)null;
+            bool? stockFunctionXl = (configuration["StockFunctionXl"] != null) ? Convert.ToBoolean(configuration["StockFunctionXl"]) : (bool?)null;
+
+
+            // Discounts are worked out only when configuration enables it and the cart did not
+            // come from a quote; otherwise UpdateOrder gets null prices and discounts.
+            if (calculateDiscount && !fromQuote)
+            {
+                decimal? discountGlobal = null;
+                decimal? discountPaymentForm = null;
+
+                // Without a header, global and payment-form discounts stay null rather than zero.
+                if (headerId != null)
+                {
+                    var discountRepository = new DiscountRepositoryBase();
+                    decimal[] discounts = discountRepository.CalculateHeaderDiscount(customerId, deliveryMethodId,
+                        paymentFormId, paymentDate, vatExport, companyUnitPath, vatDirection);
+                    discountGlobal = discounts[0];
+                    discountPaymentForm = discounts[1];
+                }
+
+                IDiscountPermission discountPermission =
+                    new DiscountPermission(await Manager.Connection.CheckDiscountPermission(customerId,
+                        IdentityService.GetIdentity().ContactId, articleId, 600));
+
+
+
+                var totalDiscount = ItemsRepositoryXL.CalculateArticleDiscount(customerId, articleId,
+                    Convert.ToDouble(quantity), currency, basePriceNo, deliveryMethodId, paymentFormId, paymentDate,
+                    vatExport, purchaseCost, companyUnitPath, priceWithoutKgo, warehouseId, reverseCharge, vatDirection,
+                    precision, quantityPriceValue, priceCalculatedDiscount, calculateFromAccountantValues, revenue,
+                    discountRevenue, null);
+
+                decimal basePrice, discountPromotion, discountCorrection;
+
+                // Without discount permission the base price is used and promotion, correction and
+                // effective discount in the returned pair are zero. The effective discount sent to
+                // UpdateOrder still comes from the calculation.
+                if (discountPermission.Value)
+                {
+                    basePrice = totalDiscount.DiscountPrice;
+                    discountPromotion = totalDiscount.DiscountPromotion;
+                    discountCorrection = totalDiscount.DiscountCorrection;
+                    // The returned price is scaled by the same unit ratio as the quantity; a price
+                    // of 20 with ratio 3/2 gives 30.
+                    discountPrice[0] = basePrice * numerator / denominator;
+                    discountPrice[1] = totalDiscount.DiscountEffective;
+                }
+                else
+                {
+                    basePrice = totalDiscount.BasePrice;
+                    discountPromotion = 0;
+                    discountCorrection = 0;
+                    discountPrice[0] = basePrice * numerator / denominator;
+                    discountPrice[1] = 0;
+                }
+
+                result = await Manager.Connection.UpdateOrder(headerId, itemId, customerId, quantity, basePrice,
+                    totalDiscount.DiscountEffective, discountPromotion, discountCorrection, discountGlobal,
+                    discountPaymentForm, null, null, companyUnitId, stockFunctionXl, stockFromWarehouse, 600);
+            }
+            else
+            {
+                result = await Manager.Connection.UpdateOrder(headerId, itemId, customerId, quantity, null, null,
+                    null, null, null, null, null, null, companyUnitId, stockFunctionXl, stockFromWarehouse, 600);
+
+            }
+
+            // The flag is taken from the first row of the second result set of UpdateOrder; an
+            // empty set throws.
+            return new KeyValuePair<decimal[], bool>(discountPrice, result.Set2[0]);
+
+        }
+
+        public override async Task<IEnumerable<object>> GetPaymentForms(byte languageId, int customerId, int contactId, byte cartId)
+        {
+            int? erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
+
+            var dic = await GetConfiguration();
+
+            int? companyUnitId = (dic["CompanyUnitId"] != null) ? Convert.ToInt32(dic["CompanyUnitId"]) : (int?)null;
+
+            var paymentForms = await Manager.Connection.GetPaymentForms(languageId, customerId, contactId, cartId, erpLanguageId, null, companyUnitId, 600);
+
+
+
+            return paymentForms;
+
+        }
+
+        public override async Task<Results<object>> GetCartItemsWithExceededStates(byte languageId, int customerId, int contactId, byte cartId)
+        {
+            var dic = await GetConfiguration();
+            // When no system currency is configured, null is passed and the query works without
+            // it.
+            string sysCurrency = (dic["SysCurrency"] != null) ? dic["SysCurrency"].ToString() : null;
+
+
+            return await Manager.Connection.GetCartItemsWithExceededStates(languageId, customerId, contactId, cartId, null, sysCurrency, 600);
+        }
+
+        public override async Task<ICartImportPermission> CheckCartImportPermission(int customerId, int contactId, int? customerGroupId)
+        {
+            return new CartImportPermission(await Manager.Connection.CheckCartImportPermission(customerId, contactId, null, 600));
+        }
+
+        /// <summary>
+        /// Configuration is loaded for the customer of the current identity, not for the customerId
+        /// passed to the calling method.
+        /// </summary>
+        protected override async Task<IReadOnlyDictionary<string, object>> GetConfiguration()
+        {
+            var identitifer =
+                new CustomerIdentifier(IdentityService.GetIdentity().CustomerId);
+
+            return await _configurationProvider.GetConfiguration(identitifer);
+        }
+
+
+
+        /// <summary>
+        /// Each missing flag is logged and then thrown, in the order code, state, images, so only
+        /// the first missing one is reported.
+        /// </summary>
+        private async Task LogMessageThrowExceptionIfRequired(bool? showImages, bool? showCode, bool? showState)
+        {
+            if (!showCode.HasValue)
+            {
+                Logger.Log("ShowCode parameter has null value", true);
+                throw new Exception("ShowCode parameter has null value");
+            }
+            if (!showState.HasValue)
+            {
+                Logger.Log("ShowState parameter has null value", true);
+                throw new Exception("ShowState parameter has null value");
+            }
+            if (!showImages.HasValue)
+            {
+                Logger.Log("ShowImages parameter has null value", true);
+                throw new Exception("ShowImages parameter has null value");
+            }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using CustomerPanel.Data.Repositories.Base;
+using CustomerPanel.Data.Model;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using CustomerPanel.Core.Base;
+using CustomerPanel.Data.Infrastructure;
+using CustomerPanel.Data.Infrastructure.DatabaseText;
+using CDN;
+using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
+
+namespace CustomerPanel.Data.Repositories.XL
+{
+    public partial class ItemsRepositoryXL : ItemsRepositoryBase
+    {
+        /// <summary>
+        /// Works out line totals for the given quantity plus discounts, promotions and the KGO
+        /// value for one article.
+        /// </summary>
+        public static Discount CalculateArticleDiscount(int customerId,
+            int articleId,
+            double quantity,
+            string currency,
+            short basePriceNo,
+            int deliveryMethodId,
+            short paymentFormId,
+            int paymentDate,
+            int vatExport,
+            double purchasePrice,
+            string companyUnitPath,
+            int priceWithoutKgo,
+            int warehouseId,
+            int reverseCharge, byte vatDirection, int precision, int quantityPriceValue, int priceCalculatedDiscount, int calculateFromAccountantValues, int revenue, int discountRevenue, IDiscountPermission discountPermission = null)
+        {
+            Discount discount = new Discount();
+
+            var item = new DiscountRepositoryBase().CalculateItemDiscount(customerId, articleId, quantity, currency, basePriceNo, deliveryMethodId, paymentFormId, paymentDate,
+                vatExport, purchasePrice, companyUnitPath, priceWithoutKgo, warehouseId, reverseCharge, vatDirection, precision, quantityPriceValue, priceCalculatedDiscount, calculateFromAccountantValues, revenue, discountRevenue);
+
+            // With no permission object, or one whose Value is true, the discounted price is used;
+            // otherwise the customer sees the list price (CenaTowaru) in the net and gross totals.
+            var priceUsed = discountPermission == null || discountPermission.Value ? item.CenaPoRabacie : item.CenaTowaru;
+
+            // BasePrice and DiscountPrice always carry both unit prices, whatever the permission
+            // allows.
+            discount.BasePrice = Convert.ToDecimal(item.CenaTowaru);
+            discount.DiscountPrice = Convert.ToDecimal(item.CenaPoRabacie);
+
+            // When vatDirection is 0 the prices are net and VAT is added; otherwise they are gross
+            // and VAT is taken out. Example: 2 units at 100 with 23% VAT gives net 200 and gross
+            // 246, or from gross 123, net 2 × 100 = 200.
+            if (vatDirection == 0)
+            {
+                discount.NetPrice = item.Ilosc * priceUsed;
+                discount.GrossPrice = item.Ilosc * (priceUsed + priceUsed * item.StawkaVAT / 100.0);
+                discount.BaseNetPrice = item.Ilosc * item.CenaTowaru;
+                discount.BaseGrossPrice = item.Ilosc * (item.CenaTowaru + item.CenaTowaru * item.StawkaVAT / 100.0);
+            }
+            else
+            {
+                discount.GrossPrice = item.Ilosc * priceUsed;
+                discount.NetPrice = item.Ilosc * (priceUsed * 100.0 / (100.0 + item.StawkaVAT));
+                discount.BaseGrossPrice = item.Ilosc * item.CenaTowaru;
+                discount.BaseNetPrice = item.Ilosc * (item.CenaTowaru * 100.0 / (100.0 + item.StawkaVAT));
+            }
+
+            discount.DiscountEffective = Convert.ToDecimal(item.RabatEfektywny);
+            discount.DiscountPromotion = Convert.ToDecimal(item.RabatPromocji);
+            discount.DiscountCorrection = Convert.ToDecimal(item.RabatKorekcyjny);
+
+            discount.Currency = item.WalutaTowaru;
+            discount.Promotions = item.PromocjeInfo;
+            discount.KgoValue = Convert.ToDecimal(item.WartoscKGO);
+            discount.Precision = item.DokladnoscDwaMiejsca;
+
+            // The result is a COM object from the ERP API; every value needed is copied into the
+            // Discount above before it is released, so nothing may read item after this line.
+            Marshal.ReleaseComObject(item);
+
+            return discount;
+        }
+
+        public override async Task<IEnumerable<object>> GetWarehouses(int customerId, int contactId)
+        {
+            var conf = await GetConfiguration();
+
+            // Missing settings are passed as null to the query; 600 is passed as the last
+            // argument.
+            var companyUnitId = conf["CompanyUnitId"] == null ? (int?)null : Convert.ToInt32(conf["CompanyUnitId"]);
+            var stockFromWarehouse = conf["StockFromWarehouse"] == null ? (bool?)null : Convert.ToBoolean(conf["StockFromWarehouse"]);
+
+            var warehouses = await Manager.Connection.GetWarehouses(customerId, null, null, companyUnitId, stockFromWarehouse, 600);
+
+            return warehouses;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using CustomerPanel.Data.Infrastructure.Account.Concrete;
+using CustomerPanel.Data.Repositories.Base;
+using System.Data.SqlClient;
+using CustomerPanel.Data.SearchModels;
+using Insight.Database;
+using CustomerPanel.Data.Models;
+using System.Net.Mail;
+
+namespace CustomerPanel.Data.Repositories.XL
+{
+    /// <summary>
+    /// Inherits all mail handling from the base; no connection manager is passed in here.
+    /// </summary>
+    public class MailRepositoryXL : MailRepositoryBase
+    {
+        public MailRepositoryXL() : base() { }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace CustomerPanel.IndexServiceInterface
+{
+    public interface IServiceLogger
+    {
+        /// <summary>
+        /// The message goes in as a plain string, separate from the Exception overload.
+        /// </summary>
+        void SaveLog(string exception, LogLvl type);
+        void SaveLog(Exception exception);
+    }
+
+    public enum LogLvl
+    {
+        Error,
+        Info
+    }
+}

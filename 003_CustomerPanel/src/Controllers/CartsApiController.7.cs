@@ -1,0 +1,8 @@
+using System.Web.Http;
+
+namespace CustomerPanel.Controllers
+{
+    public partial class CartsApiController : ApiController
+    {
+    }
+}

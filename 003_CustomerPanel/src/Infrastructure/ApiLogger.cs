@@ -1,0 +1,48 @@
+namespace CustomerPanel.Infrastructure
+{
+    using CustomerPanel.Data.Helpers;
+    using CustomerPanel.Data.Repositories.Interfaces;
+    using CustomerPanel.Data.Security;
+
+    using System;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using System.Web.Http.ExceptionHandling;
+
+    public class ApiLogger : ExceptionLogger
+    {
+        private readonly ILoginErrorsRepository _errorsRepository;
+
+        public ApiLogger(ILoginErrorsRepository errorsRepository)
+        {
+            _errorsRepository = errorsRepository;
+        }
+
+        /// <summary>
+        /// Writes to the general log first, then to the error repository.
+        /// </summary>
+        public override Task LogAsync(ExceptionLoggerContext context, CancellationToken cancellationToken)
+        {
+            var exception = context.Exception;
+            Logger.Log(exception, true);
+            // The identity name is expected as "userCode|controllerName". A missing identity, or a
+            // name without '|', throws here.
+            var nameSplit = IdentityService.GetIdentity().Name.Split('|');
+            var request = context.Request;
+            var headers = request.Headers;
+            var controllerName = nameSplit[1];
+            var userCode = nameSplit[0];
+            _errorsRepository.LogError(
+                                       controllerName,
+                                       userCode,
+                                       exception.GetaAllMessages(),
+                                       exception.StackTrace,
+                                       request.RequestUri.ToString(),
+                                       DateTime.Now,
+                                       headers.Host,
+                                       headers.UserAgent.ToString());
+
+            return base.LogAsync(context, cancellationToken);
+        }
+    }
+}

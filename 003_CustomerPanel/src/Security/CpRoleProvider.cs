@@ -1,0 +1,8 @@
+using System.Web.Security;
+
+namespace CustomerPanel.Security
+{
+    public class CpRoleProvider
+    {
+    }
+}
