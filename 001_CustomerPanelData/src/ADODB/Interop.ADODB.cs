@@ -70,4 +70,20 @@ namespace ADODB
         [DispId(10)]
         void Open([In] [MarshalAs(UnmanagedType.BStr)] [Optional] [DefaultParameterValue("")] string ConnectionString, [In] [MarshalAs(UnmanagedType.BStr)] [Optional] [DefaultParameterValue("")] string UserID, [In] [MarshalAs(UnmanagedType.BStr)] [Optional] [DefaultParameterValue("")] string Password, [In] [Optional] [DefaultParameterValue(-1)] int Options);
     }
+
+    [ComImport]
+    [Guid("00000534-0000-0010-8000-00AA006D2EA4")]
+    [TypeIdentifier]
+    public interface _ADO
+    {
+    }
+
+    /// <summary>
+    /// The Connection coclass interface (IID of _Connection); instances come from the ADODB.Connection CLSID.
+    /// </summary>
+    [ComImport]
+    [Guid("00000550-0000-0010-8000-00AA006D2EA4")]
+    public interface Connection : _Connection
+    {
+    }
 }

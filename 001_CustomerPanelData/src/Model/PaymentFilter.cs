@@ -1,5 +1,4 @@
 using System;
-using CustomerPanel.Data.ObjectModel.BusinessObjects.Common;
 
 namespace CustomerPanel.Data.Model
 {

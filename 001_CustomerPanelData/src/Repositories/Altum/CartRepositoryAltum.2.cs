@@ -64,11 +64,12 @@ namespace CustomerPanel.Data.Repositories.Altum
             byte changedField, int addressId, byte? completionEntirely, DateTime? receiptDate, string description, string descriptionSI,
             string deliveryMethod, string sourceNumber, string sourceNumberSI, byte? paymentFormId, DateTime? paymentDate, int? warehouseId)
         {
-            return await Manager.Connection.UpdateCartHeader(customerId, contactId, cartId, skip, take, changedField, addressId, 
+            // The payment date goes to the database as a whole-day offset from today.
+            return new List<Results<object, object, object>> { await Manager.Connection.UpdateCartHeader(customerId, contactId, cartId, skip, take, changedField, addressId, 
                 completionEntirely, receiptDate, description, descriptionSI,
                 deliveryMethod, sourceNumber,
                 sourceNumberSI,
-                paymentFormId, paymentDate, warehouseId);
+                paymentFormId, (paymentDate - DateTime.Today)?.Days, warehouseId) };
         }
     }
 }

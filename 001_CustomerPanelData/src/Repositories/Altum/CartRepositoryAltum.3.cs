@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
-using CustomerPanel.Data.Infrastructure.Repositories.Base;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using Insight.Database;
@@ -31,7 +30,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         public override async Task<Results<object, object>> GetArticlesToCart(byte languageId, int customerId, int documentType, int documentId)
         {
             // Timeout is named because optional parameters precede it.
-            return await Manager.Connection.GetArticlesToCart(customerId, documentType, documentId, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), IdentityService.GetIdentity().CustomerGroupId, timeout: 600);
+            return await Manager.Connection.GetArticlesToCart(customerId, documentType, documentId, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), IdentityService.GetIdentity().CustomerGroupId, commandTimeout: 600);
         }
         #endregion
     }

@@ -67,11 +67,12 @@ namespace CustomerPanel.Data.Repositories.Altum
                 itemId: itemId, 
                 customerId: customerId, 
                 quantity: quantity,
-                price: finalPrice, 
+                finalPrice: finalPrice, 
                 discount: discount,
-                grossPrice: finalGrossPrice,
+                discountPromotion: null, discountCorrection: null, discountGlobal: null, discountPaymentForm: null,
+                finalGrossPrice: finalGrossPrice,
                 customerGroupId: IdentityService.GetIdentity().CustomerGroupId,
-                timeout: 600);
+                commandTimeout: 600);
             // Unit prices use the configured precision, e.g. 12.3456 with precision 2 becomes
             // "12.35". Any precision outside 1 to 4 leaves the prices as their original values.
             switch (precision)
@@ -114,10 +115,10 @@ namespace CustomerPanel.Data.Repositories.Altum
                 headerId: headerId, 
                 customerId: customerId, 
                 contactId: contactId, 
-                isWeb: true, 
+                getCustomerLimite: true, 
                 getDeliveryCost: getDeliveyCost, 
-                customerGroup: IdentityService.GetIdentity().CustomerGroupId,
-                timeout: 600);
+                customerGroupId: IdentityService.GetIdentity().CustomerGroupId,
+                commandTimeout: 600);
             // Every section gets the same cart-wide amounts taken from the summary's first row.
             foreach (var section in response.Set2)
             {

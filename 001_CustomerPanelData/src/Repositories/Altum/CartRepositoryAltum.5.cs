@@ -12,7 +12,6 @@ using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
-using CustomerPanel.Data.ValidAttributes;
 
 namespace CustomerPanel.Data.Repositories.Altum
 {
@@ -75,7 +74,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 600
             );
 
-            var set = result.Set1;
+            var set = result.Set1.ToList<object>();
 
             return ProcessCheckPermissionToArticlesResults(set);
         }

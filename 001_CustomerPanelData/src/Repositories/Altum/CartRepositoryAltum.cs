@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
@@ -8,6 +10,7 @@ using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
+using CustomerPanel.IndexServiceInterface;
 using Insight.Database;
 
 namespace CustomerPanel.Data.Repositories.Altum
@@ -81,6 +84,141 @@ namespace CustomerPanel.Data.Repositories.Altum
         public override async Task<bool> RemoveCart(int customerId, int contactId, byte cartId)
         {
             return await Manager.Connection.RemoveCart(customerId, contactId, cartId, IdentityService.GetIdentity().CustomerGroupId);
+        }
+
+        /// <summary>
+        /// One page of cart lines, as in the XL variant, scoped by the caller's customer group.
+        /// Returns { Set1, HasMore }.
+        /// </summary>
+        public override async Task<object> GetCartDetails(byte languageId, int customerId, int contactId, string filter, byte cartId, byte selectedDocument, bool onlyItems, int skip, int take)
+        {
+            var ids = new List<ResultIds>();
+
+            if (!string.IsNullOrWhiteSpace(filter))
+            {
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out int totalHitsFilter, out bool tooManyResults);
+
+                // A search that finds nothing looks for id -1, so no line matches.
+                if (tooManyResults && ids.Count == 0)
+                    ids.Add(new ResultIds(-1, -1));
+            }
+
+            var configuration = await GetConfiguration();
+
+            // Zero selects the sales order cart; any other value loads an inquiry.
+            var items = await Manager.Connection.GetCartDetails(ids, languageId, customerId, contactId, selectedDocument == 0 ? Dictionary.SalesOrderType : Dictionary.InquiryType, cartId, onlyItems, skip, take,
+                ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId), ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), Convert.ToBoolean(configuration["CalculateDiscount"]), IdentityService.GetIdentity().CustomerGroupId, commandTimeout: 600);
+
+            return new { Set1 = items, HasMore = PrepareCartToShow(items, languageId, take, configuration) };
+        }
+
+        /// <summary>
+        /// Removes one cart line and returns the page of remaining lines as { result,
+        /// ResultMoreThan99 }, as in the XL variant. A search that is flagged and finds nothing
+        /// returns an empty result and removes nothing.
+        /// </summary>
+        public override async Task<object> RemoveCartItem(byte languageId, int customerId, int contactId, string filter, byte cartId, int itemId, int skip, int take)
+        {
+            var ids = new List<ResultIds>();
+
+            if (!string.IsNullOrWhiteSpace(filter))
+            {
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out int offset, out bool containErrorWord);
+
+                if (containErrorWord && ids.Count == 0)
+                    return new { result = new EmptyResult(), ResultMoreThan99 = false };
+            }
+
+            var configuration = await GetConfiguration();
+
+            var items = await Manager.Connection.RemoveCartItem(ids, languageId, customerId, contactId, cartId, itemId, skip, take,
+                ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId), ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), IdentityService.GetIdentity().CustomerGroupId, Convert.ToBoolean(configuration["CalculateDiscount"]), commandTimeout: 600);
+
+            return new { result = items, ResultMoreThan99 = PrepareCartToShow(items, languageId, take, configuration) };
+        }
+        #endregion
+
+        #region Private Methods
+        /// <summary>
+        /// Drops the look-ahead row (the query returns up to take + 1 lines), adds ApplicationId to
+        /// the first row of Set2 and formats lines and cart amounts for display by the Precision,
+        /// ShowCode, ShowState and ShowImages settings. Returns whether another page exists.
+        /// </summary>
+        private static bool PrepareCartToShow(Results<Cart, CartItemDiscount, CartItemPrice, CartItemValue, CartDetails, Unit> items, byte languageId, int take, IReadOnlyDictionary<string, object> configuration)
+        {
+            var precision = Convert.ToInt32(configuration["Precision"]);
+            var showCode = Convert.ToBoolean(configuration["ShowCode"]);
+            var showState = Convert.ToBoolean(configuration["ShowState"]);
+            var showImages = Convert.ToBoolean(configuration["ShowImages"]);
+            // A precision setting of 1 shows prices and amounts with two decimals, any other four.
+            var priceFormat = precision == 1 ? "{0:n2}" : "{0:n4}";
+
+            var count = items.Set1.Count;
+            var hasMore = count > take;
+            if (hasMore)
+                items.Set1.RemoveAt(count - 1);
+
+            if (items.Set2.Count == 0)
+                items.Set2.Add(new CartItemDiscount());
+            items.Set2[0].Add("ApplicationId", Convert.ToByte(System.Configuration.ConfigurationManager.AppSettings["ApplicationId"]));
+
+            foreach (var item in items.Set1)
+            {
+                if (!showCode)
+                    item.Remove("Code");
+                if (!showImages)
+                    item.Remove("ImageId");
+
+                item["SubtotalPrice"] = string.Format(priceFormat, item["SubtotalPrice"]);
+                item["TotalPrice"] = string.Format(priceFormat, item["TotalPrice"]);
+                item["SubtotalValue"] = string.Format("{0:n2}", item["SubtotalValue"]);
+                item["TotalValue"] = string.Format("{0:n2}", item["TotalValue"]);
+                // A line that allows no discount reports the number 0, not a formatted string.
+                item["Discount"] = Convert.ToBoolean(item["DiscountAllowed"]) ? (object)string.Format("{0:n2}", item["Discount"]) : 0;
+                // Quantities of whole-unit lines are shown without decimals, all others with four.
+                var isUnitTotal = Convert.ToBoolean(item["IsUnitTotal"]);
+                item["Quantity"] = string.Format(isUnitTotal ? "{0:n0}" : "{0:n4}", item["Quantity"]);
+
+                if (showState)
+                {
+                    // The stock is converted into the line's unit; whole-unit lines show only
+                    // complete units, rounded down.
+                    var stockLevel = Convert.ToDouble(item["StockLevel"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) * Convert.ToDouble(item["Denominator"]) / Convert.ToDouble(item["Numerator"]);
+                    item["StockLevel"] = isUnitTotal ? string.Format("{0}", Math.Floor(stockLevel)) : string.Format("{0:n4}", stockLevel);
+                }
+                else
+                {
+                    item.Remove("StockLevel");
+                    item.Remove("Type");
+                }
+
+                // DefaultUnitNo 0 means the line has no auxiliary unit.
+                var defaultUnitNo = Convert.ToInt16(item["DefaultUnitNo"]);
+                if (defaultUnitNo == 0)
+                {
+                    item.Remove("AuxiliaryUnit");
+                    item.Remove("Denominator");
+                    item.Remove("Numerator");
+                }
+
+                // For language ids 6 and 7, names and units are converted from ANSI to Unicode.
+                if (languageId == 6 || languageId == 7)
+                {
+                    item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"]);
+                    item["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["BasicUnit"]);
+                    if (defaultUnitNo > 0)
+                        item["AuxiliaryUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["AuxiliaryUnit"]);
+                }
+            }
+
+            foreach (var amounts in items.Set5)
+            {
+                amounts["NetAmount"] = string.Format(priceFormat, amounts["NetAmount"]);
+                amounts["GrossAmount"] = string.Format(priceFormat, amounts["GrossAmount"]);
+                amounts["VatValue"] = string.Format("{0:n2}", amounts["VatValue"]);
+            }
+
+            return hasMore;
         }
         #endregion
     }

@@ -8,7 +8,6 @@ using CustomerPanel.Data.Security;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Security;
 using Insight.Database;
-using CDNContribAPI;
 using Comarch.B2.Core.Interfaces;
 
 namespace CustomerPanel.Data.Repositories.Altum

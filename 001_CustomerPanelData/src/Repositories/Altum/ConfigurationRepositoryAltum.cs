@@ -1,5 +1,4 @@
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Models.Db;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using Insight.Database;

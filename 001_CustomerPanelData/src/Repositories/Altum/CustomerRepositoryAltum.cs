@@ -5,8 +5,6 @@ using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
-using CustomerPanel.Data.Infrastructure.Mappers.Abstract;
-using CustomerPanel.Data.Infrastructure.Mappers.Concrete;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using Insight.Database;

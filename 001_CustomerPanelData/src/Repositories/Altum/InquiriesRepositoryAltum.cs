@@ -114,7 +114,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
 		public override async Task<Insight.Database.Results<dynamic, dynamic>> GetInquiryDetails(byte languageId, int customerId, int inquiryId)
 		{
-			var output = await Manager.Connection.GetInquiryDetails(
+			Insight.Database.Results<dynamic, dynamic, dynamic, dynamic, dynamic> output = await Manager.Connection.GetInquiryDetails(
 						languageId, 
 						customerId, 
 						inquiryId,
@@ -140,7 +140,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 			if (!String.IsNullOrWhiteSpace(document))
 			{
 				int resultCount;
-				resultIds = FilterHelper.SearchLucene(document, Category.Inquiries, out resultCount, out resultFromLucene);
+				resultIds = FilterHelper.SearchLucene(document, Category.Inquries, out resultCount, out resultFromLucene);
 			}
 			Insight.Database.Results<dynamic> data = await Manager.Connection.GetInquiryList(resultIds, languageId, customerId, stateId, dateFrom, dateTo, skip, take, IdentityService.GetIdentity().CustomerGroupId, resultFromLucene, 600);
 			var length = data.Set1.Count;
@@ -281,7 +281,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
 			List<dynamic> elements = new List<dynamic>();
 
-			var attributes = await Manager.Connection.GetAttributesToFill(RepositoriesHelper.DictionaryLangId(languageId), customerId, contactId, cartId, Dictionary.InquiryType, 0, IdentityService.GetIdentity().CustomerGroupId, 600);
+			Insight.Database.Results<dynamic> attributes = await Manager.Connection.GetAttributesToFill(RepositoriesHelper.DictionaryLangId(languageId), customerId, contactId, cartId, Dictionary.InquiryType, 0, IdentityService.GetIdentity().CustomerGroupId, 600);
 
 			foreach (dynamic element in inquiryHolder.Set2)
 			{
@@ -301,7 +301,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
 			try
 			{
-				var output = await this.AddInquiry(customerId, contactId, inquiryHolder.Set1[0]["SourceNumber"], inquiryHolder.Set1[0]["Description"], elements, attributes.Set1);
+				var output = await this.AddInquiry(customerId, contactId, (string)inquiryHolder.Set1[0]["SourceNumber"], (string)inquiryHolder.Set1[0]["Description"], elements, attributes.Set1);
 
 				await Manager.Connection.CloseDocument(customerId, contactId, cartId, 54, Convert.ToInt32(output[1]), true, IdentityService.GetIdentity().CustomerGroupId);
 				

@@ -2,14 +2,9 @@ using System;
 using System.Data.SqlClient;
 using Insight.Database;
 using CustomerPanel.Data.Model;
-using CustomerPanel.Data.Model.Enums;
 using System.Data.Common;
 using System.Reflection.Emit;
-using Insight.Database.Reflection;
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.IndexServiceInterface.Models.Output;
-using CustomerPanel.IndexServiceInterface.Model.Input;
-using CustomerPanel.IndexServiceInterface.Model.Output;
 using CustomerPanel.Data.Repositories.Base;
 
 namespace CustomerPanel.Data.Repositories.Altum

@@ -8,6 +8,7 @@ using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
+using Insight.Database;
 
 namespace CustomerPanel.Data.Repositories.Altum
 {
@@ -22,8 +23,8 @@ namespace CustomerPanel.Data.Repositories.Altum
         {
             var configuration = await GetConfiguration();
             var calculateDiscount = Convert.ToBoolean(configuration["CalculateDiscount"]);
-            var productDetails = await Manager.Connection.GetArticleDetails(languageId, articleId, customerId, contactId, cartId, unitNo, warehouseId, features,
-                ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage) languageId), ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), customerGroupId: IdentityService.GetIdentity().CustomerGroupId, filterId: 600);
+            Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> productDetails = await Manager.Connection.GetArticleDetails(languageId, articleId, customerId, contactId, cartId, unitNo, warehouseId, features,
+                ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage) languageId), ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), customerGroupId: IdentityService.GetIdentity().CustomerGroupId, commandTimeout: 600);
             // The price-list check reads row 0 of Set1, so it must stay after the emptiness check
             // to avoid indexing an empty set.
             if (ProductDetailsAreEmpty(productDetails) || !Convert.ToBoolean(productDetails.Set1[0]["ItemExistsInCurrentPriceList"]))

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using Insight.Database;
 
 using CustomerPanel.Data.Repositories.Base;
-using CustomerPanel.Data.Types;
-using CustomerPanel.Data.Types.Enums;
-using CustomerPanel.Data.Types.Shares;
-using CustomerPanel.IndexServiceInterface.Types.ItemsFiltering;
 
 
 namespace CustomerPanel.Data.Repositories.Altum
@@ -18,7 +14,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         /// Treats the detail query as empty when its first result set has no rows; the other nine
         /// result sets are not consulted.
         /// </summary>
-        private static Boolean ProductDetailsAreEmpty(Results<Decimal, String, String, ItemDetails, ItemUnitsInformations, ItemAttributes, List<long>, List<long>, List<PriceReadingWithoutRebate>, SharedItemInfo> items)
+        private static Boolean ProductDetailsAreEmpty(Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> items)
         {
             // Set1 holds Decimal values, so a single returned row is enough to count as a found
             // product.

@@ -7,11 +7,7 @@ using Insight.Database;
 
 using CustomerPanel.Data.Repositories.Base;
 
-using CustomerPanel.IndexServiceInterface.Models;
 
-using CustomerPanel.Infrastructure.Models.Enums;
-using CustomerPanel.Infrastructure.Models.EFModels;
-using CustomerPanel.Infrastructure.Models.Constants;
 using CustomerPanel.Data.Helpers;
 
 namespace CustomerPanel.Data.Repositories.Altum
@@ -52,9 +48,9 @@ namespace CustomerPanel.Data.Repositories.Altum
                 ((IDictionary<string, object>)record).Remove("Numerator");
 
                 // Convert to unicode
-                if (languageId == (int)LanguageVersions.cs || languageId == (int)LanguageVersions.sk)
+                if (languageId == 6 || languageId == 7)
                 {
-                    if (source == (byte)DataSources.INTERNAL_DATABASE)
+                    if (source == 1)
                     {
                         // Only names from the internal database need re-encoding; the basic unit
                         // is converted whatever the source.

@@ -1,10 +1,10 @@
+using CustomerPanel.Data.Infrastructure.Article.GettingPriceAndStockLevel.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingPriceAndStockLevel.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
-using CustomerPanel.Data.ViewModel.Settings;
 using Insight.Database;
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             // The language id is passed twice: as the panel's own id, and mapped to the ERP
             // language id. The ERP default language id is passed too, presumably so the procedure
             // has a fallback for names that are not translated.
-            return await Manager.Connection.GetClassesParameters(languageId, onlyAvailable, erpLanguageId: ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId), erpDefaultLanguageId: ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), customerGroup: IdentityService.GetIdentity().CustomerGroupId);
+            return await Manager.Connection.GetClassesParameters(languageId, onlyAvailable, erpLanguageId: ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId), defaultLanguageId: ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), customerGroupId: IdentityService.GetIdentity().CustomerGroupId);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         public async override Task<int?> AddFilterProfile(int? filterId, int customerId, int contactId, byte pageId, string name, XDocument filter)
         {
             // A null filterId is how the call asks for an insert; the returned id may be null.
-            return await Manager.Connection.AddFilterProfile(filterId, customerId, contactId, pageId, name, filter, customerGroup: IdentityService.GetIdentity().CustomerGroupId);
+            return await Manager.Connection.AddFilterProfile(filterId, customerId, contactId, pageId, name, filter, customerGroupId: IdentityService.GetIdentity().CustomerGroupId);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             // The false argument is fixed for this repository and is never exposed to callers.
             // When id is null, isDefaultGlobal picks between the account default (0) and the
             // global default (1).
-            return await Manager.Connection.GetFilterProfile(languageId, customerId, contactId, pageId, id, false, isDefaultGlobal, customerGroup: IdentityService.GetIdentity().CustomerGroupId);
+            return await Manager.Connection.GetFilterProfile(languageId, customerId, contactId, pageId, id, false, isDefaultGlobal, customerGroupId: IdentityService.GetIdentity().CustomerGroupId);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         /// <returns></returns>
         public async override Task<IEnumerable<dynamic>> GetFilterProfiles(int customerId, int contactId, byte pageId)
         {
-            return await Manager.Connection.GetFilterProfiles(customerId, contactId, pageId, customerGroup: IdentityService.GetIdentity().CustomerGroupId);
+            return await Manager.Connection.GetFilterProfiles(customerId, contactId, pageId, customerGroupId: IdentityService.GetIdentity().CustomerGroupId);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         {
             // Only the filter id and the current customer group are passed, so the call does not
             // check which contact owns the profile.
-            return await Manager.Connection.RemoveFilterProfile(filterId, customerGroup: IdentityService.GetIdentity().CustomerGroupId);
+            return await Manager.Connection.RemoveFilterProfile(filterId, customerGroupId: IdentityService.GetIdentity().CustomerGroupId);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         /// <param name="features">The features.</param>
         /// <param name="warehouseId">The warehouse identifier.</param>
         /// <returns></returns>
-        public async override Task<dynamic> GetPricesAsync(int customerId, int contactId, int articleId, string unit, List<Feature> features, int? warehouseId)
+        public async override Task<IGetArticlePriceAndStockLevelResponse> GetPricesAsync(int customerId, int contactId, int articleId, string unit, List<Feature> features, int? warehouseId)
         {
             var configAltum = await GetConfiguration();
             // A missing ShowState setting leaves showState null rather than false, so

@@ -17,7 +17,7 @@ using Converter = CustomerPanel.Data.Infrastructure.Article.GettingList.Concrete
 
 namespace CustomerPanel.Data.Repositories.Altum
 {
-    public class ItemsRepositoryAltum : ItemsRepositoryBase
+    public partial class ItemsRepositoryAltum : ItemsRepositoryBase
     {
         public ItemsRepositoryAltum( ISqlConnectionManager manager, IConfigurationProvider configurationProvider, IGetAttachmentHashGenerator getAttachmentHashGenerator )
             : base( manager, configurationProvider, getAttachmentHashGenerator )
@@ -53,12 +53,12 @@ namespace CustomerPanel.Data.Repositories.Altum
             // An empty id list means no search was given, so the unfiltered procedure is used.
             if (ids.Count == 0)
             {
-                results = await Manager.Connection.GetArticleList( ids, customerId, contactId, cartId, groupId, warehouseId, onlyAvailable, filterInGroup, features, attributes,
+                results = (Results<object, object, object, object>)await Manager.Connection.GetArticleList( ids, customerId, contactId, cartId, groupId, warehouseId, onlyAvailable, filterInGroup, features, attributes,
                             skip, take, erpLanguageId, calculateDiscount, IdentityService.GetIdentity().CustomerGroupId ); // Call without filter.
             }
             else
             {
-                results = await Manager.Connection.GetFilteredArticleList(ids, customerId, contactId, cartId, groupId, warehouseId, onlyAvailable, filterInGroup, features, attributes,
+                results = (Results<object, object, object, object>)await Manager.Connection.GetFilteredArticleList(ids, customerId, contactId, cartId, groupId, warehouseId, onlyAvailable, filterInGroup, features, attributes,
                             skip, take, erpLanguageId, calculateDiscount, IdentityService.GetIdentity().CustomerGroupId ); // Call with filter.
             }
 
@@ -98,7 +98,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             var results = await Manager.Connection.GetUnitConverter( customerId, contactId, cartId, articleId, unitNo, features, warehouseId, customerGroupId: IdentityService.GetIdentity().CustomerGroupId, quantity: quantity );
 
             // Check if item exists
-            if ( results.Set1[ 0 ][ "ItemExistsInCurrentPriceList" ] )
+            if ( (bool)results.Set1[ 0 ][ "ItemExistsInCurrentPriceList" ] )
             {
                 // Rows for an article in the current price list are returned as the database gave
                 // them; only articles outside it are converted.
@@ -109,7 +109,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             var showState = Convert.ToBoolean( configuration[ "ShowState" ] );
 
             // Conversion works on the full result but only the first set is kept for the response.
-            var set1 = ConvertItems( results, languageId, customerId, articleId, unitNo, true, showState, calculateDiscount: calculateDiscount, config: configuration ).Set1;
+            var set1 = ConvertItems( (Results<object, object, object, object>)results, languageId, customerId, articleId, unitNo, true, showState, showImages: true, calculateDiscount: calculateDiscount, configuration: configuration ).Set1;
 
             return new Infrastructure.Article.GettingUnitConverter.Concrete.GetUnitConverterResponse( set1, results.Set1[ 0 ][ "ItemExistsInCurrentPriceList" ] );
         }

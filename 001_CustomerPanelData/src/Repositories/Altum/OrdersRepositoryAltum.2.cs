@@ -23,7 +23,7 @@ namespace CustomerPanel.Data.Repositories.Altum {
                 int searchHits;
                 // When a search text is given, matching order ids come from the full-text index;
                 // the out flag is passed on to the query as its stop argument.
-                orderListId = FilterHelper.SearchLucene (document, Category.Order, out searchHits, out STOP_QUERY);
+                orderListId = FilterHelper.SearchLucene (document, Category.Orders, out searchHits, out STOP_QUERY);
             }
             var result = await Manager.Connection.GetOrderList (orderListId,
                 languageId,

@@ -117,11 +117,11 @@ namespace CustomerPanel.Data.Repositories.Altum
             {
                 int containerCount;
                 bool isEmpty;
-                exactMatches = FilterHelper.SearchLucene(searchText, Category.Order, out containerCount, out isEmpty);
+                exactMatches = FilterHelper.SearchLucene(searchText, Category.Orders, out containerCount, out isEmpty);
 
                 int containerCount2;
                 bool isEmpty2;
-                fullTextMatches = FilterHelper.SearchLucene(searchText, Category.Item, containerCount, out containerCount2,
+                fullTextMatches = FilterHelper.SearchLucene(searchText, Category.Products, containerCount, out containerCount2,
                     out isEmpty2);
 
                 if (isEmpty && exactMatches.Count == 0 && isEmpty2 && fullTextMatches.Count == 0)

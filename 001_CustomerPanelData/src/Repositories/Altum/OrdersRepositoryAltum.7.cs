@@ -1,4 +1,3 @@
-using CustomerPanel.Data.Entities.Altum;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Generic.Concrete;
@@ -14,7 +13,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 {
     public partial class OrdersRepositoryAltum : CustomerPanel.Data.Repositories.Base.OrdersRepositoryBase
     {
-        public override async Task<RepositoryGenericResponse> _AddOrder(byte languageId, int customerId, int contactId, Guid cartId)
+        public override async Task<RepositoryGenericResponse> AddOrder(byte languageId, int customerId, int contactId, byte cartId)
         {
         #region Operation
             //-antispam/S
@@ -39,12 +38,12 @@ namespace CustomerPanel.Data.Repositories.Altum
                 // each set is read, and an empty set would throw and end in the generic error
                 // below.
                 if (results.Set1[0]["DeliveryMethodAndPaymentFormAreEmpty"])
-                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.OrderParametersError);
+                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.OrderParametersError, null);
 
                 // Stock is checked before the order is created, so a blocked cart never produces
                 // an order.
                 if (results.Set2[0]["ExceededStockLevelAndOrderingIsBlocked"])
-                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.ExceededStockLevelError);
+                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.ExceededStockLevelError, null);
                 //warehouse check/E
 
                 //Get order/S
@@ -87,20 +86,20 @@ namespace CustomerPanel.Data.Repositories.Altum
                 bool SendToSupervision = (bool)mailParameters.Set1[0]["SendToSupervision"];
                 bool SendToCanvasser = (bool)mailParameters.Set1[0]["SendToCanvasser"];
 
-                IEmailConfiguration emailConfiguration = new EmailConfiguration(
-                    ServerSMTP: ServerSMTP,
-                    UserSMTP: UserSMTP,
-                    PasswordSMTP: PasswordSMTP,
-                    SenderAddressSMTP: SenderAddressSMTP,
-                    SenderNameSMTP: SenderNameSMTP,
-                    ConfirmAddressSMTP: ConfirmAddressSMTP,
-                    PortSMTP: PortSMTP,
-                    AnonymousLoginSMTP: AnonymousLoginSMTP,
-                    ProtocolSMTP: ProtocolSMTP,
-                    SendToCustomer: SendToCustomer,
-                    SendToContact: SendToContact,
-                    SendToSupervision: SendToSupervision,
-                    SendToCanvasser: SendToCanvasser
+                EmailConfiguration emailConfiguration = new EmailConfiguration(
+                    serverSMTP: ServerSMTP,
+                    userSMTP: UserSMTP,
+                    password: PasswordSMTP,
+                    senderAddressSMTP: SenderAddressSMTP,
+                    senderNameSMTP: SenderNameSMTP,
+                    confirmAddressSMTP: ConfirmAddressSMTP,
+                    portSMTP: PortSMTP,
+                    anonymousLoginSMTP: AnonymousLoginSMTP,
+                    protocolSMTP: ProtocolSMTP,
+                    sendToCustomer: SendToCustomer,
+                    sendToContact: SendToContact,
+                    sendToSupervision: SendToSupervision,
+                    sendToCanvasser: SendToCanvasser
                 );
 
                 // When a recipient type is disabled, its address is replaced by an empty string so
@@ -148,27 +147,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                     System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 
                     //Generowanie maila/S
-                    using (Models.B2B.BasketMailModel model = new Models.B2B.BasketMailModel())
-                    {
-                        // The mail subject and body use the id of the final result, which is the
-                        // interface's result when the order was forwarded.
-                        model.id = Convert.ToString(this.GetIdFromResult(result));
-                        model.emailConfiguration = emailConfiguration;
-
-                        using (System.Web.UI.Control page = new System.Web.UI.Control())
-                        {
-                            var body = MvcHelper.RenderRazorViewToString(new MvcHelper.RazorView(page)
-                            {
-                                ViewPath = "~/Views/Mail/BasketMail.cshtml"
-                            }, model);
-
-                            Helpers.Mail.AddToQueue(
-                                body:body,
-                                subject:Resources.Resource.SendOrderMessageSubject + " " + model.id,
-                                to: to
-                            );
-                        }
-                    }
+                    new MailRepositoryBase().SendMail(to, emailConfiguration, mailParameters, Helpers.MailType.Order);
                     //Generowanie maila/E
                 }));
                 // A background thread does not keep the process alive if the application shuts

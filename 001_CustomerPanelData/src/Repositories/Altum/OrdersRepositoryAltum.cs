@@ -8,32 +8,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Helpers.IO;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
-using CustomerPanel.Data.Infrastructure.EmailSender.Abstract;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
-using CustomerPanel.Data.Infrastructure.Prices;
-using CustomerPanel.Data.Infrastructure.RoundValueAcc;
-using CustomerPanel.Data.Infrastructure.VAT.Concrete;
-using CustomerPanel.Data.Infrastructure.VAT.Const;
-using CustomerPanel.Data.Infrastructure.VAT.Entity;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
-using CustomerPanel.IndexServiceInterface.Interface;
-using CustomerPanel.IndexServiceInterface.Response;
 using System;
 using System.Linq.Expressions;
 using Comarch.B2.Core.Interfaces.DynamicAttributes;
 using Comarch.B2.Sales.Interfaces;
 using Comarch.B2.Sales.Interfaces.Entities;
-using CustomerPanel.Data.Enum;
-using CustomerPanel.Data.Helpers.Models;
-using CustomerPanel.Data.Infrastructure.Addresses;
-using CustomerPanel.Data.Infrastructure.Attributes;
 using System.Threading.Tasks;
 using Comarch.B2.Common;
 
@@ -216,7 +203,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 		private async Task<Results<object>> ExecuteAddApiOrder(byte languageId, int customerId, int contactId,
 			byte cartId, Results<object, object, object, object> items, int customerGroupId)
 		{
-			return await Manager.Connection.AddApiOrder(languageId, customerId, contactId, cartId, items, customerGroupId);
+			return await Manager.Connection.AddApiOrder(languageId, customerId, contactId, cartId, customerGroupId);
 		}
 
 		/// <summary>

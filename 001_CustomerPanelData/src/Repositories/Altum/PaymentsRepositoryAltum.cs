@@ -42,7 +42,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 // When the search text is set, matching ids come from the index and finalSearch
                 // tells the list query how to use them; an empty list with no text means no
                 // document filter.
-                documentList = FilterHelper.SearchLucene(document, Category.Payment, out totalCount, out finalSearch);
+                documentList = FilterHelper.SearchLucene(document, Category.Payments, out totalCount, out finalSearch);
             }
 
             // Only the calendar date of each bound is passed, so the time of day is ignored.
@@ -76,7 +76,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                         Manager.Connection.GetPaymentDetails(languageId, customerId, contactId, documentType,
                             documentId, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId),
                             ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), IdentityService.GetIdentity().CustomerGroupId,
-                            timeout: 600);
+                            commandTimeout: 600);
 
             // Set4 must hold at least one row; an empty header set throws here before any
             // formatting is done.

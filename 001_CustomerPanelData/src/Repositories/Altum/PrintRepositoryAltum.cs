@@ -286,7 +286,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 // the first row, and if Set1 is empty, indexing it throws before anything is
                 // printed.
                 var data = await Manager.Connection.GetPrintParameters(Security.IdentityService.GetIdentity().CustomerId, documentTypeId, documentId);
-                documentId = data.Set1[0]["DocumentId"];
+                documentId = (int)data.Set1[0]["DocumentId"];
 
                 Comarch.B2.Common.Reporting.IPrintableEntity obj = null;
                 // The numeric codes are document type ids. A code that is not listed leaves obj

@@ -35,7 +35,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             if (!string.IsNullOrWhiteSpace(searchText))
             {
                 int serviceRunCount; bool serviceRunning;
-                ids = FilterHelper.SearchLucene(searchText, Category.Promotion, out serviceRunCount, out serviceRunning);
+                ids = FilterHelper.SearchLucene(searchText, Category.Discounts, out serviceRunCount, out serviceRunning);
                 // A running search service that finds nothing means there are no matches, so the
                 // database is skipped. If the service is not running, ids stays empty and the
                 // query runs without a text filter.
@@ -85,7 +85,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             if (!string.IsNullOrWhiteSpace(filter))
             {
                 int serviceRunCount; bool serviceRunning;
-                ids = FilterHelper.SearchLucene(filter, Category.Product, out serviceRunCount, out serviceRunning);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out serviceRunCount, out serviceRunning);
 
                 // As in the list method, an empty hit set is trusted only while the search service
                 // is running.

@@ -1,6 +1,4 @@
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Infrastructure.Common.Abstract;
-using CustomerPanel.Data.Infrastructure.Common.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Repositories.Base;
@@ -14,12 +12,12 @@ using System.Threading.Tasks;
 
 namespace CustomerPanel.Data.Repositories.Altum
 {
-    public class QuotesRepositoryAltum : QuotesRepositoryBase
+    public partial class QuotesRepositoryAltum : QuotesRepositoryBase
     {
         public override async Task<Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic>> GetQuoteDetails(byte languageId, int customerId, int contactId, int quoteId)
         {
             var result = await Manager.Connection.GetQuoteDetails(languageId: languageId, customerId: customerId, contactId: contactId, quoteId: quoteId,
-                languageFlagId: (int)ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
+                erpLanguageId: (int)ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
                 defaultLanguageId: (int)ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), customerGroupId: CustomerPanel.Data.Security.IdentityService.GetIdentity().CustomerGroupId);
 
             // Set4[0] is read unchecked, so the settings result set must hold at least one row; an

@@ -1,8 +1,6 @@
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Model;
-using CustomerPanel.Data.ObjectModel.BusinessObjects.Erp;
 using CustomerPanel.Data.Repositories.Base;
-using CustomerPanel.Data.Repositories.Queries;
 using CustomerPanel.Data.Security;
 using Insight.Database;
 using System.Collections.Generic;

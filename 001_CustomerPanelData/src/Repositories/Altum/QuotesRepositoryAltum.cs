@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
-using CustomerPanel.Data.Infrastructure.Extensions;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using CustomerPanel.IndexServiceInterface;
@@ -12,7 +11,7 @@ using System.Dynamic;
 
 namespace CustomerPanel.Data.Repositories.Altum
 {
-    public class QuotesRepositoryAltum : QuotesRepositoryBase
+    public partial class QuotesRepositoryAltum : QuotesRepositoryBase
     {
         public QuotesRepositoryAltum(ISqlConnectionManager manager, IConfigurationProvider configurationProvider) : base(manager, configurationProvider)
         {
@@ -27,7 +26,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 int hitTotal;
                 // Quotes are searched in the SalesOrder index category; fillStateIds comes back
                 // from the search and is passed on to the query.
-                filteredDocumentsId = FilterHelper.SearchLucene(document, IndexServiceInterface.Category.SalesOrder, out hitTotal, out fillStateIds);
+                filteredDocumentsId = FilterHelper.SearchLucene(document, IndexServiceInterface.Category.Quotes, out hitTotal, out fillStateIds);
             }
 
             // Dates are cut to midnight so the range compares whole days; 600 is passed as the
@@ -41,7 +40,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             // hasMore true and 20 kept.
             if (hasMore) results.Set1.RemoveAt(total - 1);
 
-            foreach (var row in results.Set1)
+            foreach (dynamic row in results.Set1)
             {
                 // Every quote gets an orders list, empty when no order refers to it.
                 row["orders"] = new List<FastExpando>();

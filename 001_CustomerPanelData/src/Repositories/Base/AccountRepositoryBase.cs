@@ -1,4 +1,3 @@
-using CustomerPanel.Data.Extensions;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.HashGenerator.Abstract;

@@ -9,7 +9,6 @@ using CustomerPanel.Data.Helpers;
 using Insight.Database;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.CartImportPermission.Abstract;
-using CustomerPanel.Data.Infrastructure.CartImportPermission.Errors;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Infrastructure.Article.Responses;
@@ -79,7 +78,7 @@ namespace CustomerPanel.Data.Repositories.Base
             // Passing null as the first argument asks for the summary of every cart of this
             // customer and contact, not just one cart. Only the first result set is returned to
             // the caller.
-            var results = await Manager.Connection.GetCartSummary(null, customerId, contactId);
+            var results = await Manager.Connection.GetCartSummary(null, customerId, contactId, false, false);
             return results.Set1;
         }
 

@@ -50,7 +50,7 @@ namespace CustomerPanel.Data.Repositories.Base
 
             // The last argument, 600, is passed to every query call in this class in the same
             // position.
-            var r = await Manager.Connection.GetComplaintList(results, languageId, customerId, contactId, statusId, dateFrom, dateTo, skip, take, searchSuccess, 600);
+            Results<dynamic, dynamic, dynamic> r = await Manager.Connection.GetComplaintList(results, languageId, customerId, contactId, statusId, dateFrom, dateTo, skip, take, searchSuccess, 600);
 
             // Set1 is expected to hold up to take + 1 rows; the extra row only signals that
             // another page exists. With take = 20 and 21 rows returned, hasMore is true and the
@@ -113,7 +113,7 @@ namespace CustomerPanel.Data.Repositories.Base
                 int luceneCount;
                 bool searchSuccess;
 
-                results = FilterHelper.SearchLucene(documentName, Category.PurchaseDocuments, out luceneCount, out searchSuccess);
+                results = FilterHelper.SearchLucene(documentName, Category.Payments, out luceneCount, out searchSuccess);
 
                 // A search that ran but matched nothing returns an empty page here without
                 // querying the database. If the search itself failed, the empty id list goes to

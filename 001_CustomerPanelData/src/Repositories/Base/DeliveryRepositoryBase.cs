@@ -35,7 +35,7 @@ namespace CustomerPanel.Data.Repositories.Base
                 // passed to the query.
                 ids = FilterHelper.SearchLucene(document, Category.Delivery, out var total, out nf);
             }
-            var fun = await Manager.Connection.GetPackageList(ids, languageId, customerId, stateId, dateFrom, dateTo, skip, take, noFilter: nf);
+            Results<dynamic> fun = await Manager.Connection.GetPackageList(ids, languageId, customerId, stateId, dateFrom, dateTo, skip, take, isFiltered: nf);
 
             var obj = fun.Set1;
             int count = obj.Count;

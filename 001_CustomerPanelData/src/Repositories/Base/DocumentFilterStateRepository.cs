@@ -1,7 +1,6 @@
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.DocumentFilterState.Abstract;
 using CustomerPanel.Data.Infrastructure.DocumentFilterState.Concrete;
-using CustomerPanel.Data.Infrastructure.DocumentFilterState.Language.Const;
 using CustomerPanel.Data.Infrastructure.Documents.Abstract;
 using CustomerPanel.Data.Infrastructure.Documents.Const.Common;
 using CustomerPanel.Data.Repositories.Interfaces;

@@ -40,7 +40,7 @@ namespace CustomerPanel.Data.Repositories.Base
             if (!String.IsNullOrWhiteSpace(document))
             {
                 int total;
-				searchIds = FilterHelper.SearchLucene(document, Category.Inquiry, out total, out isSearchEmpyt);
+				searchIds = FilterHelper.SearchLucene(document, Category.Inquries, out total, out isSearchEmpyt);
             }
             Results<dynamic> list = await Manager.Connection.GetInquiryList(searchIds, languageId, customerId, stateId, dateFrom, dateTo, skip, take, default(int?), isSearchEmpyt, 600);
             var count = list.Set1.Count;
@@ -62,7 +62,7 @@ namespace CustomerPanel.Data.Repositories.Base
         {
 			// The ERP language id is derived from the application language, so languageId must map
 			// to an ApplicationLanguage value.
-			var result = await Manager.Connection.GetInquiryDetails(languageId, customerId, inquiryId, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage) languageId), default(int?), default(int?), 600);
+			Results<dynamic, dynamic, dynamic, dynamic, dynamic> result = await Manager.Connection.GetInquiryDetails(languageId, customerId, inquiryId, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage) languageId), default(int?), default(int?), 600);
             ((IDictionary<string, object>) result.Set4[0]).Add("ApplicationId", Convert.ToByte(ConfigurationManager.AppSettings["ApplicationId"]));
 			return result;
         }

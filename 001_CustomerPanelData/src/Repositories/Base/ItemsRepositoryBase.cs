@@ -5,10 +5,10 @@ using System.Xml.Linq;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Article.GettingDetails.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingList.Abstract;
+using CustomerPanel.Data.Infrastructure.Article.GettingPriceAndStockLevel.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingUnitConverter.Abstract;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Carts.CartsImport.Response.Concrete;
-using CustomerPanel.Data.Infrastructure.CartService.GettingPrice;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
@@ -20,7 +20,6 @@ using CustomerPanel.Data.Security;
 using Insight.Database;
 using System;
 using System.Linq;
-using Insight.Database.Structure;
 
 namespace CustomerPanel.Data.Repositories.Base
 {
@@ -128,7 +127,7 @@ namespace CustomerPanel.Data.Repositories.Base
                     : (int?) null, 600);
         }
 
-        public virtual async Task<dynamic> GetPricesAsync(int customerId, int contactId, int articleId, double quantity,
+        public virtual async Task<IGetArticlePriceAndStockLevelResponse> GetPricesAsync(int customerId, int contactId, int articleId, double quantity,
             int deliveryMethodId, short paymentFormId, int paymentDate, int vatExport, string companyUnitPath,
             int withoutKgo, int warehouseId, int reverseCharge, byte vatDirection, int precision,
             int quantityPriceValue, int priceCalculatedDiscount, List<Feature> features, byte languageId)
@@ -137,7 +136,7 @@ namespace CustomerPanel.Data.Repositories.Base
             throw new NotImplementedException("This method should be called on a specific class implementation!");
         }
         
-        public virtual async Task<dynamic> GetPricesAsync(int customerId, int contactId, int articleId, string unit, List<Feature> features, int? warehouseId)
+        public virtual async Task<IGetArticlePriceAndStockLevelResponse> GetPricesAsync(int customerId, int contactId, int articleId, string unit, List<Feature> features, int? warehouseId)
         {
             throw new NotImplementedException("This method should be called on a specific class implementation!");
         }

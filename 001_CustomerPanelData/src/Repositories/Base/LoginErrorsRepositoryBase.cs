@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Infrastructure.Errors;
 using CustomerPanel.Data.Repositories.Interfaces;
 
 namespace CustomerPanel.Data.Repositories.Base

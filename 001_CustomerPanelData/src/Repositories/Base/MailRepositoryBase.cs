@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Infrastructure.CdnConfig;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.EmailPermissions.Abstract;
 using CustomerPanel.Data.Model;
@@ -17,6 +16,7 @@ using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
 using CustomerPanel.IndexServiceInterface;
 using Insight.Database;
+using EmailConfiguration = CustomerPanel.Data.Infrastructure.Configuration.Concrete.EmailConfiguration;
 
 namespace CustomerPanel.Data.Repositories.Base
 {

@@ -57,7 +57,7 @@ namespace CustomerPanel.Data.Repositories.Base
             {
                 int totalFinded;
                 bool commandTimeout;
-                getIds = FilterHelper.SearchLucene(document, Category.Order, out totalFinded, out commandTimeout);
+                getIds = FilterHelper.SearchLucene(document, Category.Orders, out totalFinded, out commandTimeout);
 
                 // A search that timed out with no hits returns an empty result with no further
                 // pages rather than querying the database.
@@ -76,7 +76,7 @@ namespace CustomerPanel.Data.Repositories.Base
             // below.
             var quote = new List<dynamic>(items.Set3);
 
-            foreach (var row in items.Set1)
+            foreach (dynamic row in items.Set1)
             {
                 row["Quotes"] = new List<FastExpando>();
                 // Quotes are matched to orders by DocumentId equal to the order Id; an order with

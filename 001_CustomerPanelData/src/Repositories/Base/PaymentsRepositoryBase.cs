@@ -50,12 +50,12 @@ namespace CustomerPanel.Data.Repositories.Base
             if (!string.IsNullOrWhiteSpace(document))
             {
                 int totalFinded;
-                getIds = FilterHelper.SearchLucene(document, Category.Payment, out totalFinded, out commandTimeout);
+                getIds = FilterHelper.SearchLucene(document, Category.Payments, out totalFinded, out commandTimeout);
             }
 
             // currency must not be null, since its Text is read; the language id is mapped to the
             // ERP language id.
-            var items = await Manager.Connection.GetPaymentList(getIds, languageId, customerId, currency.Text, stateId, paymentTypeId, dateFrom, dateTo, skip, take, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), commandTimeOut: commandTimeout);
+            var items = await Manager.Connection.GetPaymentList(getIds, languageId, customerId, currency.Text, stateId, paymentTypeId, dateFrom, dateTo, skip, take, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), isFiltered: commandTimeout);
 
             // One row beyond take signals more pages; e.g. take 10 with 11 rows sets CanGetMore
             // and removes the extra row.

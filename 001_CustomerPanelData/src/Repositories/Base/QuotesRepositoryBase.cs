@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Helpers.Constants;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
@@ -47,7 +46,7 @@ namespace CustomerPanel.Data.Repositories.Base
 			if (!String.IsNullOrWhiteSpace(document))
 			{
 				int count;
-                filterIds = FilterHelper.SearchLucene(document, Category.Quote, out count, out isFiltered);
+                filterIds = FilterHelper.SearchLucene(document, Category.Quotes, out count, out isFiltered);
 			}
 
 			// The query is expected to return one row more than take so the caller can tell

@@ -17,7 +17,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         Task<Results<object, bool>> VerifyUser(string customerName, string userName, string password,
             int? customerGroupId = null);
 
-        Task<IEnumerable<object>> FindCompanies(string customerCode);
+        Task<IEnumerable<dynamic>> FindCompanies(string customerCode);
         /// <summary>
         /// The customer group is optional; null means no group.
         /// </summary>

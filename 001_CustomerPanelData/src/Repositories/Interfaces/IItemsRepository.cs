@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using CustomerPanel.Data.DatabaseAdditionalTypes;
 using CustomerPanel.Data.Infrastructure.Article.GettingDetails.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingList.Abstract;
+using CustomerPanel.Data.Infrastructure.Article.GettingPriceAndStockLevel.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingUnitConverter.Abstract;
 using CustomerPanel.Data.Infrastructure.Carts.CartsImport.Response.Concrete;
 using CustomerPanel.Data.Model;
@@ -125,7 +126,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// This overload passes the full pricing context; the flags are ints and bytes as the
         /// backing query expects, not bools.
         /// </summary>
-        Task<object> GetPricesAsync(
+        Task<IGetArticlePriceAndStockLevelResponse> GetPricesAsync(
             int customerId, 
             int contactId,
             int articleId, 
@@ -148,7 +149,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// <summary>
         /// Short overload that names the unit as text instead of a unit number.
         /// </summary>
-        Task<object> GetPricesAsync(
+        Task<IGetArticlePriceAndStockLevelResponse> GetPricesAsync(
             int customerId, 
             int contactId,
             int articleId, 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Insight.Database;
-using CustomerPanel.Data.Infrastructure.Carts.CartsImport.Enum;
 using CustomerPanel.Data.Infrastructure.Generic.Concrete;
 
 namespace CustomerPanel.Data.Repositories.Interfaces

@@ -524,7 +524,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// <param name="documentId">Id dokumentu</param>
         /// <param name="erpLanguageId">Id języka erpu</param>
         /// <param name="customerGroupId">Id grupy kontrahentów</param>
-        Task<Results<Email, EmailHeader, EmailItems, string>> GetParametersToEmail(byte languageId, int customerId, int contactId, int documentTypeId, int documentId, int? erpLanguageId = null, int? customerGroupId = null, int? commandTimeout = 600);
+        Task<Results<Email, EmailHeader, EmailItems, object>> GetParametersToEmail(byte languageId, int customerId, int contactId, int documentTypeId, int documentId, int? erpLanguageId = null, int? customerGroupId = null, int? commandTimeout = 600);
 
         #endregion
 
@@ -550,6 +550,17 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// <param name="defaultWarehouseId">Id domyślnego magazynu</param>
         /// <param name="commandTimeout">Czas po którym komenda nie wykona się (w sek.)</param>
         Task<Results<object, NewOrderParameters, PriceTaxIdValue, ItemIds>> AddOrderOrGetApiParameters(int customerId, int contactId, byte cartId, int? erpLanguageId = null, int? customerGroupId = null, int? wFL_SupportProcesses = null, string sysCurrency = null, int? priceWithoutKgo = null, bool? stockFromWarehouse = null, bool? seriaWgKartyKnt = null, int? aboveAvailableStockLevel = null, bool? isReverseCharge = null, int? companyUnitId = null, int? courseNumber = null, bool? onlyEntirelyCompletion = null, int? defaultWarehouseId = null, int? commandTimeout = 600);
+
+        /// <summary>
+        /// Procedura tworząca zamówienie z koszyka przez API i zwracająca jego Id
+        /// </summary>
+        /// <param name="languageId">Id języka sklepu</param>
+        /// <param name="customerId">Id podmiotu</param>
+        /// <param name="contactId">Id osoby kontaktowej</param>
+        /// <param name="cartId">Typ koszyka</param>
+        /// <param name="customerGroupId">Id grupy kontrahentów</param>
+        /// <param name="commandTimeout">Czas po którym komenda nie wykona się (w sek.)</param>
+        Task<Results<object>> AddApiOrder(byte languageId, int customerId, int contactId, byte cartId, int? customerGroupId = null, int? commandTimeout = 600);
 
         /// <summary>
         /// dictionaryLangId is bound by that exact name, so it must match the procedure parameter,
@@ -1085,7 +1096,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// cartId is an int here, while other cart methods use a byte. articlesIds defaults to
         /// null.
         /// </summary>
-        Task<Results<OrderResult, IntegerDatabase, MaleCartItems>> CheckOrderPermission(int customerId, int contactId, int cartId, List<ArticleWithCartPosition> articlesIds = null, int? defaultTwrGroup = null, int? customerGroupId = null, int? companyUnitId = null, bool? stockFunctionXl = null, bool? stockFromWarehouse = null, int? aboveAvailableStockLevel = null, int? commandTimeout = 600);
+        Task<Results<OrderResult, object, MaleCartItems>> CheckOrderPermission(int customerId, int contactId, int cartId, List<ArticleWithCartPosition> articlesIds = null, int? defaultTwrGroup = null, int? customerGroupId = null, int? companyUnitId = null, bool? stockFunctionXl = null, bool? stockFromWarehouse = null, int? aboveAvailableStockLevel = null, int? commandTimeout = 600);
         #endregion
 
         #region Customer and contact info
@@ -1180,7 +1191,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// Takes two lists: articles with unit names, and plain article ids. Both go as
         /// table-valued parameters.
         /// </summary>
-        Task<Results<ProductIdWithUnit, ArticleResult>> ImportFromCsvCheckUnitsAndProductsAvailability(int languageId, List<ProductIdWithUnit> articleIdsWithUnitName, List<IntegerDatabase> aticleIds, int customerId, int? erpLanguageId, int contactId, int customerGroupId, int? defaultTwrGroup = null);
+        Task<Results<dynamic, ArticleResult>> ImportFromCsvCheckUnitsAndProductsAvailability(int languageId, List<ProductIdWithUnit> articleIdsWithUnitName, List<IntegerDatabase> aticleIds, int customerId, int? erpLanguageId, int contactId, int customerGroupId, int? defaultTwrGroup = null);
         #endregion
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace CustomerPanel.Data.Repositories.XL
             if (!string.IsNullOrWhiteSpace(filter))
             {
                 // The out values are not used here; only the id list goes to the query.
-                ids = FilterHelper.SearchLucene(filter, Category.Product, out Int32 totalHitsFilter, out Boolean tooManyResults);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out Int32 totalHitsFilter, out Boolean tooManyResults);
 
                 //jeżeli nic nie znalazło to wstawiamy żeby wyszukało -1
                 if (tooManyResults && ids.Count == 0)
@@ -86,7 +86,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // Set2 gets an empty row when the query returns none, so ApplicationId always has a
             // row to go into.
             if (items.Set2.Count == 0)
-                items.Set2.Add(new Dictionary<string, object>());
+                items.Set2.Add(new Model.CartItemDiscount());
 
             // ReSharper disable once PossibleNullReferenceException
             ((IDictionary<String, Object>)items.Set2[0]).Add("ApplicationId", Convert.ToByte(System.Configuration.ConfigurationManager.AppSettings["ApplicationId"]));

@@ -16,7 +16,7 @@ namespace CustomerPanel.Data.Repositories.XL
     /// Cart repository for the XL ERP. It removes a cart line and returns the remaining lines,
     /// formatted for display.
     /// </summary>
-    public class CartRepositoryXL : CartRepositoryBase
+    public partial class CartRepositoryXL : CartRepositoryBase
     {
         /// <summary>
         /// Returns an anonymous object of the form { result, ResultMoreThan99 }. With a non-blank
@@ -36,7 +36,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 int offset;
                 bool containErrorWord;
 
-                ids = FilterHelper.SearchLucene(filter, Category.Product, out offset, out containErrorWord);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out offset, out containErrorWord);
 
                 // Stops early, before any configuration read or database call, when the search
                 // returned nothing and flagged a bad word. In this case the item is not removed.
@@ -153,7 +153,7 @@ namespace CustomerPanel.Data.Repositories.XL
             if (hasMore) { items.Set1.RemoveAt(count - 1); }
 
             //If node is empty(no product records) assign an empty Dictionary
-            if (items.Set2.Count == 0) { items.Set2.Add(new Dictionary<string, object>()); }
+            if (items.Set2.Count == 0) { items.Set2.Add(new Model.CartItemDiscount()); }
 
             //Add appliactionId to result
             ((IDictionary<string, object>)items.Set2[0]).Add("ApplicationId", Convert.ToByte(ConfigurationManager.AppSettings["ApplicationId"]));

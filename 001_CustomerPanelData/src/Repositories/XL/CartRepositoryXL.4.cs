@@ -1,35 +1,16 @@
-using CustomerPanel.Cdn.Helpers;
-using CustomerPanel.Cdn.Infrastructure.Application.Concrete;
-using CustomerPanel.Cdn.Infrastructure.Article.Abstract;
-using CustomerPanel.Cdn.Infrastructure.Article.Concrete;
-using CustomerPanel.Cdn.Infrastructure.StockLogger.Concrete;
 using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Infrastructure.Alert.Abstract;
-using CustomerPanel.Data.Infrastructure.Cart.Abstract;
-using CustomerPanel.Data.Infrastructure.Cart.Concrete;
 using CustomerPanel.Data.Infrastructure.CartImportPermission.Abstract;
 using CustomerPanel.Data.Infrastructure.CartImportPermission.Concrete;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Concrete;
-using CustomerPanel.Data.Infrastructure.HistoryOrdersPermission.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
-using CustomerPanel.Data.Infrastructure.Messages.Abstract;
-using CustomerPanel.Data.Infrastructure.NewOrdersPermission.Concrete;
-using CustomerPanel.Data.Infrastructure.OperationDisabling.Concrete;
-using CustomerPanel.Data.Infrastructure.Resources.Concrete;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
-using CustomerPanel.Helpers;
-using CustomerPanel.Modules.SessionManager;
 using CustomerPanel.Security;
-using Insight.ComarchSqlDatabase.Table.Integer;
 using Insight.Database;
-using Insight.Database.Providers;
-using Insight.Database.Structure;
-using Insight.Database.StructuredParameters;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -59,110 +40,50 @@ namespace CustomerPanel.Data.Repositories.XL
                 var dic = await GetConfiguration();
 
                 Results<dynamic, dynamic, dynamic, dynamic> result;
-                // The warehouse comes from the header's second result set and is passed to the
-                // discount calculation; this throws when the cart has no header row.
-                var warehouseId = (await Manager.Connection.GetCartHeader(customerId, contactId, cartId, null, 600)).Set2[0].WarehouseID;
+                // The warehouse comes from the header row in the second result set of the item
+                // parameters and is passed to the discount calculation; this throws when the cart
+                // has no header row.
+                var cartItemParameters = await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600);
+                var warehouseId = Convert.ToInt32(cartItemParameters.Set2[0]["WarehouseId"]);
                 var cartItemDetails =
-                    (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600)).Set;
+                    cartItemParameters.Set1;
                 // Reading the first row assumes the item exists in the cart; an unknown item id
                 // throws here.
-                var bulkQuantity = cartItemDetails[0].BulkQuantity;
-                var itemWithTaxInfo = (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600)).Set;
+                var bulkQuantity = Convert.ToDecimal(cartItemDetails[0]["BulkQuantity"]);
                 bool calculateDiscount = Convert.ToBoolean(dic["CalculateDiscount"]);
-
-                CpIdentity identity = IdentityService.GetIdentity();
 
                 // A cart that came from a quote skips discount calculation in UpdateCartItem, and
                 // prices are then sent as null.
-                bool fromQuote = await Manager.Connection.CheckConvertToOrder(customerId, 0, identity.ContactId);
+                bool fromQuote = Convert.ToInt32(cartItemDetails[0]["FromQuote"]) > 0;
 
                 // Only a quantity above the bulk quantity goes through the update paths; any other
-                // value leaves the cart untouched and returns the current item details, with no
-                // cart message stored.
+                // value leaves the cart untouched and returns the current item details.
                 if (quantity > bulkQuantity)
                 {
+                    // The header id is read here because UpdateCartItem works out header
+                    // discounts only when this id is not null.
+                    int? headerId = Convert.ToInt32(cartItemDetails[0]["HeaderId"]);
 
-                    bool isOrder = await Manager.Connection.CheckAddToCart(customerId, contactId, (byte)CartType.Order, null, 600);
-                    bool calculateAvailableStock = itemWithTaxInfo[0].CalculateAvailableStock;
+                    var kpv = await UpdateCartItem(headerId, itemId, customerId, Convert.ToInt32(cartItemDetails[0]["Id"]), quantity, Convert.ToString(cartItemDetails[0]["Currency"]), Convert.ToInt16(cartItemDetails[0]["BasePriceNo"]), calculateDiscount, fromQuote, Convert.ToInt32(dic["DeliveryMethodId"]), Convert.ToInt16(dic["PaymentFormId"]), 0, Convert.ToInt32(dic["VatExport"]), Convert.ToDouble(dic["PurchaseCost"]), Convert.ToString(dic["CompanyUnitPath"]), Convert.ToInt32(dic["WithoutKgo"]), warehouseId, 0, 0, Convert.ToInt32(dic["Precision"]), Convert.ToInt32(dic["QuantityPriceValue"]), Convert.ToInt32(dic["CalculateFromDeliveryValues"]), Convert.ToInt32(dic["CalculateFromAccountantValues"]), Convert.ToInt32(dic["Revenue"]),
+                           Convert.ToInt32(dic["DiscountRevenue"]), Convert.ToInt32(cartItemDetails[0]["Numerator"]), Convert.ToInt32(cartItemDetails[0]["Denominator"]), dic);
 
-                    // The reservation check runs only when the customer may add to an order-type
-                    // cart and the item is set to calculate available stock; otherwise the line is
-                    // updated through UpdateCartItem with no stock check here.
-                    if (isOrder && calculateAvailableStock)
-                    {
-                        // Stock left once the requested quantity is taken; with 10 available and a
-                        // request of 4, this is 6.
-                        decimal remainingFunctionQuantity = itemWithTaxInfo[0].QuantityAvailable - quantity;
-                        CartItem non = itemWithTaxInfo[0];
-                        // A copy of the item holds the bulk quantity and the remaining stock, so
-                        // the reservation impact is worked out on the copy and not on the loaded
-                        // item.
-                        CartItem cc = new CartItem(non);
-                        cc.WarehouseInfo.Quantity = bulkQuantity;
-                        cc.WarehouseInfo.QuantityAvailable = remainingFunctionQuantity;
-
-                        //Check the remaining quantity
-                        var checkIfAvailable = new ReservationBase<CartItem>(cc);
-                        // The update goes ahead only when the remaining stock covers the
-                        // reservation impact; otherwise the exception carries a freshly prepared
-                        // header so the caller can show the cart state.
-                        if (remainingFunctionQuantity >= checkIfAvailable.OverallImpact)
-                        {
-                            //Update stock
-                            var stockProvider = new CartStockProvider();
-                            var ccc = new List<CartItem>();
-                            ccc.Add(cc);
-
-                            result = await Manager.Connection.UpdateCartItemObject(cartId, customerId, contactId,
-                                (byte)CartType.Order, ccc, null, stockProvider, new CartQueriesWrapperXL(), null, 600);
-
-                            //Update header
-                            CartRepositoryBase.UpdateHeader(customerId, contactId);
-
-                        }
-                        else
-                        {
-                            throw new CartUpdateNotCompletedException(cartId)
-                            {
-                                Header = (new CartRepositoryBase()).GetPreparedHeader(customerId, contactId, cartId)
-                            };
-                        }
-
-
-                    }
-                    else
-                    {
-                        // The header id is read here because UpdateCartItem works out header
-                        // discounts only when this id is not null.
-                        int? headerId = (await Manager.Connection.GetCartHeader(customerId, contactId, cartId, null, 600)).Set[0].Id;
-
-                        var kpv = await UpdateCartItem(headerId, itemId, customerId, cartItemDetails[0].ArticleId, quantity, cartItemDetails[0].TradingCurrency, cartItemDetails[0].BasePriceNo, calculateDiscount, fromQuote, dic.ExtractInt32("DeliveryMethodId"), dic.ExtractInt16("PaymentFormId"), 0, Convert.ToInt32(dic["VatExport"]), Convert.ToDouble(dic["PurchaseCost"]), cartItemDetails[0].CompanyUnitPath, itemWithTaxInfo[0].ItemData.PriceWithoutKGO, warehouseId, 0, 0, dic.ExtractInt32("Precision"), dic.ExtractInt32("QuantityPriceValue"), dic.ExtractInt32("CalculateFromDeliveryValues"), dic.ExtractInt32("CalculateFromAccountantValues"), dic.ExtractInt32("Revenue"),
-                               dic.ExtractInt32("DiscountRevenue"),itemWithTaxInfo[0].ItemData.Numerator, itemWithTaxInfo[0].ItemData.Denominator, dic);
-
-                        // Both branches run the same query, so the result is the re-read item
-                        // details whatever the discount prices returned.
-                        result = kpv.Key.Length == 0 ? (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600)) : (await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600));
-
-                    }
-
-
-                    // Stores the requested quantity with the quantity now on the line under a key
-                    // of customer, contact and cart, so the panel can tell the user when the two
-                    // differ. This needs a first row in the result set.
-                    await new SessionManagerFactory().GetStorageOut<ICartMessages>(new List<string>() { Convert.ToString(customerId), contactId.ToString(), cartId.ToString() }).Add(CartMessages.UPDATE_ITEM_QTY, new List<object>() { quantity, result.Set[0].AccountQuantity });
+                    // Both branches run the same query, so the result is the re-read item
+                    // details whatever the discount prices returned.
+                    result = kpv.Key.Length == 0 ? (await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600)) : (await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600));
 
                     return result;
                 }
                 else
                 {
-                    return await Manager.Connection.GetCartItemDetails(customerId, contactId, cartId, itemId, null, null, 600);
+                    return cartItemParameters;
                 }
             }
         }
 
         public override async Task<IEnumerable<Results<object, object, object>>> UpdateCartHeader(int customerId, int contactId, byte cartId, int skip, int take, byte changedField, int addressId, byte? completionEntirely, DateTime? receiptDate, string description, string descriptionSI, string deliveryMethod, string sourceNumber, string sourceNumberSI, byte? paymentFormId, DateTime? paymentDate, int? warehouseId)
         {
-            return await Manager.Connection.UpdateCartHeader(customerId, contactId, cartId, completionEntirely, receiptDate, warehouseId, description, descriptionSI, deliveryMethod, sourceNumber, sourceNumberSI, paymentFormId, paymentDate, changedField, skip, take, addressId, 600);
+            // The payment date goes to the database as a whole-day offset from today.
+            return new List<Results<object, object, object>> { await Manager.Connection.UpdateCartHeader(customerId, contactId, cartId, skip, take, changedField, addressId, completionEntirely, receiptDate, description, descriptionSI, deliveryMethod, sourceNumber, sourceNumberSI, paymentFormId, (paymentDate - DateTime.Today)?.Days, warehouseId, commandTimeout: 600) };
         }
 
         private async Task<KeyValuePair<decimal[], bool>> UpdateCartItem(int? headerId, int itemId, int customerId, int articleId, decimal quantity, string currency, short basePriceNo, bool calculateDiscount, bool fromQuote, int deliveryMethodId, short paymentFormId, int paymentDate, int vatExport, double purchaseCost, string companyUnitPath, int priceWithoutKgo, int warehouseId, int reverseCharge, byte vatDirection, int precision, int quantityPriceValue, int priceCalculatedDiscount,
@@ -182,7 +103,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             decimal[] discountPrice = new decimal[2];
 
-            Results<object, bool> result;
+            Results<OrderHeaderWorkStatus, bool> result;
             // Missing configuration values go to the database as null instead of a default.
             int? companyUnitId = (configuration["CompanyUnitId"] != null) ? Convert.ToInt32(configuration["CompanyUnitId"]) : (int?)null;
             bool? stockFromWarehouse = (configuration["StockFromWarehouse"] != null) ? Convert.ToBoolean(configuration["StockFromWarehouse"]) : (bool?)null;

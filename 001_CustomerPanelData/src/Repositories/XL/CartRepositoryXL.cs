@@ -12,8 +12,6 @@ namespace CustomerPanel.Data.Repositories.XL
     using CustomerPanel.Data.Infrastructure.DiscountPermission.Concrete;
     using CustomerPanel.Data.Infrastructure.Languages.Concrete;
     using CustomerPanel.Data.Infrastructure.Languages.Const;
-    using CustomerPanel.Data.Infrastructure.Multiwarehouse;
-    using CustomerPanel.Data.Infrastructure.Multiwarehouse.Const;
     using CustomerPanel.Data.Model;
     using CustomerPanel.Data.Repositories.Base;
     using CustomerPanel.Data.Repositories.Interfaces;
@@ -125,7 +123,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // at customer level for the signed-in identity.
             var results = await this.Manager.Connection.CheckPermissionToAddArticlesToCart(articelsIdList, identity.CustomerId, null, companyUnitPath, calculateDiscount, defaultTwrGroup, 600);
 
-            return this.ProcessCheckPermissionToArticlesResults(results.Set1);
+            return this.ProcessCheckPermissionToArticlesResults(results.Set1.ToList<object>());
         }
 
         /// <inheritdoc/>

@@ -28,7 +28,7 @@ namespace CustomerPanel.Data.Repositories.XL
             if (!String.IsNullOrWhiteSpace(filter))
             {
                 int recordsCount; var isFtsUsed = false;
-                ids = FilterHelper.SearchLucene(filter, IndexServiceInterface.Category.Article, out recordsCount, out isFtsUsed);
+                ids = FilterHelper.SearchLucene(filter, IndexServiceInterface.Category.ArticlesComplaint, out recordsCount, out isFtsUsed);
                 // When the full text search ran and matched nothing, an empty result is returned
                 // without querying the database. With no filter, ids stays empty and goes to the
                 // query as it is.
@@ -80,7 +80,7 @@ namespace CustomerPanel.Data.Repositories.XL
             var priceMode = configuration["PriceMode"] != null ? Convert.ToInt32(configuration["PriceMode"]) : (int?)null;
             var erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
 
-            var result = await Manager.Connection.GetComplaintDetails(languageId, customerId, contactId, complaintId, erpLanguageId, showImages, companyUnitId, showCode, priceMode, 600);
+            Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> result = await Manager.Connection.GetComplaintDetails(languageId, customerId, contactId, complaintId, erpLanguageId, showImages, companyUnitId, showCode, priceMode, 600);
             // Set6 is copied before it is reversed, so result.Set6 keeps the order it came back
             // in.
             var allCompletions = new List<dynamic>(result.Set6);

@@ -88,6 +88,19 @@ namespace CustomerPanel.Data.Repositories.XL
 			return new ReadOnlyDictionary<string, object>(parameters);
 		}
 
+
+		public async override Task<IReadOnlyDictionary<string, object>> GetCustomerGroupConfiguration(int customerGroupId)
+		{
+			var result = await Manager.Connection.GetCustomerGroupConfiguration(customerGroupId, 600);
+
+			if (result.Set1.Count == 0)
+			{
+				return new ReadOnlyDictionary<string, object>(new Dictionary<string, object>());
+			}
+
+			return new ReadOnlyDictionary<string, object>(result.Set1[0]);
+		}
+
 		#endregion
 	}
 }

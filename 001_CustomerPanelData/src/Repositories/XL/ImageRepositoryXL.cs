@@ -53,7 +53,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // The portal language id must be an ApplicationLanguage value; the ERP query takes its
             // own language id.
             var erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage) languageId);
-            return await Manager.Connection.GetBinaryData(binaryDataId:binaryDataId, onlyLastMod: onlyLastMod, erpLanguageId: erpLanguageId);
+            return await Manager.Connection.GetBinaryData(binaryDataid:binaryDataId, onlyLastMod: onlyLastMod, erpLanguageId: erpLanguageId);
         }
     }
 }

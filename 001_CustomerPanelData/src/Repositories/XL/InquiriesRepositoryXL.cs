@@ -125,8 +125,8 @@ namespace CustomerPanel.Data.Repositories.XL
                     names.Append("[").Append(row.Code).Append("] ").Append(row.Name).Append(" ").Append(row.Quantity).Append(" ").Append(unit).Append(Environment.NewLine);
                 }
 
-                var resultIds = await Manager.Connection.AddInquiry(customerId, contactId, cartId, to, names.ToString(), syscurrency, courseNumber, withoutKgo, seriaWgKartyKnt, 600);
-                var mailParameters = await Manager.Connection.GetParametersToEmail(
+                dynamic resultIds = await Manager.Connection.AddInquiry(customerId, contactId, cartId, to, names.ToString(), syscurrency, courseNumber, withoutKgo, seriaWgKartyKnt, 600);
+                Results<dynamic, dynamic, dynamic, dynamic> mailParameters = await Manager.Connection.GetParametersToEmail(
                     languageId,
                     customerId,
                     contactId,
@@ -192,7 +192,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 {
                     // With no mail parameter rows the ERP result object is returned as is; the
                     // other success paths wrap Number and Id in a new response.
-                    return resultIds;
+                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.Success, resultIds);
                 }
             }
             catch (Exception e)

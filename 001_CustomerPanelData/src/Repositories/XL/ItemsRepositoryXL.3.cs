@@ -7,10 +7,11 @@ using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
+using Insight.Database;
 
 namespace CustomerPanel.Data.Repositories.XL
 {
-    public class ItemsRepositoryXL : ItemsRepositoryBase
+    public partial class ItemsRepositoryXL : ItemsRepositoryBase
     {
         public override async Task<IGetUnitConverterResponse> GetUnitConverter(byte languageId, int customerId, int contactId, byte cartId, int articleId, short unitNo, List<Feature> features, int? warehouseId, decimal? quantity = null)
         {
@@ -43,7 +44,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 features: features,
                 warehouseId: warehouseId,
                 calculateDiscount: calculateDiscount,
-                podmiot: null,
+                customerGroupId: null,
                 quantity: null,
                 erpLanguageId: erpLanguageId,
                 companyUnitPath: companyUnitPath,
@@ -51,10 +52,10 @@ namespace CustomerPanel.Data.Repositories.XL
                 stockFunctionXl: stockFunctionXl,
                 stockFromWarehouse: stockFromWarehouse,
                 isReverseCharge: isReverseCharge,
-                warehouseIdOfSettings: warehouseIdOfSettings,
+                defaultWarehouseId: warehouseIdOfSettings,
                 warehouseName: warehouseName,
-                quantityPriceMode: quantityPriceMode,
-                cacheForMinutes: 600
+                quantityPriceValue: quantityPriceMode,
+                commandTimeout: 600
             );
             // Set4 row 0 says whether the article is on the current price list; an empty Set4
             // throws here before any other result is read.
@@ -71,11 +72,11 @@ namespace CustomerPanel.Data.Repositories.XL
             await LogMessageThrowExceptionIfRequired(calculateDiscount, false, false, showState);
 
             // Set3 row 0 carries the customer's discount rights; an empty Set3 throws here.
-            var discountPermission = new DiscountPermission(response.Set3[0]["DiscountPermission"]);
+            var discountPermission = new DiscountPermission((bool)response.Set3[0]["DiscountPermission"]);
 
             // showState.Value and calculateDiscount.Value throw if those settings were missing
             // from the configuration.
-            var results = ConvertItems(response, languageId, customerId, articleId, unitNo, showPicture: true, showState: showState.Value, showRelatedUnit: true, calculateDiscount: calculateDiscount.Value, configuration: configuration, discountPermission: discountPermission);
+            var results = ConvertItems((Results<object, object, object, object>)response, languageId, customerId, articleId, unitNo, showImages: true, showState: showState.Value, showCode: true, calculateDiscount: calculateDiscount.Value, configuration: configuration, discountPermission: discountPermission);
 
             return new GetUnitConverterResponse(results.Set1, System.Convert.ToBoolean(response.Set4[0]["ItemExistsInCurrentPriceList"]));
         }

@@ -1,17 +1,11 @@
-using CustomerPanel.Data.DbRepository.Constants;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
-using DbAdvancedSearch;
 using Insight.Database;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Linq.Dynamic;
 using System.Web;
-using Comarch.B2.Sales.Interfaces.B2BData;
-using DbCommon.Enums;
-using LmsData.Repositories.Base;
 
 namespace CustomerPanel.Data.Repositories.XL
 {

@@ -4,9 +4,7 @@ using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Model;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using CustomerPanel.Core.Base;
 using CustomerPanel.Data.Infrastructure;
-using CustomerPanel.Data.Infrastructure.DatabaseText;
 using CDN;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
 
@@ -70,7 +68,7 @@ namespace CustomerPanel.Data.Repositories.XL
             discount.DiscountCorrection = Convert.ToDecimal(item.RabatKorekcyjny);
 
             discount.Currency = item.WalutaTowaru;
-            discount.Promotions = item.PromocjeInfo;
+            discount.Promotions = Convert.ToInt32(item.PromocjeInfo);
             discount.KgoValue = Convert.ToDecimal(item.WartoscKGO);
             discount.Precision = item.DokladnoscDwaMiejsca;
 

@@ -1,7 +1,6 @@
 namespace CustomerPanel.Data.Repositories.XL
 {
     using CustomerPanel.Data.Helpers;
-    using CustomerPanel.Data.Infrastructure.Application;
     using CustomerPanel.Data.Infrastructure.Article.GettingPriceAndStockLevel.Abstract;
     using CustomerPanel.Data.Infrastructure.Article.GettingPriceAndStockLevel.Concrete;
     using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
@@ -9,12 +8,6 @@ namespace CustomerPanel.Data.Repositories.XL
     using CustomerPanel.Data.Infrastructure.Languages.Concrete;
     using CustomerPanel.Data.Infrastructure.Languages.Const;
     using CustomerPanel.Data.Model;
-    using CustomerPanel.Data.Model.Document;
-    using CustomerPanel.Data.Model.Favorites;
-    using CustomerPanel.Data.Model.GetFiles;
-    using CustomerPanel.Data.Model.OrderedArticles;
-    using CustomerPanel.Data.Model.OtherTab;
-    using CustomerPanel.Data.Model.SuggestedPaymentLines;
     using CustomerPanel.Data.Repositories.Base;
     using Insight.Database;
     using System;
@@ -29,7 +22,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
     public partial class ItemsRepositoryXL : ItemsRepositoryBase
     {
-        public override async Task<Object> GetPricesAsync(int customerId, int contactId, int articleId, double quantity, int deliveryMethodId, short paymentFormId, int paymentDate, int vatExport, string companyUnitPath, int withoutKgo, int warehouseId, int reverseCharge, byte vatDirection, int precision, int quantityPriceValue, int priceCalculatedDiscount, List<Model.Feature> features, byte languageId)
+        public override async Task<IGetArticlePriceAndStockLevelResponse> GetPricesAsync(int customerId, int contactId, int articleId, double quantity, int deliveryMethodId, short paymentFormId, int paymentDate, int vatExport, string companyUnitPath, int withoutKgo, int warehouseId, int reverseCharge, byte vatDirection, int precision, int quantityPriceValue, int priceCalculatedDiscount, List<Model.Feature> features, byte languageId)
         {
 
             var configuration = await GetConfiguration();
@@ -74,7 +67,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // The fourth argument is the unit ratio Numerator/Denominator from the ERP row, e.g.
             // 1/1000 gives 0.001. A zero Denominator yields infinity or NaN here rather than an
             // exception.
-            var arguments = this.CalculateArticleDiscount(
+            var arguments = CalculateArticleDiscount(
                     customerId,
                     articleId,
                     Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Numerator"]) / Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Denominator"]),

@@ -10,20 +10,11 @@ using CustomerPanel.Data.Security;
 using System.Transactions;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
-using TIM = CustomerPanel.Data.Infrastructure.Languages.Concrete.TranslationIdTestItemsDefaultMapper;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using System.Net.Mail;
-using CustomerPanel.Data.DataStructures;
-using Comarch.B2B.CrossItem.DataAccess;
-using CustomerPanel.Data.SearchFulltext.XL;
-using CustomerPanel.Data.SearchFulltext.Common;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Concrete;
 using CustomerPanel.Data.Infrastructure.Article.GettingUnitConverter.Concrete;
-using CustomerPanel.Data.Controllers.DataSavedOnInput.DescriptionProduct.Const;
-using CustomerPanel.Data.DataSavedOnInput.ProductOrderInformation.Const;
-using CustomerPanel.Data.Infrastructure.Article.GetProductVariant.Concrete;
-using CustomerPanel.Data.Infrastructure.AvailabilityControl.Const;
 
 namespace CustomerPanel.Data.Repositories.XL
 {
@@ -38,7 +29,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             // The ERP language id is looked up from the application language. The long timeout
             // allows for large class trees.
-            return await Manager.Connection.GetClassesParameters(languageId, onlyAvailable, showFeatures: showFeatures, languageErpId: ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), customerId: null, groupId: null, timeoutSeconds : 600);
+            return await Manager.Connection.GetClassesParameters(languageId, onlyAvailable, showFeatures: showFeatures, erpLanguageId: ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), defaultLanguageId: null, customerGroupId: null, commandTimeout : 600);
         }
 
         public async override Task<Results<dynamic, dynamic>> GetTree(byte languageId, int customerId, int groupId)
@@ -49,7 +40,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // Convert.ToInt32 throws if the stored value is not numeric.
             int? defaultTwrGroup = configuration["DefaultTwrGroup"] == null ? (int?)null : Convert.ToInt32(configuration["DefaultTwrGroup"]);
 
-            return await Manager.Connection.GetTree(languageId, customerId, groupId, languageErpId, null, null, defaultTwrGroup, timeoutSeconds : 600);
+            return await Manager.Connection.GetTree(languageId, customerId, groupId, languageErpId, null, null, defaultTwrGroup, commandTimeout : 600);
         }
 
         protected async override Task<IReadOnlyDictionary<string, object>> GetConfiguration()
@@ -58,7 +49,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             // Settings are resolved per customer from the current identity, with no group, so each
             // call reflects that customer's configuration.
-            return await _configurationProvider.GetConfiguration(customer: new CustomerIdentifier(currentIdentity.CustomerId, null));
+            return await _configurationProvider.GetConfiguration(customerIdentifier: new CustomerIdentifier(currentIdentity.CustomerId, null));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
+using Insight.Database;
 using CustomerPanel.Data.Infrastructure.Article.GettingList.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingList.Concrete;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
@@ -16,7 +17,7 @@ using IConfigurationProvider = CustomerPanel.Data.Infrastructure.Configuration.A
 
 namespace CustomerPanel.Data.Repositories.XL
 {
-    public class ItemsRepositoryXL : ItemsRepositoryBase
+    public partial class ItemsRepositoryXL : ItemsRepositoryBase
     {
         public ItemsRepositoryXL(ISqlConnectionManager manager, IConfigurationProvider configurationProvider, IGetAttachmentHashGenerator getAttachmentHashGenerator) : base(manager, configurationProvider, getAttachmentHashGenerator) { }
 
@@ -29,7 +30,7 @@ namespace CustomerPanel.Data.Repositories.XL
             if (filter == null) filter = string.Empty;
             // For these two languages the search text is run through the converter before the
             // index search.
-            if (languageId == (byte)ApplicationLanguage.Kazakh || languageId == (byte)ApplicationLanguage.Uzbek) filter = AnsiToUnicode.ConvertUnicodeToAnsi(filter);
+            if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak) filter = AnsiToUnicode.ConvertUnicodeToAnsi(filter);
 
             List<ResultIds> ids = new List<ResultIds>();
             if (!string.IsNullOrWhiteSpace(filter))
@@ -37,7 +38,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 int countArticle;
                 bool breakFilter;
 
-                ids = FilterHelper.SearchLucene(filter, Category.Item, out countArticle, out breakFilter);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out countArticle, out breakFilter);
 
                 // The search asked to stop and found nothing, so an empty first page is returned
                 // without querying the database.
@@ -85,7 +86,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // Runs before ConvertItems because that call reads .Value on showCode, showImages and
             // calculateDiscount, which throws if any of those settings is missing.
             await LogMessageThrowExceptionIfRequired(calculateDiscount, showImages, showCode, showState);
-            var result = ConvertItems(items, languageId, showCode.Value, showImages.Value, calculateDiscount.Value);
+            var result = ConvertItems((Results<object, object, object, object>)items, languageId, showCode.Value, showImages.Value, calculateDiscount.Value);
 
             return new GetArticleListResponse(hasMore, result);
         }

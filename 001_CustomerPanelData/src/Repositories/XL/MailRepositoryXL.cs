@@ -1,9 +1,6 @@
-using CustomerPanel.Data.Infrastructure.Account.Concrete;
 using CustomerPanel.Data.Repositories.Base;
 using System.Data.SqlClient;
-using CustomerPanel.Data.SearchModels;
 using Insight.Database;
-using CustomerPanel.Data.Models;
 using System.Net.Mail;
 
 namespace CustomerPanel.Data.Repositories.XL

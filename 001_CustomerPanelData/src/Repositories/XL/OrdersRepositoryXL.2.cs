@@ -14,7 +14,7 @@ namespace CustomerPanel.Data.Repositories.XL
     /// <summary>
     /// Repository XL do obsługi wszystkich zapytań dotyczących zamówień.
     /// </summary>
-    public class OrdersRepositoryXL : OrdersRepositoryBase
+    public partial class OrdersRepositoryXL : OrdersRepositoryBase
     {
         public override async Task<Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic>> GetOrderDetails(byte languageId, int customerId, int contactId, int orderId)
         {

@@ -19,7 +19,7 @@ using System.Xml.Linq;
 
 namespace CustomerPanel.Data.Repositories.XL
 {
-    public class OrdersRepositoryXL : OrdersRepositoryBase
+    public partial class OrdersRepositoryXL : OrdersRepositoryBase
     {
         #region Public methods
 
@@ -46,13 +46,13 @@ namespace CustomerPanel.Data.Repositories.XL
                     serializer.WriteObject(writer, filter);
                 }
 
-                await Manager.Connection.AddFilterProfile(null, customerId, contactId, (byte)ApplicationFormType.SO_PendingOrders, String.Empty, xele);
+                await Manager.Connection.AddFilterProfile(null, customerId, contactId, (byte)Page.PendingList, String.Empty, xele);
             }
 
             if (getFilter)
             {
                 // pobranie filtra z tabeli tymczasowej                    
-                Results<dynamic> filterProfile = await Manager.Connection.GetFilterProfile(languageId, customerId, contactId, (byte)ApplicationFormType.SO_PendingOrders, null, controlDate, null);
+                Results<dynamic> filterProfile = await Manager.Connection.GetFilterProfile(languageId, customerId, contactId, (byte)Page.PendingList, null, controlDate, null);
                 // With no saved profile the call falls back to the supplied search text and dates,
                 // and getFilter is cleared so the response carries no Filter member.
                 if (filterProfile.Set1.Count > 0)
@@ -83,10 +83,10 @@ namespace CustomerPanel.Data.Repositories.XL
                 Boolean erpStatus;
                 Boolean erpArtStatus;
 
-                artIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Article, out erpDocId, out erpArtStatus);
+                artIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Products, out erpDocId, out erpArtStatus);
                 // The document search takes erpDocId produced by the article search, so the
                 // article search must run first.
-                docIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Document, erpDocId, out erpResultId, out erpStatus);
+                docIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Orders, erpDocId, out erpResultId, out erpStatus);
 
                 // Returns early only when both searches succeeded and both found nothing; if
                 // either search reported failure, the query still runs with whatever ids were
@@ -347,7 +347,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 // Credit limit state is read for the customer and contact in the system currency
                 // before any confirmation attempt.
-                var creditLimitResults = await Manager.Connection.GetCreditLimitProperties(customerId, contactId, sysCurrency);
+                dynamic creditLimitResults = await Manager.Connection.GetCreditLimitProperties(customerId, contactId, sysCurrency);
 
                 bool exceededCreditLimit = creditLimitResults["ExceededCreditLimit"];
                 int creditLimitMode = creditLimitResults["CreditLimitMode"];

@@ -14,7 +14,7 @@ namespace CustomerPanel.Data.Repositories.XL
         /// Builds one sales order in the ERP from the cart data. Set1 row 0 holds the login
         /// details, Set2 row 0 the header, Set3 the lines, and Set4 the header attributes.
         /// </summary>
-        public async Task<Results<object>> AddOrder(decimal languageId, int customerId, int contactId, byte cartId, Results<dynamic, dynamic, dynamic, dynamic> items)
+        public override async Task<Results<object>> AddApiOrder(byte languageId, int customerId, int contactId, byte cartId, Results<dynamic, dynamic, dynamic, dynamic> items)
         {
             var ret = new List<Results<dynamic>>();
 

@@ -6,36 +6,21 @@ using System.Linq;
 using System.Threading;
 using System.Web;
 using System.Xml.Serialization;
-using Altum.Utilities;
 using Comarch.B2.Core.Interfaces;
 using Comarch.B2.Sales.Interfaces;
-using CustomerPanel.Data.CustomPaymentsAndDiscounts;
-using CustomerPanel.Data.Database.Globals;
 using CustomerPanel.Data.DatabaseAdditionalTypes;
-using CustomerPanel.Data.Extensions;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Article;
 using CustomerPanel.Data.Infrastructure.Article.Responses;
-using CustomerPanel.Data.Infrastructure.Base;
-using CustomerPanel.Data.Infrastructure.Cart;
-using CustomerPanel.Data.Infrastructure.Email;
+using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.EmailPermissions.Concrete;
 using CustomerPanel.Data.Infrastructure.Generic.Concrete;
 using CustomerPanel.Data.Infrastructure.Generic.Const;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
-using CustomerPanel.Data.Infrastructure.LiquidTemplates;
 using CustomerPanel.Data.Repositories.Base;
-using CustomerPanel.Data.Infrastructure.Order.Const;
-using Comarch.B2.Accounting.Interfaces;
-using Comarch.B2.Core.Enums;
-using CustomerPanel.Data.Infrastructure.Order.Responses;
-using CustomerPanel.Data.Infrastructure.XemelonApi;
-using CustomerPanel.Data.Infrastructure.XemelonApi.BaseObjects;
-using CustomerPanel.Data.Infrastructure.XemelonApi.Parameters;
 using CustomerPanel.IndexServiceInterface;
 using Insight.Database;
-using CustomerPanel.Data.Infrastructure.ReportCustomer;
 
 namespace CustomerPanel.Data.Repositories.XL
 {
@@ -46,7 +31,7 @@ namespace CustomerPanel.Data.Repositories.XL
         /// article-permission, delivery/payment and stock checks all pass. Returns Error with the
         /// exception message if any step throws, so callers never see an exception.
         /// </summary>
-        public async override System.Threading.Tasks.Task<RepositoryGenericResponse> AddOrderFromCartAsync(byte languageId, int customerId, int contactId, int cartId)
+        public async override System.Threading.Tasks.Task<RepositoryGenericResponse> AddOrder(byte languageId, int customerId, int contactId, byte cartId)
         {
             if (LicenseHelper.Demo)
             {
@@ -101,7 +86,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 // input the permission check expects.
                 var cart = sqlCart.Set1.Select(row => new ArticleWithCartPosition((int)row["No"], (int)row["Id"])).ToList();
 
-                var permissionResult = await Manager.Connection.CheckOrderPermission(customerId, contactId, cartId, cart, groupId, null, locationId, calculateStocksOnXl,
+                Results<dynamic, dynamic, dynamic> permissionResult = await Manager.Connection.CheckOrderPermission(customerId, contactId, cartId, cart, groupId, null, locationId, calculateStocksOnXl,
                                                                           useWarehouseForCalculatingStock, aboveAvailableStockLevel, 600);
                 var permissionToArticlesResult = _cartRepository.ProcessCheckPermissionToArticlesResults(permissionResult.Set1);
 
@@ -134,7 +119,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     temp2 = await AddApiOrder(languageId, customerId, contactId, cartId, temp);
                 }
 
-                var mailParameters = await GetParametersToEmail(languageId, customerId, contactId, Convert.ToInt32(temp2.Set1[0]["Id"]));
+                Results<dynamic, dynamic, dynamic, dynamic> mailParameters = await Manager.Connection.GetParametersToEmail(languageId, customerId, contactId, Dictionary.OrderType, Convert.ToInt32(temp2.Set1[0]["Id"]), ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId));
 
                 // If no email parameters come back for the new order, the order still counts as a
                 // success. The same holds when email configuration is missing.
@@ -208,6 +193,17 @@ namespace CustomerPanel.Data.Repositories.XL
             public CultureInfo culture;
             public EmailConfiguration emailConfiguration;
             public PriceAndDeliveryPermissions priceAndDeliveryPermissions;
+
+            /// <summary>
+            /// Runs on the mail thread: restores the request's HttpContext and culture (the template
+            /// ~/Templates/Mails/order{xx}.html is chosen by the culture) and sends the order mail.
+            /// </summary>
+            public void EmailSend()
+            {
+                HttpContext.Current = context;
+                Thread.CurrentThread.CurrentCulture = culture;
+                new MailRepositoryBase().SendMail(to, emailConfiguration, (Results<dynamic, dynamic, dynamic>)mailParameters, MailType.Order, priceAndDeliveryPermissions);
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using CustomerPanel.Common.LogCategories.Const;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
@@ -10,26 +9,12 @@ using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Repositories.Interfaces;
-using CustomerPanel.Data.XlModels;
-using CustomerPanel.Helpers.Const;
-using CustomerPanel.Models;
-using CustomerPanel.Models.Models;
-using CustomerPanel.Models.Models.Abstract;
-using CustomerPanels.Logger.ApplicationLogger;
 using cdn_api;
 using Insight.Database;
-using PagedList;
-using CustomerPanel.Configuration;
-using CustomerPanel.Data.Infrastructure.OrderProcessor;
-using CustomerPanel.Data.Models;
-using XLWrapper;
 using CustomerPanel.IndexServiceInterface;
 
 namespace CustomerPanel.Data.Repositories.XL
 {
-	using CustomerPanel.Data.Models;
-	using CustomerPanel.Models;
-	using CustomerPanel.Models.Pages;
 	using Helpers;
 	using Insight.Database;
 
@@ -43,147 +28,11 @@ namespace CustomerPanel.Data.Repositories.XL
 
 		}
 
-		public override async Task<Results<object>> AddApiOrder(byte languageId, int customerId, int contactId, byte cartId, Results<object, object, object, object> items)
-		{
-			string xlErrorDetail = null;
-			Results<object> result = default(Results<object>);
-			int xlSessionID;
-			int kwotaProduktowOdceny;
-			int languageCode = DictionaryLangId(languageId);
-
-			int loginError = XlLogIn(out xlSessionID);
-			if (loginError == 0)
-			{
-				XLZamowienieInfo_20182 order = new XLZamowienieInfo_20182();
-				int autonumerError;
-				XLTowarInfo_20182 xlProduct = new XLTowarInfo_20182();
-
-				// Delivery method text for languages 6 and 7 is converted from ANSI to Unicode
-				// before use; GetOrderList does the same for these two languages.
-				if (languageId == 6 || languageId == 7)
-				{
-					foreach (dynamic product in items.Set1)
-					{
-						product.DeliveryMethod = AnsiToUnicode.ConvertAnsiToUnicode(product.DeliveryMethod);
-					}
-
-				}
-
-				Dictionary<string, object> filter = new Dictionary<string, object>();
-
-				filter.Add("ContactId", contactId);
-
-				XLUzytkownikInfo_20182 xlUser = new XLUzytkownikInfo_20182();
-				xlUser.Wersja = 20182;
-
-				// A non-zero result here returns null without logging out the session opened
-				// above.
-				int xlGetUserDataResult = cdn_api.cdn_api.XLGetUserParam(xlSessionID, ref xlUser, (int)ConfigurationLocal.ErpKey.FakturyZaliczkoweGroupName);
-				if (xlGetUserDataResult != 0)
-
-				{
-					return null;
-				}
-
-				order.Wersja = ApiVersion;
-				order.Typ = 2033;
-
-				order.Podtyp = ConfigurationLocal.OrderType;
-				int successNumeration = cdn_api.cdn_api.XLWyznaczNumerDokumentu(
-					xlSessionID,
-					order.Typ,
-					ref xlUser,
-					out autonumerError);
-
-				Results<object> addAdvancedPaymentResult = null;
-				// For cart 2 the order is stored locally with the number from
-				// XLWyznaczNumerDokumentu, and the comment of the first item (empty if there are
-				// no items) is saved with it.
-				if (cartId == 2)
-				{
-					dynamic firstItem = items.Set1.FirstOrDefault();
-					string comment = firstItem != null ? (string)firstItem.Comment ?? string.Empty : string.Empty;
-					int? orderId = await Manager.Connection.InsertMainOrderAndGetInsertedIdAsync(customerId, contactId, autonumerError, order.Typ, order.Podtyp, null, null, comment, default(int?), 600);
-					addAdvancedPaymentResult = await Manager.Connection.InsertAdvancedPaymentOrderAsync(orderId, 600);
-
-				}
-
-				// When XLAddOrder fails, execution falls through to the exception below, which
-				// reports loginError (0 at that point) and xlErrorDetail.
-				if (XLAddOrder(xlSessionID, ref order, out kwotaProduktowOdceny, out xlErrorDetail))
-				{
-					foreach (dynamic item in items.Set1)
-					{
-						xlProduct.Wersja = ApiVersion;
-						xlProduct.GIDLp = item.GIDLp;
-						xlProduct.Ilosc = item.Quantity;
-						xlProduct.KhKod = item.SymfoniaID.ToString();
-						xlProduct.KodKreskowy = string.Empty;
-						xlProduct.KodTowaru = item.Indeks;
-						xlProduct.Opis = string.Empty;
-
-						// Attributes from Set4 are written only for carts other than 2; cart 2
-						// gets the advance-payment records instead.
-						if (cartId != 2)
-						{
-							foreach (dynamic line in items.Set4)
-							{
-								if (line.GIDLp == item.GIDLp)
-								{
-									// Attributes are keyed by the absolute GIDNumer, so a negative
-									// number in the line data addresses the same record as its
-									// positive value.
-									string attribTozsamosc = line.GIDTyp + " " + Math.Abs(line.GIDNumer) + " " + line.GIDLp;
-									// TERMMIN and TERMMAX both take the line's Termin, or today's
-									// date when Termin is DateTime.MinValue.
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "TERMMIN", line.Termin != DateTime.MinValue ? line.Termin.ToString("yyyy-MM-dd") : DateTime.Now.ToString("yyyy-MM-dd"));
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "TERMMAX", line.Termin != DateTime.MinValue ? line.Termin.ToString("yyyy-MM-dd") : DateTime.Now.ToString("yyyy-MM-dd"));
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "NAZWATOWARU", item.Name);
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "WARTOSCZAMOWIENIAZLOTO", item.TotalNetto);
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "KODTOWARU", item.Indeks);
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "GRAWSERWISIE", GetGravureFromShippingAndOutsource(line.Shipping, line.Outsource));
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "KOLEJNOSC", line.GIDLp.ToString());
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "DATAWYSYLKI", line.Shipping?.ToString("yyyy-MM-dd"));
-									AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, "RODZAJ", "produkt");
-
-									// Every advance-payment row returned for the order is attached
-									// to each product line under the same attribute class.
-									if (addAdvancedPaymentResult != null)
-									{
-										foreach (dynamic advancedPayment in addAdvancedPaymentResult.Set1)
-										{
-											AddAttribute(xlSessionID, line.GIDTyp, Math.Abs(line.GIDNumer), line.GIDLp, CdnPanelERPAttributes.ClassKey, advancedPayment.ID.ToString());
-										}
-									}
-								}
-							}
-						}
-
-
-
-						cdn_api.cdn_api.XLDodajTowar(xlSessionID, ref xlProduct);
-					}
-					int result1 = cdn_api.cdn_api.XLOperacjaMagazynowa(xlSessionID, order.Typ, out int xlMagDokGIDTyp, out int xlMagDokGIDNumer);
-
-					// The cart is emptied and its date updated only after every product line and
-					// the warehouse operation have been sent.
-					await Manager.Connection.DeleteCartAsync(cartId, 600);
-					await Manager.Connection.UpdateCartDateAsync(cartId, 600);
-					cdn_api.cdn_api.XLLogout(xlSessionID);
-					// result is never assigned, so a successful call returns
-					// default(Results<object>).
-					return result;
-				}
-			}
-
-			throw new Exception(string.Format("Wystąpił błąd w XLLogIn o numerze {0}, komunikat błędu:{1}", loginError, xlErrorDetail));
-		}
-
 		/// <summary>
 		/// Portal language ids 2 to 8 map to dictionary codes; any other id, including 1, maps to
 		/// 20.
 		/// </summary>
-		private static int DictionaryLangId(byte languageId)
+		internal static int DictionaryLangId(byte languageId)
 		{
 			switch (languageId)
 			{
@@ -258,7 +107,7 @@ namespace CustomerPanel.Data.Repositories.XL
 			if (!string.IsNullOrWhiteSpace(document))
 			{
 				int results;
-				ids = FilterHelper.SearchLucene(document, Category.AwaitingQuotes, out results, out isDocumentIdentifier);
+				ids = FilterHelper.SearchLucene(document, Category.Orders, out results, out isDocumentIdentifier);
 			}
 
             var response = await Manager.Connection

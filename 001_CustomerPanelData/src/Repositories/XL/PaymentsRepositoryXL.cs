@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using System.Threading.Tasks;
-using CustomerPanel.Data.Entities;
-using CustomerPanel.Data.Entities.Views;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Attachments.Concrete;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
-using CustomerPanel.Data.Infrastructure.Helpers;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Repositories.Base;
@@ -44,13 +41,13 @@ namespace CustomerPanel.Data.Repositories.XL
                 documentTypeId: documentTypeId,
                 documentId: documentId,
                 erpLanguageId: erpLanguageId,
-                defaultCurrency: (int?) null,
-                ascii: (int?) null,
+                defaultLanguageId: (int?) null,
+                customerGroupId: (int?) null,
                 showImages: showImages,
                 sysCurrency: sysCurrency,
                 showCode: showCode,
                 priceMode: priceMode,
-                timeout: 600);
+                commandTimeout: 600);
 
             // Set2 rows are dynamic rows that can also be used as dictionaries, which is how the
             // extra CustomerData key is added.
@@ -60,10 +57,10 @@ namespace CustomerPanel.Data.Repositories.XL
                 // document line and not to the customer.
                 var documentElementId = (int) paymentLine["Id"];
                 var getAttachmentHashGenerationRequest = new GetAttachmentHashGenerateXlRequest(
-                    customerId: documentElementId,
+                    attachmentId: documentElementId,
                     identity: IdentityService.GetIdentity(),
-                    documentId: documentId,
-                    documentTypeId: documentTypeId,
+                    objectId: documentId,
+                    objectTypeId: documentTypeId,
                     languageId: languageId
                 );
 
@@ -76,7 +73,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             // Only English and PolishForeign get their text re-encoded from ANSI to Unicode, and
             // only the fields named below are converted.
-            if (languageId == (byte) ApplicationLanguage.English || languageId == (byte) ApplicationLanguage.PolishForeign)
+            if (languageId == (byte) ApplicationLanguage.English || languageId == (byte) ApplicationLanguage.Czech)
             {
                 foreach (var record in result.Set1)
                 {
@@ -128,7 +125,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 ((IDictionary<string, object>) paymentValueLine).Add("FromBinary", string.Empty);
 
-                if (languageId == (byte) ApplicationLanguage.English || languageId == (byte) ApplicationLanguage.PolishForeign)
+                if (languageId == (byte) ApplicationLanguage.English || languageId == (byte) ApplicationLanguage.Czech)
                 {
                     paymentValueLine["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(paymentValueLine["Name"]);
                     // Unit is overwritten with the converted AuxiliaryUnit, not the converted
@@ -154,7 +151,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             return await _configurationProvider.GetConfiguration(new CustomerIdentifier(
                 customerId: identity.CustomerId,
-                contactGuid: null
+                customerGroupId: null
             ));
         }
     }

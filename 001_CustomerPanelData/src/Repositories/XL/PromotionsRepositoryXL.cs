@@ -79,7 +79,7 @@ namespace CustomerPanel.Data.Repositories.XL
 				bool isEmptyResult;
 				resultIds = FilterHelper.SearchLucene(
 					filter,
-					IndexServiceInterface.Category.Product,
+					IndexServiceInterface.Category.Products,
 					out totalResultsInt,
 					out isEmptyResult);
 				// A search that reports an empty result and returns no ids ends here; passing an
@@ -130,7 +130,7 @@ namespace CustomerPanel.Data.Repositories.XL
 				bool isEmptyResult;
 				resultIds = FilterHelper.SearchLucene(
 					searchText,
-					IndexServiceInterface.Category.Promotion,
+					IndexServiceInterface.Category.Discounts,
 					out totalResultsInt,
 					out isEmptyResult);
 				// Without this early return an empty id list would reach the query as if no search
@@ -144,7 +144,7 @@ namespace CustomerPanel.Data.Repositories.XL
 					};
 			}
 
-			var resultSet = await Manager.Connection.GetPromotionList(resultIds, languageId, customerId, skip, take, null, defaultWarehouseId, 600);
+			Results<dynamic> resultSet = await Manager.Connection.GetPromotionList(resultIds, languageId, customerId, skip, take, null, defaultWarehouseId, 600);
 			// Same extra-row check as the details query: more than take rows means a further page
 			// exists, and the surplus last row is removed.
 			var totalRows = resultSet.Set1.Count;

@@ -1,4 +1,3 @@
-using Altum;
 using CustomerPanel.Data.Helpers;
 using Insight.Database;
 using System;
@@ -98,7 +97,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
 			// Text for both French language ids is stored in a legacy encoding and is converted
 			// before display.
-			if (languageId == (byte)ApplicationLanguage.French || languageId == (byte)ApplicationLanguage.NewFrench)
+			if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
 			{
 				foreach (var unit in results.Set1)
 				{
@@ -156,7 +155,7 @@ namespace CustomerPanel.Data.Repositories.XL
 					((IDictionary<string, object>)row).Remove("Type");
 				}
 
-				if (languageId == (byte)ApplicationLanguage.French || languageId == (byte)ApplicationLanguage.NewFrench)
+				if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
 				{
 					row["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(row["Name"]);
 					// Unit is overwritten with the converted AuxiliaryUnit, not with the converted

@@ -139,7 +139,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                 .ToList();
             return new ImportFromFileStreamResponse(formatResult,
                 atLeastOneProductImported ?? importActions.Any(x => x.ImportActionCurrentState == ImportActionCurrentState.AtLeastOneProductAddedToCart),
-                formatResult.Any(x => x.LineError != LineError.NoError ||
+                formatResult.Any(x => x.LineError != LineErrorEnum.Empty ||
                                       x.ProductLineFinalStates.Any(y =>
                                           y.FinalState != ProductFinalEnum.ImportDone)), formatResult.Any(x => x.LineWarnings.Count > 0));
         }

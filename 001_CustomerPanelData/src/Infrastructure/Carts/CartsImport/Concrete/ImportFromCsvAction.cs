@@ -17,7 +17,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             // Any parser result other than Ok marks the line LineNotParsed, so FindProducts
             // rejects it and the report comes only from the parser result.
             ImportActionCurrentState = ParsedLineOutput.ParserResultEnum != Response.Const.ParserResultEnum.Ok
-                ? Const.ImportActionCurrentState.LineNotParsed
+                ? Const.ImportActionCurrentState.ParseError
                 : Const.ImportActionCurrentState.LineParsed;
         }
 
@@ -38,7 +38,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
 
             // One code may match several index entries; each match becomes its own product to
             // import, all with the line's unit.
-            var foundProducts = Helpers.FilterHelper.SearchLucene(ParsedLineOutput.Code, IndexServiceInterface.Category.RelatedProduct, out int totalProductsIndex, out bool fullListOfProductsIndex);
+            var foundProducts = Helpers.FilterHelper.SearchLucene(ParsedLineOutput.Code, IndexServiceInterface.Category.ProductsByCode, out int totalProductsIndex, out bool fullListOfProductsIndex);
 
             if (foundProducts.Count == 0)
             {
@@ -84,7 +84,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             {
                 // Only products still unchecked are looked at; this makes a repeated call leave
                 // already checked products alone.
-                if (product.ProductToImportState == Const.ProductToImportState.ProductNotChecked)
+                if (product.ProductToImportState == Const.ProductToImportState.ProductFound)
                 {
                     product.ProcessUnitInformation(unitInformation);
                     continue;
@@ -112,8 +112,8 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
 
             ImportActionCurrentState = _productsToImport.Any(x =>
                     x.ProductToImportState == Const.ProductToImportState.ReadyToImport)
-                ? Const.ImportActionCurrentState.ProductsAvailable
-                : Const.ImportActionCurrentState.ProductAvailableNotFound;
+                ? Const.ImportActionCurrentState.AtLeastOneProductReadyToAddToCart
+                : Const.ImportActionCurrentState.ProductsUnavailableOrUnableToFoundUnit;
         }
 
         /// <summary>
@@ -135,8 +135,8 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
 
             ImportActionCurrentState = _productsToImport.Any(x =>
                     x.ProductToImportState == Const.ProductToImportState.ImportDone)
-                ? Const.ImportActionCurrentState.ImportedToCart
-                : Const.ImportActionCurrentState.ImportedToCartFailed;
+                ? Const.ImportActionCurrentState.AtLeastOneProductAddedToCart
+                : Const.ImportActionCurrentState.ProductsToCartAddFailed;
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             }
             // Throws KeyNotFoundException if the dictionary has no entry for ProductId, so the
             // caller must supply availability for every product that reached this state.
-            ProductToImportState = proudctAvailabilityDict[ProductId] ? ProductToImportState.ProductFoundAndIsAvailable : ProductToImportState.ProductFoundButIsNotAvailable;
+            ProductToImportState = proudctAvailabilityDict[ProductId] ? ProductToImportState.ReadyToImport : ProductToImportState.ProductUnableToImport;
         }
 
         public void ProcessUnitInformation(IReadOnlyDictionary<ProductIdWithUnit, int?> unitInformation)

@@ -1,0 +1,11 @@
+using Insight.Database;
+
+namespace CustomerPanel.Data.Model
+{
+    /// <summary>
+    /// Row read from a CustomerPanel procedure; its columns are read by name.
+    /// </summary>
+    public class Detail : FastExpando
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Insight.Database;
+
+namespace CustomerPanel.Data.Model
+{
+    /// <summary>
+    /// Row read from a CustomerPanel procedure; its columns are read by name.
+    /// </summary>
+    public class DocumentElement : FastExpando
+    {
+        public object Manual { get { return this["Manual"]; } }
+    }
+}
