@@ -153,14 +153,9 @@ namespace CustomerPanel
 
                 var fileLegth = Convert.ToInt64(image.Size);
 
-                // Mobile responses are marked as deflate-encoded whenever the size is positive.
-                // The data itself is not compressed here.
-                if (applicationType.Equals(ApplicationType.Mobile) && fileLegth > 0)
-                    context.Response.AppendHeader("Content-Encoding", "deflate");
-
                 // Bytes 31, 139, 8 are the gzip signature with the deflate method. Data with fewer
                 // than three bytes throws here.
-                if (applicationType.Equals(ApplicationType.OnPremises) && data[0] == 31 && data[1] == 139 && data[2] == 8)
+                if (data[0] == 31 && data[1] == 139 && data[2] == 8)
                     data = Helper.Uncompress(data);
 
                 // Images get an explicit length and are shown inline. Other types are sent as

@@ -1,7 +1,6 @@
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
 using CustomerPanel.Infrastructure;
-using CustomerPanel.Infrastructure.Localize;
 using System;
 using System.Drawing.Imaging;
 using System.IO;
@@ -122,14 +121,8 @@ namespace CustomerPanel
 
             switch (AppSettings.GetApplicationType)
             {
-                case ApplicationType.IBS_Backoffice:
-                    if (size > 0)
-                    {
-                        GetNoPhoto(context, width, height);
-                        return;
-                    }
-                    break;
-                case ApplicationType.IBS_CustomerPanel:
+                case ApplicationType.XL:
+                case ApplicationType.Altum:
 
                     // gzip header
                     if (binaryData[0] == 31 && binaryData[1] == 139 && binaryData[2] == 8)

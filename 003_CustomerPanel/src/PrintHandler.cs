@@ -1,7 +1,6 @@
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Infrastructure;
-using CustomerPanel.Infrastructure.Localize;
 using CustomerPanel.Resources;
 using Insight.Database;
 using System;

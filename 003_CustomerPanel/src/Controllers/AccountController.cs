@@ -219,7 +219,7 @@ namespace CustomerPanel.Controllers
         {
             CustomerIdentifier customerIdentifier;
 
-            if (AppSettings.GetApplicationType == ApplicationType.Customer)
+            if (AppSettings.GetApplicationType == ApplicationType.XL)
             {
                 customerIdentifier = new CustomerIdentifier(userData.CustomerId);
                 await _configurationSetter.SetCustomerConfigurationInHolder(customerIdentifier);
@@ -248,7 +248,7 @@ namespace CustomerPanel.Controllers
             var identity = IdentityService.GetIdentity();
             var customerIdentifier = new CustomerIdentifier(
                 identity.CustomerId,
-                AppSettings.GetApplicationType == ApplicationType.Customer
+                AppSettings.GetApplicationType == ApplicationType.XL
                     ? null as int?
                     : identity.CustomerGroupId);
             return customerIdentifier;

@@ -10,22 +10,16 @@ namespace CustomerPanel.Controllers
     using System.Web.Http;
     using System.Net;
 
-    using CustomerPanel.Data.Args;
     using CustomerPanel.Data.Model;
     using CustomerPanel.Data.Repositories.Interfaces;
     using CustomerPanel.Data.Security;
     using CustomerPanel.Infrastructure;
     using CustomerPanel.Models.Cart;
-    using CustomerPanel.Models.Panel;
     using CustomerPanel.Data.Helpers;
-    using CustomerPanel.Data.Enums.Translations;
-    using CustomerPanel.Infrastructure.ActionFilters;
 
-    using CustomerPanel.Facade.Interfaces;
     using CustomerPanel.Data.DatabaseAdditionalTypes;
     #endregion
 
-    [RoutePrefixAttribute("api/Carts")]
     public partial class CartsApiController : ApiController
     {
         /// <summary>

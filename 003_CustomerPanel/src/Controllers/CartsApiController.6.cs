@@ -8,7 +8,6 @@ using CustomerPanel.Models;
 
 namespace CustomerPanel.Controllers
 {
-    [RoutePrefix("api/Carts")]
     public partial class CartsApiController : ApiController
     {
         /// <summary>
@@ -16,7 +15,7 @@ namespace CustomerPanel.Controllers
         /// applies each article's attributes to the cart item it created.
         /// </summary>
         [Route("AddCart")]
-        public async Task<IHttpActionResult> AddCart(CartModel data)
+        public async Task<IHttpActionResult> AddCart(PageParameters data)
         {
             var identity = Data.Security.IdentityService.GetIdentity();
 

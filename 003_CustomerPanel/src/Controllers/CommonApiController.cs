@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Web.Http;
 using CustomerPanel.Core;
-using CustomerPanel.Data.Repositories.InsightDb;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
 using CustomerPanel.Infrastructure;

@@ -44,7 +44,7 @@ namespace CustomerPanel.Controllers
         private static CustomerIdentifier PrepareCustomerIdentifier()
         {
             var identity = IdentityService.GetIdentity();
-            int? groupId = AppSettings.GetApplicationType != ApplicationType.Customer
+            int? groupId = AppSettings.GetApplicationType != ApplicationType.XL
                 ? identity.CustomerGroupId
                 : (int?) null;
 

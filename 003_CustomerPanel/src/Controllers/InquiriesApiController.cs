@@ -77,7 +77,7 @@ namespace CustomerPanel.Controllers
         public async Task<IHttpActionResult> GetInquiryConfig()
         {
             // Returns 1 or 0 rather than a bool, so the page must test for the number.
-            var useFilters = AppSettings.GetApplicationType == ApplicationType.Drarelia ? 1 : 0;
+            var useFilters = 0;
 
             return Ok(useFilters);
         }
@@ -105,7 +105,7 @@ namespace CustomerPanel.Controllers
             var identity = IdentityService.GetIdentity();
             var result = await _repository.AddInquiry(Language.Current, identity.CustomerId, identity.ContactId, cartId);
             // A Failure status becomes 403 Forbidden, with the repository's content as the body.
-            if (result.Status == Data.Infrastructure.Generic.Const.GenericResponseStatus.Failure)
+            if (result.Status == Data.Infrastructure.Generic.Const.GenericResponseStatus.PermissionDenied)
             {
                 return Content(HttpStatusCode.Forbidden, result.ResponseContent);
             }
@@ -131,7 +131,7 @@ namespace CustomerPanel.Controllers
         [Route("filterStates")]
         public async Task<IHttpActionResult> GetStates()
         {
-            var states = await _documentFilterStateRepository.GetDocumentFilterStates(Data.Infrastructure.Documents.Const.Common.DocumentTypeId.Inquiries);
+            var states = await _documentFilterStateRepository.GetDocumentFilterStates(Data.Infrastructure.Documents.Const.Common.DocumentTypeId.Inquiry);
             return Ok(states);
         }
     }

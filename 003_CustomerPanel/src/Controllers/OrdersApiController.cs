@@ -127,10 +127,10 @@ namespace CustomerPanel.Controllers
             {
                 // Repository status is mapped to HTTP codes: Forbidden to 403, Changed to 406 with
                 // the content so the client can show what changed, Error to 400 without a body.
-                case Data.Infrastructure.Generic.Const.GenericResponseStatus.Forbidden:
+                case Data.Infrastructure.Generic.Const.GenericResponseStatus.PermissionDenied:
                     return Content(HttpStatusCode.Forbidden, result.ResponseContent);
 
-                case Data.Infrastructure.Generic.Const.GenericResponseStatus.Changed:
+                case Data.Infrastructure.Generic.Const.GenericResponseStatus.ExceededStockLevelError:
                     return Content(HttpStatusCode.NotAcceptable, result.ResponseContent);
 
                 case Data.Infrastructure.Generic.Const.GenericResponseStatus.Error:

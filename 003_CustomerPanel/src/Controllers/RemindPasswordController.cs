@@ -10,7 +10,6 @@ using CustomerPanel.Data.Infrastructure.PasswordRemind.Abstract;
 using CustomerPanel.Data.Infrastructure.PasswordRemind.Const;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Infrastructure;
-using CustomerPanel.Infrastructure.Attributes;
 using CustomerPanel.Models.RemindPassword;
 
 namespace CustomerPanel.Controllers
@@ -216,15 +215,15 @@ namespace CustomerPanel.Controllers
         {
             switch (addPasswordReminderResponse.ReminderAdded)
             {
-                case AddPasswordReminderResponseEnum.CustomerIsNull:
+                case AddPasswordReminderResponseEnum.Exception:
                     Response.StatusCode = (int) HttpStatusCode.InternalServerError;
                     return GetResource("ExceptionMessage");
 
-                case AddPasswordReminderResponseEnum.MailIsNull:
+                case AddPasswordReminderResponseEnum.EmailDoesNotExist:
                     Response.StatusCode = (int) HttpStatusCode.InternalServerError;
                     return GetResource("ExceptionMessage");
 
-                case AddPasswordReminderResponseEnum.True:
+                case AddPasswordReminderResponseEnum.ReminderSuccessfullyAdded:
                     Response.StatusCode = (int) HttpStatusCode.OK;
                     return GetResource("MailSend");
 

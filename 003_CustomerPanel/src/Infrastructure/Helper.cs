@@ -39,35 +39,12 @@ namespace CustomerPanel.Infrastructure
         }
 
         /// <summary>
-        /// For Katalog24 the input is "classId,value,valueId" triples separated by ';', and
-        /// featureClassId is ignored. Any other application type wraps the raw string as one
-        /// feature of featureClassId.
+        /// Wraps the raw string as one feature of featureClassId.
         /// </summary>
         public static List<Feature> CreateFeatureList(int featureClassId, string feature)
         {
             var result = new List<Feature>();
-            if (AppSettings.GetApplicationType == ApplicationType.Katalog24)
-            {
-                var features = feature.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                if (features.Any())
-                {
-                    // Each triple must have at least three comma-separated parts with numeric
-                    // first and third parts, or Convert/indexing throws. A value that itself
-                    // contains ',' shifts the parts.
-                    result.AddRange(features.Select(feat => feat.Split(','))
-                                            .Select(
-                                                    temp => new Feature
-                                                                {
-                                                                    PTE_ClassId = Convert.ToInt32(temp[0]),
-                                                                    PTE_Value = Convert.ToString(temp[1]),
-                                                                    PTE_ValueId = Convert.ToInt32(temp[2])
-                                                                }));
-                }
-            }
-            else
-            {
-                result = new List<Feature> { new Feature { PTE_ClassId = featureClassId, PTE_Value = feature } };
-            }
+            result = new List<Feature> { new Feature { PTE_ClassId = featureClassId, PTE_Value = feature } };
             return result;
         }
 

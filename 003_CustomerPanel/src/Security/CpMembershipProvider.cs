@@ -5,9 +5,7 @@ using CustomerPanel.Data.Repositories.Interfaces;
 using System.Threading.Tasks;
 using System.Web.Mvc;
 using System.Web.UI;
-using CustomerPanel.Data.Infrastructure.AppSetting;
 using CustomerPanel.Data.Security;
-using CustomerPanel.Data.Exceptions;
 
 namespace CustomerPanel.Security
 {

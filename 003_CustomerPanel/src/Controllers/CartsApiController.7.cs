@@ -1,8 +1,0 @@
-using System.Web.Http;
-
-namespace CustomerPanel.Controllers
-{
-    public partial class CartsApiController : ApiController
-    {
-    }
-}
