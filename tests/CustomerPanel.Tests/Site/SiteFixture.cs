@@ -1,0 +1,118 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace CustomerPanel.Tests.Site
+{
+    /// <summary>
+    /// Runs the built site under xsp4 (tools/xsp) with the stand-ins, from a copy of the site root whose Flavour.config
+    /// sets the ERP flavour, on a free port of 127.0.0.1; stopped and deleted after the run.
+    /// </summary>
+    public abstract class SiteFixture : IDisposable
+    {
+        private readonly Process _xsp;
+        private readonly string _root;
+
+        protected SiteFixture(int applicationId)
+        {
+            var repository = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repository, "CustomerPanel.sln")))
+                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
+            var xspFolder = Path.Combine(repository, "tools", "xsp", "out");
+            lock (typeof(SiteFixture))
+                Run("bash", $"\"{Path.Combine(repository, "tools", "xsp", "build.sh")}\" \"{xspFolder}\"");
+
+            _root = Path.Combine(Path.GetTempPath(), "customerpanel-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(repository, "003_CustomerPanel", "src"), _root);
+            File.WriteAllText(Path.Combine(_root, "Flavour.config"),
+                $"<appSettings><add key=\"ApplicationId\" value=\"{applicationId}\" /></appSettings>");
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var start = new ProcessStartInfo("mono", $"\"{Path.Combine(xspFolder, "xsp4.exe")}\" --root \"{_root}\" --port {port} --address 127.0.0.1 --nonstop")
+            {
+                WorkingDirectory = _root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true
+            };
+            start.EnvironmentVariables["MONO_PATH"] = xspFolder;
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            _xsp = Process.Start(start);
+            BaseAddress = new Uri($"http://127.0.0.1:{port}/");
+
+            // The first request starts the application and compiles the views.
+            for (var tries = 0; ; tries++)
+            {
+                try
+                {
+                    using (var client = new HttpClient { BaseAddress = BaseAddress, Timeout = TimeSpan.FromSeconds(120) })
+                        if (client.GetAsync("Languages/GetActive").Result.IsSuccessStatusCode)
+                            break;
+                }
+                catch (AggregateException) when (tries < 60)
+                {
+                    Thread.Sleep(1000);
+                }
+            }
+        }
+
+        public Uri BaseAddress { get; }
+
+        /// <summary>A client with its own cookies, as one browser.</summary>
+        public HttpClient NewClient()
+        {
+            return new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false })
+            {
+                BaseAddress = BaseAddress, Timeout = TimeSpan.FromSeconds(120)
+            };
+        }
+
+        public void Dispose()
+        {
+            if (!_xsp.HasExited)
+                _xsp.Kill();
+            _xsp.WaitForExit();
+            Directory.Delete(_root, true);
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from).Where(f => Path.GetFileName(f) != "Flavour.config"))
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(from).Where(d => !new[] { "obj", "App_Data" }.Contains(Path.GetFileName(d))))
+                Copy(folder, Path.Combine(to, Path.GetFileName(folder)));
+        }
+
+        private static void Run(string file, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+    }
+
+    public class XlSiteFixture : SiteFixture
+    {
+        public XlSiteFixture() : base(0) { }
+    }
+
+    public class AltumSiteFixture : SiteFixture
+    {
+        public AltumSiteFixture() : base(1) { }
+    }
+
+    [CollectionDefinition("XL site")]
+    public class XlSiteCollection : ICollectionFixture<XlSiteFixture> { }
+
+    [CollectionDefinition("Altum site")]
+    public class AltumSiteCollection : ICollectionFixture<AltumSiteFixture> { }
+}
