@@ -10,7 +10,7 @@ using CustomerPanel.Data.Helpers;
 
 namespace ErpDatabase
 {
-    public class ErpProcedures
+    public partial class ErpProcedures
     {
         private readonly ErpData _data;
 

@@ -5,18 +5,23 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace CustomerPanel.Tests.Site
 {
     /// <summary>
     /// Runs the built site under xsp4 (tools/xsp) with the stand-ins, from a copy of the site root whose Flavour.config
-    /// sets the ERP flavour, on a free port of 127.0.0.1; stopped and deleted after the run.
+    /// sets the ERP flavour, on a free port of 127.0.0.1, with its own mail server (python3's smtpd, on a free port that
+    /// the copy's seed names); stopped and deleted after the run.
     /// </summary>
     public abstract class SiteFixture : IDisposable
     {
         private readonly Process _xsp;
+        private readonly Process _smtp;
+        private readonly StringBuilder _mails = new StringBuilder();
         private readonly string _root;
 
         protected SiteFixture(int applicationId)
@@ -33,10 +38,18 @@ namespace CustomerPanel.Tests.Site
             File.WriteAllText(Path.Combine(_root, "Flavour.config"),
                 $"<appSettings><add key=\"ApplicationId\" value=\"{applicationId}\" /></appSettings>");
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var smtpPort = FreePort();
+            var seed = Path.Combine(_root, "bin", "seed.json");
+            File.WriteAllText(seed, File.ReadAllText(seed).Replace("\"PortSMTP\": \"2525\"", $"\"PortSMTP\": \"{smtpPort}\""));
+            _smtp = Process.Start(new ProcessStartInfo("python3", $"-u -m smtpd -n -c DebuggingServer 127.0.0.1:{smtpPort}")
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            });
+            _smtp.OutputDataReceived += (sender, e) => { lock (_mails) _mails.AppendLine(e.Data); };
+            _smtp.BeginOutputReadLine();
+            _smtp.BeginErrorReadLine();
+
+            var port = FreePort();
             var start = new ProcessStartInfo("mono", $"\"{Path.Combine(xspFolder, "xsp4.exe")}\" --root \"{_root}\" --port {port} --address 127.0.0.1 --nonstop")
             {
                 WorkingDirectory = _root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true
@@ -73,12 +86,48 @@ namespace CustomerPanel.Tests.Site
             };
         }
 
+        /// <summary>Everything the mail server has printed: the received messages.</summary>
+        public string Mails
+        {
+            get { lock (_mails) return _mails.ToString(); }
+        }
+
+        /// <summary>Signs the client in as the contact (Altum: in company group 1); the answer's status.</summary>
+        public async Task<HttpStatusCode> SignIn(HttpClient client, string customer, string user, string password)
+        {
+            var body = $"{{\"CustomerName\":\"{customer}\",\"UserName\":\"{user}\",\"Password\":\"{password}\",\"CompanyGroupId\":\"1\"}}";
+            var response = await client.PostAsync("Account/Login", new StringContent(body, Encoding.UTF8, "application/json"));
+            return response.StatusCode;
+        }
+
+        /// <summary>A client signed in as JAN of DEMO, with the anti-forgery header (and cookie) set.</summary>
+        public async Task<HttpClient> SignedInClient()
+        {
+            var client = NewClient();
+            Assert.Equal(HttpStatusCode.OK, await SignIn(client, "DEMO", "JAN", "Panel123"));
+            var token = (await client.GetStringAsync("Account/AntiForgeryTokenForAjaxGet")).Trim('"');
+            client.DefaultRequestHeaders.Add("__RequestVerificationToken", token);
+            return client;
+        }
+
         public void Dispose()
         {
-            if (!_xsp.HasExited)
-                _xsp.Kill();
-            _xsp.WaitForExit();
+            foreach (var process in new[] { _xsp, _smtp })
+            {
+                if (!process.HasExited)
+                    process.Kill();
+                process.WaitForExit();
+            }
             Directory.Delete(_root, true);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static void Copy(string from, string to)
