@@ -43,7 +43,7 @@ namespace ErpDatabase
 
         public ErpResult VerifyUser(string customerName, string userName, string password, int? customerGroupId)
         {
-            return UserResult(customerName, userName, customerGroupId, contact => password == null || PasswordMatches(contact["Password"] as string, password, IsAltum));
+            return UserResult(customerName, userName, customerGroupId, contact => password == null || PasswordMatches(contact[IsAltum ? "PasswordEncrypted" : "Password"] as string, password, IsAltum));
         }
 
         public ErpResult VerifyUserInCustomerPanelPassword(string customerName, string userName, string password, int? customerGroupId)
@@ -123,23 +123,23 @@ namespace ErpDatabase
             return removed;
         }
 
-        /// <summary>Sets the ERP password: XL sends it upper-cased as text, Altum encrypted (CryptoHelper).</summary>
+        /// <summary>Sets the ERP password as sent: XL upper-cased as text, Altum encrypted (CryptoHelper).</summary>
         public bool UpdatePassword(int customerId, int contactId, string password, int? customerGroupId)
         {
             var contact = ContactById(customerId, contactId);
             if (contact == null || password == null)
                 return false;
-            contact["Password"] = IsAltum ? CryptoHelper.Decrypt(password) : password;
+            contact[IsAltum ? "PasswordEncrypted" : "Password"] = password;
             return true;
         }
 
-        /// <summary>Sets the customer panel's own password (sent encrypted) and clears the failed-login counter.</summary>
+        /// <summary>Sets the customer panel's own password (stored as sent, encrypted) and clears the failed-login counter.</summary>
         public bool UpdatePasswordInCustomerPanel(int customerId, int contactId, string password, int? customerGroupId)
         {
             var contact = ContactById(customerId, contactId);
             if (contact == null || password == null)
                 return false;
-            contact["PanelPassword"] = CryptoHelper.Decrypt(password);
+            contact["PanelPassword"] = password;
             contact["FailedLogins"] = 0;
             return true;
         }
@@ -302,14 +302,14 @@ namespace ErpDatabase
             return ErpResult.Sets(rows, new[] { Row("Result", rows.Count > 0) });
         }
 
-        /// <summary>Stored passwords are plain text; Altum and the panel's own store compare the encrypted form the
-        /// panel sends (CryptoHelper.EncryptAndSave), XL compares the text without regard to case.</summary>
+        /// <summary>Passwords are stored as the panel sends them: Altum's and the panel's own encrypted
+        /// (CryptoHelper.EncryptAndSave), compared exactly; XL's as text, compared without regard to case.</summary>
         private static bool PasswordMatches(string stored, string given, bool encrypted)
         {
             if (stored == null)
                 return false;
             return encrypted
-                ? string.Equals(CryptoHelper.EncryptAndSave(stored), given, StringComparison.Ordinal)
+                ? string.Equals(stored, given, StringComparison.Ordinal)
                 : string.Equals(stored, given, StringComparison.OrdinalIgnoreCase);
         }
 

@@ -303,7 +303,8 @@ namespace CustomerPanel.Controllers
         {
             var id = SeparateHashFromHttpQuery(Request.Url.Query);
             var model = new PasswordReminderViewModel {Hash = id};
-            return View(model);
+            // Named: the mailed link is lower-cased, and view files are found by exact case under Mono.
+            return View("PasswordReminder", model);
         }
     }
 }

@@ -201,6 +201,12 @@ namespace CustomerPanel.Security
                 return false;
             }
 
+            // VerifyUser without a password only looks the user up (GetUser), so it must not validate.
+            if (password == null)
+            {
+                return false;
+            }
+
             int? customerGroupId = null;
             if (!string.IsNullOrEmpty(customerUser.Item3))
             {

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -40,7 +41,7 @@ namespace CustomerPanel.Tests.Site
 
             var smtpPort = FreePort();
             var seed = Path.Combine(_root, "bin", "seed.json");
-            File.WriteAllText(seed, File.ReadAllText(seed).Replace("\"PortSMTP\": \"2525\"", $"\"PortSMTP\": \"{smtpPort}\""));
+            File.WriteAllText(seed, Regex.Replace(File.ReadAllText(seed), "\"PortSMTP\": \"\\d+\"", $"\"PortSMTP\": \"{smtpPort}\""));
             _smtp = Process.Start(new ProcessStartInfo("python3", $"-u -m smtpd -n -c DebuggingServer 127.0.0.1:{smtpPort}")
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
@@ -90,6 +91,20 @@ namespace CustomerPanel.Tests.Site
         public string Mails
         {
             get { lock (_mails) return _mails.ToString(); }
+        }
+
+        /// <summary>The body of the last message the mail server received for the address (decoded), or null.</summary>
+        public string MailTo(string address)
+        {
+            var message = Mails.Split(new[] { "---------- MESSAGE FOLLOWS ----------" }, StringSplitOptions.None)
+                .LastOrDefault(m => m.Contains(address));
+            if (message == null)
+                return null;
+            var body = message.Substring(message.IndexOf("b''", StringComparison.Ordinal));
+            var lines = Regex.Matches(body, "^b'(.*)'$", RegexOptions.Multiline).Cast<Match>().Select(m => m.Groups[1].Value);
+            return message.Contains("Content-Transfer-Encoding: base64")
+                ? Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(lines)))
+                : string.Join("\n", lines);
         }
 
         /// <summary>Signs the client in as the contact (Altum: in company group 1); the answer's status.</summary>

@@ -38,7 +38,9 @@ namespace CustomerPanel.Tests.Site
         [Fact]
         public async Task AreaPagesNeedASignedInUser()
         {
-            var response = await _site.NewClient().GetAsync("Settings");
+            var client = _site.NewClient();
+            client.DefaultRequestHeaders.Add("Accept", "text/html");
+            var response = await client.GetAsync("Settings");
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
             Assert.EndsWith("/?ReturnUrl=%2fSettings", response.Headers.Location.OriginalString);
         }

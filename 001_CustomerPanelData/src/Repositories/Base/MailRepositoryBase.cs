@@ -155,8 +155,9 @@ namespace CustomerPanel.Data.Repositories.Base
 
             if (_anonymousLoginSMTP)
             {
+                // The default network credentials are what UseDefaultCredentials = true sets; Mono does not
+                // implement that setter.
                 client.Credentials = CredentialCache.DefaultNetworkCredentials;
-                client.UseDefaultCredentials = true;
             }
             else
             {
