@@ -122,7 +122,7 @@ namespace CustomerPanel.Infrastructure
             }
             catch (Exception)
             {
-                Drawing.Image loadedImage = Drawing.Image.FromFile(HttpContext.Current.Server.MapPath("../Content/Images/nophoto.jpg"));
+                Drawing.Image loadedImage = Drawing.Image.FromFile(HttpContext.Current.Server.MapPath("~/Content/Images/nophoto.jpg"));
                 var image = new Drawing.Bitmap(width, height);
                 var stream = Drawing.Graphics.FromImage(image);
                 stream.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
