@@ -1,5 +1,5 @@
 // Stand-in for the ERP XL API (cdn_api): the functions the panel calls. Each returns 0 on success or an error number.
-// The behaviour is written by later issues; for now every function throws.
+// The print functions (login, logout, print) are in Printing.cs; the other functions throw until they are written.
 using System;
 
 namespace cdn_api
@@ -9,19 +9,19 @@ namespace cdn_api
         /// <summary>Opens a session; on success sessionId holds its handle.</summary>
         public static int XLLogin(XLLoginInfo_20182 info, ref int sessionId)
         {
-            throw new NotImplementedException();
+            return XlPrinting.Login(info, ref sessionId);
         }
 
         /// <summary>Closes the session opened by XLLogin.</summary>
         public static int XLLogout(int sessionId)
         {
-            throw new NotImplementedException();
+            return XlPrinting.Logout(sessionId);
         }
 
         /// <summary>Runs the print described by info; fills PlikDocelowy (the file written) or Komunikat (the error).</summary>
         public static int XLWykonajPodanyWydruk(XLWydrukInfo_20182 info)
         {
-            throw new NotImplementedException();
+            return XlPrinting.Print(info);
         }
 
         /// <summary>Adds an attribute (class and value) to the object given by GIDTyp, GIDNumer and GIDLp.</summary>

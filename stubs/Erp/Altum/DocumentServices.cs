@@ -1,0 +1,107 @@
+// Stand-in for the ERP Altum API: the document services (orders, quotations, requests for sales, complaints) that load a
+// document of the ERP data (Erp.Store) by its id, and the printing service that exports documents to PDF through the
+// ERP's print renderer. Registered in the Locator when the ERP data is attached; members other than loading and
+// printing are not written yet and throw.
+using System;
+using Comarch.B2.Common.Reporting;
+using Comarch.B2.Core;
+using Comarch.B2.Core.Interfaces.Presentation;
+using Comarch.B2.Core.Interfaces.Reports;
+using Comarch.B2.Sales.Interfaces.Documents;
+using Comarch.B2.Sales.Interfaces.Entities;
+using Comarch.B2.Sales.Interfaces.Presentation;
+using Comarch.B2.Core.Interfaces.Numerator.NumeratorHolder;
+
+namespace Erp
+{
+    internal abstract class TradeDocumentService
+    {
+        private readonly int _documentTypeId;
+
+        protected TradeDocumentService(int documentTypeId)
+        {
+            _documentTypeId = documentTypeId;
+        }
+
+        /// <summary>The document of this service's type; B2NotFoundException when there is none.</summary>
+        public TradeDocument GetDetails(int documentId)
+        {
+            var document = Store.Document(Store.Kind(_documentTypeId), documentId);
+            if (document == null)
+                throw new B2NotFoundException("No document " + documentId + " of type " + _documentTypeId);
+            return new TradeDocument { Id = documentId, DocumentTypeId = _documentTypeId, Number = (string)document["Number"] };
+        }
+    }
+
+    internal class SalesOrderService : TradeDocumentService, ISalesOrderService
+    {
+        public SalesOrderService() : base(13) { }
+
+        public void AcceptDocument(int documentId) { throw new NotImplementedException(); }
+
+        public void DeleteDocument(int documentId) { throw new NotImplementedException(); }
+    }
+
+    internal class SalesQuotationsService : TradeDocumentService, ISalesQuotationsService
+    {
+        public SalesQuotationsService() : base(47) { }
+    }
+
+    internal class SalesComplaintsService : TradeDocumentService, ISalesComplaintsService
+    {
+        public SalesComplaintsService() : base(80) { }
+    }
+
+    internal class RequestsForSalesService : IRequestsForSalesService
+    {
+        public int DocuemntTypeId { get { return 54; } }
+
+        /// <summary>The request for sales (inquiry); B2NotFoundException when there is none.</summary>
+        public RequestForSales GetDetails(int documentId)
+        {
+            var document = Store.Document(Store.Kind(DocuemntTypeId), documentId);
+            if (document == null)
+                throw new B2NotFoundException("No request for sales " + documentId);
+            return new RequestForSales
+            {
+                Id = documentId, DocumentTypeId = DocuemntTypeId, Numerator = new Numerator { Text = (string)document["Number"] },
+                PuchaserId = Convert.ToInt32(document["CustomerId"]), DocumentDate = Convert.ToDateTime(document["Date"])
+            };
+        }
+
+        public RequestForSales CreateEmptyDocument() { throw new NotImplementedException(); }
+
+        public RequestForSalesElement CreateEmptyElement(RequestForSales document, int articleId, int priceTypeId) { throw new NotImplementedException(); }
+
+        public void ChangeElementUnit(RequestForSales document, RequestForSalesElement element, int unitId) { throw new NotImplementedException(); }
+
+        public void ChangeElementQuantity(RequestForSales document, RequestForSalesElement element, decimal quantity) { throw new NotImplementedException(); }
+
+        public void UpdateElement(RequestForSales document, RequestForSalesElement element) { throw new NotImplementedException(); }
+
+        public void SaveToBuffer(RequestForSales document) { throw new NotImplementedException(); }
+
+        public void DeleteNewDocument(RequestForSales document) { throw new NotImplementedException(); }
+
+        public void DeleteDocument(int documentId) { throw new NotImplementedException(); }
+    }
+
+    internal class PrintingService : IPrintingService
+    {
+        /// <summary>Prints each document of the printout to the file the callback names.</summary>
+        public void ExportToPdf(Printout printout, Func<IPrintableEntity, ReportDetails, string> fileNameCallback)
+        {
+            foreach (var entity in printout.Entities)
+            {
+                var trade = entity as TradeDocument;
+                var request = entity as RequestForSales;
+                if (trade == null && request == null)
+                    throw new ArgumentException("Nothing to print: the printout holds no loaded document.");
+                var typeId = trade != null ? trade.DocumentTypeId : request.DocumentTypeId;
+                var kind = Store.Kind(typeId);
+                if (!Store.Print(kind, trade != null ? trade.Id : request.Id, fileNameCallback(entity, new ReportDetails { Name = kind })))
+                    throw new B2NotFoundException("No document to print of type " + typeId);
+            }
+        }
+    }
+}
