@@ -27,7 +27,7 @@ namespace CustomerPanel.Data.Repositories.Base
     /// Holds the shared filter-profile, unit, parameter and import-check queries; listing, details,
     /// tree, warehouse and pricing queries are left to derived classes.
     /// </summary>
-    public abstract class ItemsRepositoryBase : RepositoryBase, IItemsRepository
+    public abstract partial class ItemsRepositoryBase : RepositoryBase, IItemsRepository
     {
         protected readonly IConfigurationProvider _configurationProvider;
         protected readonly IGetAttachmentHashGenerator _getAttachmentHashGenerator;

@@ -133,7 +133,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// <param name="controlDate">Filtr czy anulować wartość ERPDate</param>
         /// <param name="isDefaultGlobal">Filtr wyznacza czy pokazywać tylko domyślny filtr użytkownika czy także filtr globalny</param>
         /// <param name="customerGroupId">Id grupy kontrahentów</param>
-        Task<Results<XDocument>> GetFilterProfile(byte languageId, int customerId, int contactId, byte pageId, int? filterId, bool controlDate, int? isDefaultGlobal = null, int? customerGroupId = null, int? commandTimeout = 600);
+        Task<Results<object>> GetFilterProfile(byte languageId, int customerId, int contactId, byte pageId, int? filterId, bool controlDate, int? isDefaultGlobal = null, int? customerGroupId = null, int? commandTimeout = 600);
 
         /// <summary>
         /// Pobiera listę zachowanych profili filtrowania dla wybranej grupy

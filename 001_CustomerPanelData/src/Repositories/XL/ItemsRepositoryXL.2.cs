@@ -1,20 +1,14 @@
 using CustomerPanel.Data.Infrastructure.Article.GettingDetails.Abstract;
 using CustomerPanel.Data.Infrastructure.Article.GettingDetails.Concrete;
-using CustomerPanel.Data.Helpers;
-using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
-using CustomerPanel.Data.Infrastructure.Attachments.Concrete;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
-using CustomerPanel.Data.Security;
 using Insight.Database;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
-using System.Globalization;
 using System.Threading.Tasks;
 
 namespace CustomerPanel.Data.Repositories.XL
@@ -120,96 +114,10 @@ namespace CustomerPanel.Data.Repositories.XL
                     calculateDiscount.Value, 
                     1, 
                     configuration, 
-                    _getAttachmentHashGenerator,
-                    discountPermission), 
+                    _getAttachmentHashGenerator),
                 haveAccess, 
                 isAccessible, 
                 itemExistsInCurrentPriceList);
-        }
-
-        /// <summary>
-        /// Rewrites the detail result sets in place for display and returns the same object. Set1
-        /// holds the item row (converted as in ConvertItems), Set5 attachments, Set6 images, Set7
-        /// and Set8 additional items, and Set2 gets the cart settings only when source is 1.
-        /// </summary>
-        private static Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> ConvertItemDetails(
-            Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> items,
-            byte languageId, int customerId, int? articleId, short? unitNo, bool showCode, bool showState, bool showImages, bool calculateDiscount,
-            byte source, IReadOnlyDictionary<string, object> configuration, IGetAttachmentHashGenerator getAttachmentHashGenerator, IDiscountPermission discountPermission)
-        {
-            ConvertItems(items, languageId, customerId, articleId, unitNo, showCode, showState, showImages, calculateDiscount, configuration, discountPermission);
-
-            var decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            var priceFormat = Convert.ToByte(configuration["Precision"]) == 1 ? "{0:n2}" : "{0:n4}";
-            foreach (var item in items.Set1)
-            {
-                // Konwersja nazwy z ANSI do UTF-8 (jednostki konwertuje ConvertItems)
-                if ((languageId == 6 || languageId == 7) && source == 1)
-                    item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"].ToString());
-            }
-
-            // A hash is added as CustomerData only when generation succeeds.
-            foreach (var attachment in items.Set5)
-            {
-                var hashResponse = getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateXlRequest((int)attachment["Id"],
-                    IdentityService.GetIdentity(), articleId.Value, (int)Infrastructure.Objects.Const.Xl.ObjectType.Article, languageId));
-                if (hashResponse.Success)
-                    ((IDictionary<string, object>)attachment).Add("CustomerData", hashResponse.Hash);
-            }
-
-            foreach (var image in items.Set6)
-            {
-                if (((IDictionary<string, object>)image).ContainsKey("FromBinary") && image["FromBinary"] != null)
-                    image["FromBinary"] = Convert.ToString(image["FromBinary"]);
-            }
-
-            // Towary dodatkowe (Set7, Set8): ceny w precyzji z konfiguracji, stan bez przeliczania jednostek
-            foreach (var additionalItems in new[] { items.Set7, items.Set8 })
-            {
-                foreach (var item in additionalItems)
-                {
-                    if (!showCode)
-                        ((IDictionary<string, object>)item).Remove("Code");
-                    if (!showImages)
-                        ((IDictionary<string, object>)item).Remove("ImageId");
-
-                    item["NetPrice"] = string.Format(priceFormat, Convert.ToDecimal(item["NetPrice"].ToString().Replace(".", decimalSeparator)));
-                    item["GrossPrice"] = string.Format(priceFormat, Convert.ToDecimal(item["GrossPrice"].ToString().Replace(".", decimalSeparator)));
-
-                    if (showState)
-                    {
-                        var stockLevel = Convert.ToDouble(item["StockLevel"].ToString().Replace(".", decimalSeparator));
-                        item["StockLevel"] = Convert.ToBoolean(item["IsUnitTotal"]) ? string.Format("{0}", Math.Floor(Convert.ToDecimal(stockLevel))) : string.Format("{0:n4}", stockLevel);
-                    }
-                    else
-                    {
-                        ((IDictionary<string, object>)item).Remove("StockLevel");
-                        ((IDictionary<string, object>)item).Remove("Type");
-                    }
-
-                    if (languageId == 6 || languageId == 7)
-                    {
-                        if (source == 1)
-                            item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"].ToString());
-                        item["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["BasicUnit"].ToString());
-                    }
-
-                    ((IDictionary<string, object>)item).Remove("Denominator");
-                    ((IDictionary<string, object>)item).Remove("Numerator");
-                    ((IDictionary<string, object>)item).Remove("ReverseCharge");
-                    ((IDictionary<string, object>)item).Remove("BasePriceNo");
-                    ((IDictionary<string, object>)item).Remove("PurchasePrice");
-                }
-            }
-
-            // Cart settings are added only for source 1; Add throws if Set2 already has them.
-            if (source != 1)
-                return items;
-            if (items.Set2.Count == 0)
-                items.Set2.Add(new Dictionary<string, object>());
-            ((IDictionary<string, object>)items.Set2[0]).Add("CartCount", Convert.ToByte(ConfigurationManager.AppSettings["CartCount"]));
-            ((IDictionary<string, object>)items.Set2[0]).Add("ApplicationId", Convert.ToByte(ConfigurationManager.AppSettings["ApplicationId"]));
-            return items;
         }
     }
 }

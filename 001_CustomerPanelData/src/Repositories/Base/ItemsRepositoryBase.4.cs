@@ -7,9 +7,9 @@ using System.Reflection.Emit;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Repositories.Base;
 
-namespace CustomerPanel.Data.Repositories.Altum
+namespace CustomerPanel.Data.Repositories.Base
 {
-    public partial class ItemsRepositoryAltum : ItemsRepositoryBase
+    public abstract partial class ItemsRepositoryBase
     {
         
         /// <summary>
@@ -17,7 +17,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         /// decimals, using current-culture digit grouping and decimal separator. Precision outside
         /// 1 to 4 leaves both prices unchanged.
         /// </summary>
-        private static void ConvertPrices(dynamic row)
+        protected static void ConvertPrices(dynamic row)
         {
             // Convert.ToInt16 throws if Precision is null or cannot be read as a 16-bit number, so
             // every row must carry it.

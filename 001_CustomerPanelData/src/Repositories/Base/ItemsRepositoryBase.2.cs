@@ -9,16 +9,16 @@ using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using Insight.Database;
 
-namespace CustomerPanel.Data.Repositories.Altum
+namespace CustomerPanel.Data.Repositories.Base
 {
-    public partial class ItemsRepositoryAltum : ItemsRepositoryBase
+    public abstract partial class ItemsRepositoryBase
     {
         /// <summary>
         /// Rewrites item detail result sets in place for display and returns the same object. Set1
         /// holds item rows, Set5 attachments, Set6 images, Set7 and Set8 additional items, and Set2
         /// gets cart settings only when source is 1.
         /// </summary>
-        private static Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic>
+        protected static Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic>
             ConvertItemDetails(
             Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> items,
             byte languageId, int customerId, int? articleId, short? unitNo, bool showCode, bool showState,

@@ -10,15 +10,15 @@ using CustomerPanel.Data.Repositories.Base;
 
 using CustomerPanel.Data.Helpers;
 
-namespace CustomerPanel.Data.Repositories.Altum
+namespace CustomerPanel.Data.Repositories.Base
 {
-	public partial class ItemsRepositoryAltum: ItemsRepositoryBase
+	public abstract partial class ItemsRepositoryBase
 	{
         /// <summary>
         /// Trims each row in place for display; rows are expando-style dynamics cast to IDictionary
         /// so keys can be removed, and Remove on a missing key does nothing.
         /// </summary>
-        private static void FormatAdditionalItemsDisplay(IList<dynamic> set, bool showCode, bool showImages, bool showState, byte languageId, byte source)
+        protected static void FormatAdditionalItemsDisplay(IList<dynamic> set, bool showCode, bool showImages, bool showState, byte languageId, byte source)
         {
             foreach (var record in set)
             {
