@@ -183,6 +183,8 @@ namespace ErpDatabase
             {
                 var row = CatalogueRow(article, unitNo, warehouseId ?? defaultWarehouseId ?? 0, IsAltum);
                 row["ItemExistsInCurrentPriceList"] = inPriceList;
+                if (IsAltum)
+                    row.Remove("PurchasePrice");
                 rows.Add(row);
             }
             var parameters = Row("DeliveryMethodId", 0, "PaymentFormId", 0, "PaymentDate", 0, "VatExport", 0, "VatDirection", 0,
@@ -301,10 +303,10 @@ namespace ErpDatabase
             return _data.Table("articles").FirstOrDefault(a => Int(a["Id"]) == articleId);
         }
 
-        /// <summary>The articles the customer may see.</summary>
+        /// <summary>The articles of the customer's price list (priced, not hidden from the customer).</summary>
         private IEnumerable<Dictionary<string, object>> CatalogueArticles(int customerId)
         {
-            return _data.Table("articles").Where(a => CatalogueVisible(a, customerId));
+            return _data.Table("articles").Where(a => CatalogueVisible(a, customerId) && CataloguePrices(a).Any());
         }
 
         private static bool CatalogueVisible(Dictionary<string, object> article, int customerId)

@@ -15,12 +15,14 @@ namespace CustomerPanel.Tests.Site
     /// <summary>
     /// Runs the built site under xsp4 (tools/xsp) with the stand-ins, from a copy of the site root whose Flavour.config
     /// sets the ERP flavour, on a free port of 127.0.0.1, with its own mail server (python3's smtpd, on a free port that
-    /// the copy's seed names); stopped and deleted after the run.
+    /// the copy's seed names) and its own search index service (stubs/IndexService, on a free port that the copy's
+    /// Web.config names); stopped and deleted after the run.
     /// </summary>
     public abstract class SiteFixture : IDisposable
     {
         private readonly Process _xsp;
         private readonly Process _smtp;
+        private readonly Process _index;
         private readonly StringBuilder _mails = new StringBuilder();
         private readonly string _root;
 
@@ -48,6 +50,15 @@ namespace CustomerPanel.Tests.Site
             _smtp.OutputDataReceived += (sender, e) => { lock (_mails) _mails.AppendLine(e.Data); };
             _smtp.BeginOutputReadLine();
             _smtp.BeginErrorReadLine();
+
+            var indexPort = FreePort();
+            var webConfig = Path.Combine(_root, "Web.config");
+            File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("net.tcp://127.0.0.1:8733/", $"net.tcp://127.0.0.1:{indexPort}/"));
+            _index = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(repository, "stubs", "IndexService", "bin", "IndexService.exe")}\" {indexPort} \"{seed}\"")
+            {
+                UseShellExecute = false, RedirectStandardOutput = true
+            });
+            Assert.Equal("ready", _index.StandardOutput.ReadLine());
 
             var port = FreePort();
             var start = new ProcessStartInfo("mono", $"\"{Path.Combine(xspFolder, "xsp4.exe")}\" --root \"{_root}\" --port {port} --address 127.0.0.1 --nonstop")
@@ -112,7 +123,7 @@ namespace CustomerPanel.Tests.Site
 
         public void Dispose()
         {
-            foreach (var process in new[] { _xsp, _smtp })
+            foreach (var process in new[] { _xsp, _smtp, _index })
             {
                 if (!process.HasExited)
                     process.Kill();
