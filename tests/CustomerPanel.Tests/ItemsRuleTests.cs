@@ -88,14 +88,15 @@ namespace CustomerPanel.Tests
         }
 
         [Theory]
-        [InlineData(4, "opak", true, "50")]
-        [InlineData(4, "kg", false, null)]
-        [InlineData(6, "", false, "2")]
-        public async Task AltumPricesAndStockAreInTheUnitAsked(int articleId, string unit, bool inPriceList, string stock)
+        [InlineData(4, "opak", true, "35.00", "50")]
+        [InlineData(4, "kg", false, null, null)]
+        [InlineData(6, "", false, "899", "2")]
+        public async Task AltumPricesAndStockAreInTheUnitAsked(int articleId, string unit, bool inPriceList, string price, string stock)
         {
             var prices = await Items(true).GetPricesAsync(1, 1, articleId, unit, new List<Feature>(), 1);
+            var row = JToken.FromObject(prices.Items)["Set1"][0];
             Assert.Equal(inPriceList, prices.ItemExistsInCurrentPriceList);
-            Assert.Equal(stock, (string)JToken.FromObject(prices.Items)["Set1"][0]["StockLevel"]);
+            Assert.Equal(new[] { price, stock }, new[] { (string)row["NetPrice"], (string)row["StockLevel"] });
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace CustomerPanel.Data.Repositories.Base
         {
             // Convert.ToInt16 throws if Precision is null or cannot be read as a 16-bit number, so
             // every row must carry it.
-            switch (Convert.ToInt16(row["Precision"]))
+            switch ((short)Convert.ToInt16(row["Precision"]))
             {
                 case 1:
                     // The dot becomes the current culture's separator so Convert.ToDecimal parses
