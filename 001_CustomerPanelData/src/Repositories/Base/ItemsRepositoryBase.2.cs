@@ -159,7 +159,11 @@ namespace CustomerPanel.Data.Repositories.Base
                 // hash is added as CustomerData only when generation succeeds, so consumers must
                 // allow the key to be missing.
                 int attachmentId = (int)attachment["Id"];
-                IGetAttachmentHashGenerateResponse hashResponse = getAttachmentHashGenerator.GenerateHash(
+                // XL decodes the link without the customer group, so its link is made by the XL request.
+                IGetAttachmentHashGenerateResponse hashResponse = AppSettings.GetApplicationType == ApplicationType.XL
+                    ? getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateXlRequest(attachmentId,
+                        IdentityService.GetIdentity(), articleId.Value, (int)Infrastructure.Objects.Const.Xl.ObjectType.Article, languageId))
+                    : getAttachmentHashGenerator.GenerateHash(
                     new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(),
                         articleId.Value, 35, languageId));
 
