@@ -237,7 +237,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// <param name="companyUnitId">Id jednostki magazynowej(oddziału)</param>
         /// <param name="defaultWarehouseId">Id domyślnego magazynu</param>
         /// <param name="commandTimeout">Czas po którym komenda nie wykona się (w sek.)</param>
-        Task<Results<string>> AddCartHeader(int customerId, int contactId, byte cartId, int? warehouseId, decimal discountGlobal, decimal discountPaymentForm, int? fromQuote = null, int? customerGroupId = null, int? companyUnitId = null, int? defaultWarehouseId = null, int? commandTimeout = 600);
+        Task<Results<object>> AddCartHeader(int customerId, int contactId, byte cartId, int? warehouseId, decimal discountGlobal, decimal discountPaymentForm, int? fromQuote = null, int? customerGroupId = null, int? companyUnitId = null, int? defaultWarehouseId = null, int? commandTimeout = 600);
 
         /// <summary>
         /// dodaje pozycji do koszyka
@@ -842,7 +842,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// <summary>
         /// The second result set is read as plain strings.
         /// </summary>
-        Task<Results<ArticlesToCalculate, string>> GetArticlesToCart(int customerId, int documentTypeId, int documentId, int? erpLanguageId = null, int? customerGroupId = null, int? defaultTwrGroup = null, string companyUnitPath = null, int? defaultWarehouseId = null, bool? calculateDiscount = null, bool? isReverseCharge = null, int? commandTimeout = 600);
+        Task<Results<ArticlesToCalculate, object>> GetArticlesToCart(int customerId, int documentTypeId, int documentId, int? erpLanguageId = null, int? customerGroupId = null, int? defaultTwrGroup = null, string companyUnitPath = null, int? defaultWarehouseId = null, bool? calculateDiscount = null, bool? isReverseCharge = null, int? commandTimeout = 600);
         #endregion
 
         #region Inquiry details
