@@ -25,6 +25,7 @@ namespace ErpDatabase
         {
             var path = Path.GetFullPath(seedPath);
             _data = Databases.GetOrAdd(path, p => new Lazy<ErpData>(() => new ErpData(p))).Value;
+            Erp.ErpStore.Register(path, _data.SyncRoot, _data.Table);
         }
 
         public ISqlRepository Connection

@@ -73,10 +73,7 @@ namespace ErpDatabase
         /// <summary>The articles that may not be put in the cart: unknown ones and those hidden from the customer.</summary>
         public ErpResult CheckPermissionToAddArticlesToCart(IEnumerable articlesIds, int customerId, int? customerGroupId)
         {
-            var forbidden = (articlesIds ?? new object[0]).Cast<object>()
-                .Where(a => !CartArticleAllowed(Int(CartProperty(a, "ArticleId")), customerId))
-                .Select(a => Row("ArticleId", Int(CartProperty(a, "ArticleId")), "CartPosition", CartProperty(a, "CartPosition")));
-            return ErpResult.Sets(forbidden.ToList());
+            return ErpResult.Sets(CartForbiddenArticles(articlesIds, customerId));
         }
 
         /// <summary>Whether discounts are calculated (asked and set for the customer), the header's delivery, payment
@@ -125,7 +122,7 @@ namespace ErpDatabase
                     "WarehouseId", warehouseId ?? defaultWarehouseId ?? (configuration == null ? 1 : Int(configuration["WarehouseId"])),
                     "PaymentFormId", _data.Table("paymentForms").Select(p => p["Id"]).FirstOrDefault(), "PaymentDate", null,
                     "DeliveryMethodId", _data.Table("deliveryMethods").Select(p => p["Id"]).FirstOrDefault(),
-                    "AddressId", CustomerAddresses(customerId).Select(a => a["AddressId"]).FirstOrDefault(),
+                    "AddressId", CustomerAddresses(customerId).OrderByDescending(a => Bool(a["IsDefault"])).Select(a => a["Id"]).FirstOrDefault(),
                     "Description", null, "SourceNumber", null, "ReceiptDate", null, "CompletionEntirely", 0, "FromQuote", fromQuote);
                 _data.Table("carts").Add(cart);
             }
@@ -289,7 +286,7 @@ namespace ErpDatabase
             var cart = FindCart(customerId, contactId, cartId);
             if (cart == null)
                 return ErpResult.Sets(new[] { Row("Changed", false) });
-            if (addressId > 0 && CustomerAddresses(customerId).Any(a => Int(a["AddressId"]) == addressId))
+            if (addressId > 0 && CustomerAddresses(customerId).Any(a => Int(a["Id"]) == addressId))
                 cart["AddressId"] = addressId;
             if (completionEntirely.HasValue)
                 cart["CompletionEntirely"] = (int)completionEntirely.Value;
@@ -325,7 +322,7 @@ namespace ErpDatabase
             return ErpResult.Sets(CustomerAddresses(customerId).Select(a =>
             {
                 var row = new Dictionary<string, object>(a, StringComparer.OrdinalIgnoreCase);
-                row["Selected"] = cart != null && Int(cart["AddressId"]) == Int(a["AddressId"]);
+                row["Selected"] = cart != null && Int(cart["AddressId"]) == Int(a["Id"]);
                 return row;
             }).ToList());
         }
@@ -401,9 +398,10 @@ namespace ErpDatabase
             return _data.Table("cartItems").Where(i => Int(i["CustomerId"]) == Int(cart["CustomerId"]) && Int(i["ContactId"]) == Int(cart["ContactId"]) && Int(i["CartId"]) == Int(cart["CartId"])).ToList();
         }
 
+        /// <summary>The customer's shipping addresses.</summary>
         private IEnumerable<Dictionary<string, object>> CustomerAddresses(int customerId)
         {
-            return _data.Table("addresses").Where(a => Int(a["CustomerId"]) == customerId);
+            return _data.Table("customerAddresses").Where(a => Int(a["CustomerId"]) == customerId && Same(a["Kind"], "shipping"));
         }
 
         private Dictionary<string, object> CartArticle(object articleId)
@@ -493,7 +491,12 @@ namespace ErpDatabase
         {
             var found = (ids ?? new object[0]).Cast<object>().Select(i => Int(CartProperty(i, "ResultId"))).ToList();
             var items = CartItemsOf(cart).Where(i => found.Count == 0 || found.Contains(Int(i["ArticleId"]))).ToList();
-            var lines = items.Skip(skip).Take(take + 1).Select(CartLine).ToList();
+            var lines = items.Skip(skip).Take(OrderPageSize(take)).Select((item, n) =>
+            {
+                var line = CartLine(item);
+                line["No"] = skip + n + 1;
+                return line;
+            }).ToList();
             var header = cart == null ? new Dictionary<string, object>[0] : new[] { CartHeader(cart) };
             var totals = cart == null ? new Dictionary<string, object>[0] : new[] { CartTotals(cart) };
             var units = items.Select(i => CartArticle(i["ArticleId"])).Distinct()
@@ -525,6 +528,14 @@ namespace ErpDatabase
                 default:
                     return null;
             }
+        }
+
+        /// <summary>The articles (with their cart positions) of the list that the customer may not buy.</summary>
+        private List<Dictionary<string, object>> CartForbiddenArticles(IEnumerable articlesIds, int customerId)
+        {
+            return (articlesIds ?? new object[0]).Cast<object>()
+                .Where(a => !CartArticleAllowed(Int(CartProperty(a, "ArticleId")), customerId))
+                .Select(a => Row("ArticleId", Int(CartProperty(a, "ArticleId")), "CartPosition", CartProperty(a, "CartPosition"))).ToList();
         }
 
         /// <summary>Features (Feature objects) as "classId:value;...", leaving out the empty ones.</summary>

@@ -126,7 +126,7 @@ namespace CustomerPanel.Controllers
             switch (result.Status)
             {
                 // Repository status is mapped to HTTP codes: Forbidden to 403, Changed to 406 with
-                // the content so the client can show what changed, Error to 400 without a body.
+                // the content so the client can show what changed, Error to 400 with its message.
                 case Data.Infrastructure.Generic.Const.GenericResponseStatus.PermissionDenied:
                     return Content(HttpStatusCode.Forbidden, result.ResponseContent);
 
@@ -134,7 +134,7 @@ namespace CustomerPanel.Controllers
                     return Content(HttpStatusCode.NotAcceptable, result.ResponseContent);
 
                 case Data.Infrastructure.Generic.Const.GenericResponseStatus.Error:
-                    return BadRequest();
+                    return Content(HttpStatusCode.BadRequest, result.ResponseContent);
 
                 // Any other status, including success, returns 200 with the response content.
                 default:

@@ -9,13 +9,13 @@ namespace cdn_api
         /// <summary>Opens a session; on success sessionId holds its handle.</summary>
         public static int XLLogin(XLLoginInfo_20182 info, ref int sessionId)
         {
-            throw new NotImplementedException();
+            return XlOrders.Login(info, ref sessionId);
         }
 
         /// <summary>Closes the session opened by XLLogin.</summary>
         public static int XLLogout(int sessionId)
         {
-            throw new NotImplementedException();
+            return XlOrders.Logout(sessionId);
         }
 
         /// <summary>Runs the print described by info; fills PlikDocelowy (the file written) or Komunikat (the error).</summary>
@@ -27,25 +27,25 @@ namespace cdn_api
         /// <summary>Adds an attribute (class and value) to the object given by GIDTyp, GIDNumer and GIDLp.</summary>
         public static int XLDodajAtrybut(int sessionId, XLAtrybutInfo_20182 info)
         {
-            throw new NotImplementedException();
+            return XlOrders.AddAttribute(sessionId, info);
         }
 
         /// <summary>Creates an order header; documentId receives the handle of the open document, info its GID.</summary>
         public static int XLNowyDokumentZam(int sessionId, ref int documentId, XLDokumentZamNagInfo_20182 info)
         {
-            throw new NotImplementedException();
+            return XlOrders.NewOrder(sessionId, ref documentId, info);
         }
 
         /// <summary>Adds a line to the open order; info receives the line's GID.</summary>
         public static int XLDodajPozycjeZam(int documentId, XLDokumentZamElemInfo_20182 info)
         {
-            throw new NotImplementedException();
+            return XlOrders.AddLine(documentId, info);
         }
 
         /// <summary>Closes the open order in the mode given by TrybZamkniecia.</summary>
         public static int XLZamknijDokumentZam(int documentId, XLZamkniecieDokumentuZamInfo_20182 info)
         {
-            throw new NotImplementedException();
+            return XlOrders.Close(documentId, info);
         }
     }
 }

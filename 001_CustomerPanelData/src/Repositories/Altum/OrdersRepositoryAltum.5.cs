@@ -96,9 +96,18 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             var companyUnit = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId);
 
-            using (new PermissionScope(companyUnit))
+            try
             {
-                isRemoved = await Task.Run(() => Remove(orderId));
+                using (new PermissionScope(companyUnit))
+                {
+                    isRemoved = await Task.Run(() => Remove(orderId));
+                }
+            }
+            catch (Exception ex)
+            {
+                // As in ConfirmOrder: a refused removal frees the API again and answers false.
+                Logger.Log(ex, true);
+                isRemoved = false;
             }
 
             _isBusy = false;

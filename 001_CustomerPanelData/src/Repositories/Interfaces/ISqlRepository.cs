@@ -566,7 +566,7 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         /// dictionaryLangId is bound by that exact name, so it must match the procedure parameter,
         /// unlike languageId used elsewhere.
         /// </summary>
-        Task<Results<string>> GetAttributesToFill(int dictionaryLangId, int customerId, int contactId, byte cartId, int documentTypeId, int itemId, int? customerGroupId = null, int? commandTimeout = 600);
+        Task<Results<object>> GetAttributesToFill(int dictionaryLangId, int customerId, int contactId, byte cartId, int documentTypeId, int itemId, int? customerGroupId = null, int? commandTimeout = 600);
 
         /// <summary>
         /// Procedura aktualizująca wartość atrybutu
