@@ -202,7 +202,7 @@ namespace CustomerPanel.Data.Repositories.XL
             {
                 HttpContext.Current = context;
                 Thread.CurrentThread.CurrentCulture = culture;
-                new MailRepositoryBase().SendMail(to, emailConfiguration, (Results<dynamic, dynamic, dynamic>)mailParameters, MailType.Order, priceAndDeliveryPermissions);
+                new MailRepositoryBase().SendMail(to, emailConfiguration, (Results<dynamic, dynamic, dynamic>)mailParameters, MailType.Order, priceAndDeliveryPermissions).Wait();
             }
         }
     }
