@@ -27,6 +27,7 @@ namespace ErpDatabase
             _data = Databases.GetOrAdd(path, p => new Lazy<ErpData>(() => new ErpData(p))).Value;
             // The ERP's APIs (stubs/Erp) read the same data.
             Erp.Store.Attach(_data.Table, _data.SyncRoot);
+            Erp.ErpStore.Register(path, _data.SyncRoot, _data.Table);
         }
 
         public ISqlRepository Connection

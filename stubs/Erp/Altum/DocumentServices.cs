@@ -37,9 +37,31 @@ namespace Erp
     {
         public SalesOrderService() : base(13) { }
 
-        public void AcceptDocument(int documentId) { throw new NotImplementedException(); }
+        /// <summary>An order is new (state 1) until it is accepted (state 2).</summary>
+        public void AcceptDocument(int documentId)
+        {
+            var database = ErpStore.Last;
+            lock (database.SyncRoot)
+                NewOrder(database, documentId)["State"] = 2;
+        }
 
-        public void DeleteDocument(int documentId) { throw new NotImplementedException(); }
+        /// <summary>Only a new order may be deleted.</summary>
+        public void DeleteDocument(int documentId)
+        {
+            var database = ErpStore.Last;
+            lock (database.SyncRoot)
+                database.Table("documents").Remove(NewOrder(database, documentId));
+        }
+
+        private static System.Collections.Generic.Dictionary<string, object> NewOrder(ErpStore.Database database, int documentId)
+        {
+            var order = database.Order(documentId);
+            if (order == null)
+                throw new B2NotFoundException("There is no order " + documentId + ".");
+            if (Convert.ToInt32(order["State"]) != 1)
+                throw new InvalidOperationException("The order " + order["Number"] + " is no longer new.");
+            return order;
+        }
     }
 
     internal class SalesQuotationsService : TradeDocumentService, ISalesQuotationsService
