@@ -8,7 +8,7 @@ namespace Insight.Database
 {
     public class FastExpando : DynamicObject, IDictionary<string, object>
     {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>(System.StringComparer.OrdinalIgnoreCase);
 
         public object this[string key]
         {
