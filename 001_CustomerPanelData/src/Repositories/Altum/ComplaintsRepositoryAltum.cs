@@ -20,6 +20,34 @@ namespace CustomerPanel.Data.Repositories.Altum
     {
         public ComplaintsRepositoryAltum(ISqlConnectionManager manager, IConfigurationProvider configurationProvider) : base(manager, configurationProvider) { }
 
+        /// <summary>
+        /// The articles of the customer's purchase documents, as the XL list gives them: an index
+        /// search that finds nothing gives an empty result; the query returns one row more than take
+        /// when more follow.
+        /// </summary>
+        public override async Task<dynamic> GetArticlesComplaintList(byte languageId, int customerId, string filter, int? documentId, DateTime dateFrom, DateTime dateTo, int skip, int take)
+        {
+            var found = new List<IndexServiceInterface.ResultIds>();
+            var searched = false;
+            if (!String.IsNullOrWhiteSpace(filter))
+            {
+                int total;
+                found = FilterHelper.SearchLucene(filter, IndexServiceInterface.Category.ArticlesComplaint, out total, out searched);
+                if (searched && found.Count == 0)
+                    return new { Result = new EmptyResult(), Hasmore = false };
+            }
+
+            var settings = await GetConfiguration();
+            Results<dynamic, dynamic> articles = await Manager.Connection.GetArticlesComplaintList(found, customerId, documentId, dateFrom.Date, dateTo.Date, skip, take,
+                Infrastructure.Languages.Concrete.ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId),
+                settings["ShowImages"] == null ? (bool?)null : Convert.ToBoolean(settings["ShowImages"]),
+                settings["ShowCode"] == null ? (bool?)null : Convert.ToBoolean(settings["ShowCode"]), 600);
+            var more = articles.Set1.Count > take;
+            if (more)
+                articles.Set1.RemoveAt(take);
+            return new { Result = articles, Hasmore = more };
+        }
+
 
         /// <summary>
         /// Resolved on every call from the current identity, so the result follows whoever is
