@@ -25,6 +25,8 @@ namespace ErpDatabase
         {
             var path = Path.GetFullPath(seedPath);
             _data = Databases.GetOrAdd(path, p => new Lazy<ErpData>(() => new ErpData(p))).Value;
+            // The Altum API stand-in works on the same data.
+            Comarch.B2.Common.ErpTables.Use(_data.Table, _data.SyncRoot);
         }
 
         public ISqlRepository Connection

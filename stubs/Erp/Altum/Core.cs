@@ -121,14 +121,24 @@ namespace Comarch.B2.Core.Interfaces.Numerator.NumeratorHolder
         public int NumeratorId { get; set; }
         public string Text { get; set; }
 
+        public bool IsObserving { get; private set; }
+
+        /// <summary>From now on a change of a part of the number changes the number's text.</summary>
         public void StartObservingEntity()
         {
-            throw new NotImplementedException();
+            IsObserving = true;
         }
 
+        /// <summary>Replaces the series (the text's first part, before "/"); false when nothing observes the
+        /// number.</summary>
         public bool TryChangeModuleValue(Comarch.B2.Core.Interfaces.Numerator.NumeratorFunctions function, string value)
         {
-            throw new NotImplementedException();
+            if (!IsObserving || Text == null)
+                return false;
+            var parts = Text.Split('/');
+            parts[0] = value;
+            Text = string.Join("/", parts);
+            return true;
         }
     }
 }

@@ -80,6 +80,7 @@ namespace Comarch.B2.Sales.Interfaces.Documents
         public int BundleId { get; set; }
         public decimal BundleQuantity { get; set; }
         public string BundleCode { get; set; }
+        public decimal Price { get; set; }
     }
 }
 
