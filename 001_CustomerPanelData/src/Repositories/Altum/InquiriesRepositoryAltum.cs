@@ -276,7 +276,15 @@ namespace CustomerPanel.Data.Repositories.Altum
 				Logger.Log(message, true);
 				return new RepositoryGenericResponse(GenericResponseStatus.Error, new { error = new ErrorMessage(message, true) });
 			}
+			return await AddInquiryFromCart(languageId, customerId, contactId, cartId);
+		}
 
+		/// <summary>
+		/// The inquiry from the cart through the ERP API, once the licence allows it (AddInquiry
+		/// checks it before).
+		/// </summary>
+		internal async Task<RepositoryGenericResponse> AddInquiryFromCart(byte languageId, int customerId, int contactId, byte cartId)
+		{
 			var inquiryHolder = await Manager.Connection.GetCartElements(customerId, contactId, cartId, IdentityService.GetIdentity().CustomerGroupId, 600);
 
 			List<dynamic> elements = new List<dynamic>();

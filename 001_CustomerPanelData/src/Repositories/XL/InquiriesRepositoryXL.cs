@@ -42,6 +42,14 @@ namespace CustomerPanel.Data.Repositories.XL
                 Logger.Log(demoResourse, true);
                 return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.Error, new Failure<ErrorMessage>(new ErrorMessage(demoResourse, true)));
             }
+            return await AddInquiryFromCart(languageId, customerId, contactId, cartId);
+        }
+
+        /// <summary>
+        /// The inquiry from the cart, once the licence allows it (AddInquiry checks it before).
+        /// </summary>
+        internal async Task<RepositoryGenericResponse> AddInquiryFromCart(byte languageId, int customerId, int contactId, byte cartId)
+        {
             try
             {
                 int? erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
