@@ -32,7 +32,7 @@ namespace ErpDatabase
                 .Where(d => Date(d["Date"]) >= dateFrom.Date && Date(d["Date"]) < dateTo.Date.AddDays(1))
                 .SelectMany(d => Lines(d).Select(l => PurchaseLineRow(d, l)))
                 .Where(l => found.Count == 0 || found.Contains(Int(l["Id"]))).ToList();
-            if (showCode == false)
+            if (!(showCode ?? Bool(_data.Table("globalConfiguration").First()["ShowCode"])))
                 lines.ForEach(l => l.Remove("Code"));
             return ErpResult.Sets(Page(lines, skip, take), new[] { Row("Number", lines.Count) });
         }

@@ -27,7 +27,7 @@ namespace ErpDatabase
             var orders = _data.Table("documents").Where(d => Same(d["Kind"], "order") && Int(d["Id"]) == Int(Field(package, "OrderId")))
                 .Select(d => Row("Id", d["Id"], "Number", d["Number"], "Date", Date(d["Date"])));
             var lines = Page(Lines(package).Select(l => LineRow(package, l)), skip, take).ToList();
-            if (showCode == false)
+            if (!(showCode ?? Bool(_data.Table("globalConfiguration").First()["ShowCode"])))
                 lines.ForEach(l => l.Remove("Code"));
             return ErpResult.Sets(new[] { PackageRow(package, languageId) }, orders, Attributes(package), null, lines);
         }

@@ -37,11 +37,11 @@ namespace CustomerPanel.Data.Repositories.Altum
                     return new { Result = new EmptyResult(), Hasmore = false };
             }
 
-            var settings = await GetConfiguration();
+            // The display settings (ShowImages, ShowCode) are the procedure's own here, as in the
+            // other Altum document queries.
             Results<dynamic, dynamic> articles = await Manager.Connection.GetArticlesComplaintList(found, customerId, documentId, dateFrom.Date, dateTo.Date, skip, take,
                 Infrastructure.Languages.Concrete.ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId),
-                settings["ShowImages"] == null ? (bool?)null : Convert.ToBoolean(settings["ShowImages"]),
-                settings["ShowCode"] == null ? (bool?)null : Convert.ToBoolean(settings["ShowCode"]), 600);
+                commandTimeout: 600);
             var more = articles.Set1.Count > take;
             if (more)
                 articles.Set1.RemoveAt(take);
