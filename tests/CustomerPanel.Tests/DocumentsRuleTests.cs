@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Security.Principal;
+using System.Threading.Tasks;
+using System.Web;
+using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Generic.Const;
+using CustomerPanel.Data.Repositories.Altum;
+using CustomerPanel.Data.Repositories.XL;
+using CustomerPanel.Security;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CustomerPanel.Tests
+{
+    public class DocumentsRuleTests
+    {
+        /// <summary>A connection manager over a fresh copy of the seed, with the cart rows (JSON objects) added to
+        /// its tables "carts" and "cartItems".</summary>
+        internal static ErpDatabase.ErpConnectionManager Erp(string cart = null, params string[] cartItems)
+        {
+            var seed = JObject.Parse(File.ReadAllText(ErpDatabase.ErpConnectionManager.DefaultSeedPath()));
+            if (cart != null)
+                ((JArray)seed["carts"]).Add(JObject.Parse(cart));
+            foreach (var item in cartItems)
+                ((JArray)seed["cartItems"]).Add(JObject.Parse(item));
+            var path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, seed.ToString());
+            return new ErpDatabase.ErpConnectionManager(path);
+        }
+
+        /// <summary>JAN (contact 1) of DEMO (customer 1) in company group 1 is the signed-in user.</summary>
+        internal static void SignIn()
+        {
+            var identity = (CpIdentity)FormatterServices.GetUninitializedObject(typeof(CpIdentity));
+            identity.Identity = new GenericIdentity("DEMO|JAN", "Forms");
+            identity.CustomerId = 1;
+            identity.ContactId = 1;
+            identity.CustomerGroupId = 1;
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter())) { User = new CpPrincipal(identity) };
+        }
+
+        [Theory]
+        [InlineData(-1, "2026-01-01", "2026-12-31", new[] { 102, 5, 6, 101 })]
+        [InlineData(1, "2026-01-01", "2026-12-31", new[] { 102, 5 })]
+        [InlineData(-1, "2026-09-01", "2026-11-10", new[] { 5, 6 })]
+        [InlineData(3, "2026-09-01", "2026-12-31", new int[0])]
+        public async Task QuotesAreFilteredByStateAndDays(int stateId, string dateFrom, string dateTo, int[] quotes)
+        {
+            var list = await new QuotesRepositoryXL(Erp(), null).GetQuoteList(1, 1, 1, "", stateId, false, DateTime.Parse(dateFrom), DateTime.Parse(dateTo), 0, 20, false, false, false);
+            Assert.Equal(quotes, JToken.FromObject(list).SelectTokens("State.Set1[*].Id").Select(i => (int)i));
+        }
+
+        [Theory]
+        [InlineData(5, 2, null, true, 2)]
+        [InlineData(5, 3, (short)1, true, 3)]
+        [InlineData(5, 3, null, false, 1)]
+        [InlineData(5, 3, (short)9, false, 1)]
+        [InlineData(5, 1, null, false, 1)]
+        [InlineData(6, 3, (short)1, false, 2)]
+        [InlineData(103, 2, null, false, 1)]
+        public async Task OnlyAWaitingQuoteOfTheCustomerIsAcceptedOrRejectedWithAReason(int quoteId, short stateId, short? reasonId, bool saved, int state)
+        {
+            var erp = Erp();
+            Assert.Equal(saved, await new QuotesRepositoryXL(erp, null).UpdateQuoteState(1, quoteId, "N-1", stateId, reasonId));
+            var customer = quoteId == 103 ? 2 : 1;
+            var list = await new QuotesRepositoryXL(erp, null).GetQuoteList(1, customer, 1, "", -1, false, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31), 0, 20, false, false, false);
+            Assert.Equal(state, (int)JToken.FromObject(list).SelectToken("State.Set1[?(@.Id == " + quoteId + ")].StateId"));
+        }
+
+        [Theory]
+        [InlineData(106, (short)1, 2, 1, 1, true)]
+        [InlineData(106, (short)1, 2, 2, 1, false)]
+        [InlineData(106, (short)1, 3, 1, 1, false)]
+        [InlineData(109, (short)1, 1, 1, 1, false)]
+        [InlineData(106, (short)1, 2, 1, 7, false)]
+        public async Task AComplaintIsAboutAnArticleTheCustomerBought(int documentId, short no, int articleId, decimal quantity, int request, bool added)
+        {
+            var complaints = new ComplaintsRepositoryAltum(Erp(), null);
+            var number = (await complaints.AddComplaint(1, 1, "", "", 2033, documentId, no, quantity, "", request, "", articleId)).Set1.Cast<string>().FirstOrDefault();
+            JToken list = JToken.FromObject((object)await complaints.GetComplaintList(1, 1, 1, "", 1, DateTime.Today, DateTime.Today, 0, 20, false, false, false));
+            Assert.Equal(added ? new[] { number } : new string[0], list.SelectTokens("Complaints.Set1[*].Number").Select(n => (string)n));
+        }
+    }
+
+    /// <summary>Alone: the Altum API stand-in works on the data of the connection manager made last.</summary>
+    [Collection("Altum API")]
+    public class AltumInquiryRuleTests
+    {
+
+        [ErpFact("GetCartElements", "GetAttributesToFill", "CloseDocument")]
+        public async Task AltumMakesAnInquiryOfTheCartThroughItsApi()
+        {
+            var erp = DocumentsRuleTests.Erp("{\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"SourceNumber\":\"ZAP-7\",\"Description\":\"Pilne\"}",
+                "{\"ItemId\":1,\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"ArticleId\":3,\"UnitNo\":1,\"Quantity\":2,\"Price\":185.0,\"WarehouseId\":1}");
+            DocumentsRuleTests.SignIn();
+            var repository = new InquiriesRepositoryAltum(erp, null, null);
+            var added = await repository.AddInquiryFromCart(1, 1, 1, 2);
+            Assert.Equal(GenericResponseStatus.Success, added.Status);
+            JToken list = JToken.FromObject((object)await repository.GetInquiryList(1, 1, 1, "", 1, DateTime.Today, DateTime.Today, 0, 20, false, false, false));
+            Assert.Equal(((object[])added.ResponseContent)[0], (string)list.SelectToken("data.Set1[0].Number"));
+            Assert.Equal("ZAP-7", (string)list.SelectToken("data.Set1[0].SourceNumber"));
+            Assert.Equal(2 * 185m, (decimal)list.SelectToken("data.Set1[0].NetValue"));
+        }
+    }
+
+    [CollectionDefinition("Altum API", DisableParallelization = true)]
+    public class AltumApiCollection { }
+
+    /// <summary>A test that needs ERP procedures written elsewhere (the carts and orders ones): skipped while the
+    /// ERP database stand-in lacks one of them.</summary>
+    public class ErpFactAttribute : FactAttribute
+    {
+        public ErpFactAttribute(params string[] procedures)
+        {
+            var missing = procedures.Where(p => typeof(ErpDatabase.ErpProcedures).GetMethod(p) == null).ToList();
+            if (missing.Count > 0)
+                Skip = "The ERP database stand-in has no " + string.Join(", ", missing) + ".";
+        }
+    }
+}
