@@ -58,7 +58,7 @@ namespace ErpDatabase
         public ErpResult AddInquiry(int customerId, int contactId, byte cartId, string number, string description, string sysCurrency)
         {
             var customer = Customers().First(c => Int(c["CustomerId"]) == customerId);
-            var items = CartItemsOf(customerId, contactId, cartId);
+            var items = InquiryCartItems(customerId, contactId, cartId);
             var inquiry = NewDocument("inquiry", customerId, contactId, GroupIds(customer).FirstOrDefault(), items.Select((item, index) => Row(
                 "No", index + 1, "ArticleId", item["ArticleId"], "UnitNo", item["UnitNo"] ?? 0, "Quantity", item["Quantity"], "Price", Field(item, "Price") ?? 0)));
             inquiry["SourceNumber"] = number;
@@ -93,7 +93,7 @@ namespace ErpDatabase
             return row;
         }
 
-        private List<Dictionary<string, object>> CartItemsOf(int customerId, int contactId, byte cartId)
+        private List<Dictionary<string, object>> InquiryCartItems(int customerId, int contactId, byte cartId)
         {
             return _data.Table("cartItems").Where(i => Int(i["CustomerId"]) == customerId && Int(i["ContactId"]) == contactId && Int(i["CartId"]) == cartId).ToList();
         }

@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Web;
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Generic.Const;
 using CustomerPanel.Data.Repositories.Altum;
 using CustomerPanel.Data.Repositories.XL;
@@ -29,6 +33,19 @@ namespace CustomerPanel.Tests
             var path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(path, seed.ToString());
             return new ErpDatabase.ErpConnectionManager(path);
+        }
+
+        /// <summary>Under Mono a request context makes the settings those of a web site, which the test process has
+        /// not: a site in the temporary folder, its ERP flavour (ApplicationId) given here; null removes it.</summary>
+        internal static void Flavour(int? applicationId)
+        {
+            AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            var settings = ConfigurationManager.AppSettings;
+            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
+            settings.Remove("ApplicationId");
+            if (applicationId.HasValue)
+                settings["ApplicationId"] = applicationId.ToString();
         }
 
         /// <summary>JAN (contact 1) of DEMO (customer 1) in company group 1 is the signed-in user.</summary>
@@ -85,19 +102,44 @@ namespace CustomerPanel.Tests
         }
     }
 
-    /// <summary>Alone: the Altum API stand-in works on the data of the connection manager made last.</summary>
-    [Collection("Altum API")]
-    public class AltumInquiryRuleTests
+    /// <summary>Alone: the settings, the configuration holder and the Altum API stand-in are shared by the process.</summary>
+    [Collection("Inquiries from carts")]
+    public class InquiryFromCartRuleTests
     {
+        private const string Cart = "{\"HeaderId\":1,\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"WarehouseId\":1,\"PaymentFormId\":null,\"PaymentDate\":null,\"DeliveryMethodId\":null,"
+            + "\"AddressId\":null,\"Description\":\"Pilne\",\"SourceNumber\":\"ZAP-7\",\"ReceiptDate\":null,\"CompletionEntirely\":false}";
+        private const string CartItem = "{\"ItemId\":1,\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"ArticleId\":3,\"UnitNo\":1,\"Quantity\":2,\"Price\":185.0,\"WarehouseId\":1,"
+            + "\"Features\":\"\",\"Description\":\"\",\"FromQuote\":null}";
+
+        [ErpFact("GetCartDetails", "CheckPermissionToAddArticlesToCart", "GetParametersToEmail")]
+        public async Task XlMakesAnInquiryOfTheCart()
+        {
+            var erp = DocumentsRuleTests.Erp(Cart, CartItem);
+            DocumentsRuleTests.Flavour(0);
+            DocumentsRuleTests.SignIn();
+            var configurations = new ConfigurationRepositoryXL(erp);
+            ConfigurationHolder.SetGlobalConfiguration(await configurations.GetGlobalConfiguration());
+            // No mail server is configured: the inquiry is made and no mail is sent (the answer is then null).
+            ConfigurationHolder.SetEmailConfiguration(null);
+            var provider = new ConfigurationProviderXL(new ConfigurationSetter(configurations));
+            var repository = new InquiriesRepositoryXL(erp, new CartRepositoryXL(erp, provider, null), provider);
+            await repository.AddInquiryFromCart(1, 1, 1, 2);
+            DocumentsRuleTests.Flavour(null);
+            JToken list = JToken.FromObject((object)await repository.GetInquiryList(1, 1, 1, "", 1, DateTime.Today, DateTime.Today, 0, 20, false, false, false));
+            Assert.Equal(2 * 185m, (decimal)list.SelectToken("list.Set1[0].NetValue"));
+            Assert.Contains("[KLU-13]", (string)list.SelectToken("list.Set1[0].Description"));
+        }
+
 
         [ErpFact("GetCartElements", "GetAttributesToFill", "CloseDocument")]
         public async Task AltumMakesAnInquiryOfTheCartThroughItsApi()
         {
-            var erp = DocumentsRuleTests.Erp("{\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"SourceNumber\":\"ZAP-7\",\"Description\":\"Pilne\"}",
-                "{\"ItemId\":1,\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"ArticleId\":3,\"UnitNo\":1,\"Quantity\":2,\"Price\":185.0,\"WarehouseId\":1}");
+            var erp = DocumentsRuleTests.Erp(Cart, CartItem);
+            DocumentsRuleTests.Flavour(1);
             DocumentsRuleTests.SignIn();
             var repository = new InquiriesRepositoryAltum(erp, null, null);
             var added = await repository.AddInquiryFromCart(1, 1, 1, 2);
+            DocumentsRuleTests.Flavour(null);
             Assert.Equal(GenericResponseStatus.Success, added.Status);
             JToken list = JToken.FromObject((object)await repository.GetInquiryList(1, 1, 1, "", 1, DateTime.Today, DateTime.Today, 0, 20, false, false, false));
             Assert.Equal(((object[])added.ResponseContent)[0], (string)list.SelectToken("data.Set1[0].Number"));
@@ -106,8 +148,8 @@ namespace CustomerPanel.Tests
         }
     }
 
-    [CollectionDefinition("Altum API", DisableParallelization = true)]
-    public class AltumApiCollection { }
+    [CollectionDefinition("Inquiries from carts", DisableParallelization = true)]
+    public class InquiriesFromCartsCollection { }
 
     /// <summary>A test that needs ERP procedures written elsewhere (the carts and orders ones): skipped while the
     /// ERP database stand-in lacks one of them.</summary>
