@@ -58,7 +58,7 @@ namespace ErpDatabase
             return ErpResult.Sets(new[] { ComplaintRow(complaint, languageId) }, ComplaintSources(complaint), null,
                 lines.Select(l => LineRow(complaint, l)),
                 lines.Select(l => Row("Id", l["No"], "ArticleId", l["ArticleId"], "Quantity", Dec(l["Quantity"]), "Reason", Field(l, "Reason"),
-                    "Request", DictionaryName(_data.Table("dictionaryCategories").FirstOrDefault(d => Int(d["DictionaryId"]) == 2 && Int(d["Id"]) == Int(Field(l, "RequestId")))
+                    "Request", DictionaryName(_data.Table("dictionaryCategories").FirstOrDefault(d => Int(d["DictionaryId"]) == CustomerPanel.Data.Helpers.Dictionary.RequestCompleint && Int(d["Id"]) == Int(Field(l, "RequestId")))
                         ?? Row("Names", new Dictionary<string, object>()), languageId), "AdditionalInformation", Field(l, "AdditionalInformation"))),
                 lines.SelectMany(l => ((Field(l, "Operations") as IEnumerable<object>) ?? new object[0]).Cast<Dictionary<string, object>>().Select(o => Row("Id", l["No"],
                     "OperationId", o["OperationId"], "Date", Date(o["Date"]), "State", o["State"], "Name", o["Name"], "Description", Field(o, "Description")))));
@@ -81,7 +81,7 @@ namespace ErpDatabase
         {
             var line = sourceDocumentId.HasValue ? PurchaseLine(customerId, sourceDocumentId.Value, sourceDocumentNo ?? 0) : null;
             if (quantity <= 0 || (sourceDocumentId.HasValue && (line == null || Int(line["Id"]) != articleId || Dec(line["Quantity"]) < quantity))
-                || !_data.Table("dictionaryCategories").Any(d => Int(d["DictionaryId"]) == 2 && Int(d["Id"]) == request))
+                || !_data.Table("dictionaryCategories").Any(d => Int(d["DictionaryId"]) == CustomerPanel.Data.Helpers.Dictionary.RequestCompleint && Int(d["Id"]) == request))
                 return ErpResult.Sets(new Dictionary<string, object>[0]);
             var customer = Customers().First(c => Int(c["CustomerId"]) == customerId);
             var complaint = NewDocument("complaint", customerId, contactId, GroupIds(customer).FirstOrDefault(), new[] { Row("No", 1, "ArticleId", articleId,

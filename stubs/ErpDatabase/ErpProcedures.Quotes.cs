@@ -62,7 +62,7 @@ namespace ErpDatabase
                 || !_data.Table("documentStates").Any(s => Int(Field(s, "DocumentType")) == DocumentType("quote") && Int(s["Id"]) == stateId))
                 return false;
             var rejected = stateId == QuoteRejected;
-            if (rejected && !_data.Table("dictionaryCategories").Any(d => Int(d["DictionaryId"]) == 1 && Int(d["Id"]) == reasonForRejectionId))
+            if (rejected && !_data.Table("dictionaryCategories").Any(d => Int(d["DictionaryId"]) == CustomerPanel.Data.Helpers.Dictionary.FiascoCodes && Int(d["Id"]) == reasonForRejectionId))
                 return false;
             quote["State"] = (int)stateId;
             quote["SourceNumber"] = sourceNumber;
