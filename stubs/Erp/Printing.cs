@@ -41,7 +41,6 @@ namespace Erp
             _syncRoot = syncRoot;
             Locator.Register<ISalesOrderService>(new SalesOrderService());
             Locator.Register<ISalesQuotationsService>(new SalesQuotationsService());
-            Locator.Register<IRequestsForSalesService>(new RequestsForSalesService());
             Locator.Register<ISalesComplaintsService>(new SalesComplaintsService());
             Locator.Register<IPrintingService>(new PrintingService());
         }

@@ -178,18 +178,6 @@ namespace ErpDatabase
             return ErpResult.Sets(rows, attributes);
         }
 
-        /// <summary>Sets the state (and the customer's reference number) of the customer's quote.</summary>
-        public bool UpdateQuoteState(int customerId, int quoteId, string sourceNumber, short stateId, short? reasonForRejectionId)
-        {
-            var quote = _data.Table("documents").FirstOrDefault(d => Int(d["Id"]) == quoteId && Int(d["CustomerId"]) == customerId && Same(d["Kind"], "quote"));
-            if (quote == null)
-                return false;
-            quote["State"] = (int)stateId;
-            quote["SourceNumber"] = sourceNumber;
-            quote["ReasonForRejectionId"] = reasonForRejectionId;
-            return true;
-        }
-
         #endregion
 
         #region Carts: import
@@ -502,7 +490,10 @@ namespace ErpDatabase
             var units = items.Select(i => CartArticle(i["ArticleId"])).Distinct()
                 .SelectMany(a => ((IEnumerable)a["Units"]).Cast<Dictionary<string, object>>().Select(u => Row("ArticleId", a["Id"], "No", u["No"], "Name", u["Name"]))).ToList();
             var none = new Dictionary<string, object>[0];
-            return ErpResult.Sets(lines, header, none, none, totals, units, none, none);
+            // The third set: the cart's source number and description for an inquiry (SI).
+            var inquiry = cart == null ? none : new[] { Row("SourceNumberSI", (cart.ContainsKey("SourceNumber") ? cart["SourceNumber"] : null) ?? string.Empty,
+                "DescriptionSI", (cart.ContainsKey("Description") ? cart["Description"] : null) ?? string.Empty) };
+            return ErpResult.Sets(lines, header, inquiry, none, totals, units, none, none);
         }
 
         private Dictionary<string, object> CartAttribute(int headerId, int documentTypeId, int itemId, int attributeClassId)

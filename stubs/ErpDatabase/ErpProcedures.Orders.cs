@@ -57,15 +57,6 @@ namespace ErpDatabase
             return ErpResult.Sets(details, none, taxes, new[] { header }, lines, none, none, none);
         }
 
-        /// <summary>The states of a document type (XL or Altum number) with their names in the language.</summary>
-        public ErpResult GetStates(byte languageId, int documentTypeId, bool? getDescription)
-        {
-            var type = CartDocumentKind(documentTypeId) == "order" ? 960 : documentTypeId;
-            return ErpResult.Sets(_data.Table("documentFilterStates").Where(s => Int(s["DocumentType"]) == type && Int(s["DFV_Id"]) > 0)
-                .Select(s => Row("Id", s["DFV_Id"], "Name", GetResource(languageId, (string)s["DFV_ResourceKey"]),
-                    "Description", getDescription == true ? GetResource(languageId, (string)s["DFV_ResourceKey"]) : null)).ToList());
-        }
-
         #endregion
 
         #region Orders: confirm, close, remove

@@ -74,40 +74,6 @@ namespace Erp
         public SalesComplaintsService() : base(80) { }
     }
 
-    internal class RequestsForSalesService : IRequestsForSalesService
-    {
-        public int DocuemntTypeId { get { return 54; } }
-
-        /// <summary>The request for sales (inquiry); B2NotFoundException when there is none.</summary>
-        public RequestForSales GetDetails(int documentId)
-        {
-            var document = Store.Document(Store.Kind(DocuemntTypeId), documentId);
-            if (document == null)
-                throw new B2NotFoundException("No request for sales " + documentId);
-            return new RequestForSales
-            {
-                Id = documentId, DocumentTypeId = DocuemntTypeId, Numerator = new Numerator { Text = (string)document["Number"] },
-                PuchaserId = Convert.ToInt32(document["CustomerId"]), DocumentDate = Convert.ToDateTime(document["Date"])
-            };
-        }
-
-        public RequestForSales CreateEmptyDocument() { throw new NotImplementedException(); }
-
-        public RequestForSalesElement CreateEmptyElement(RequestForSales document, int articleId, int priceTypeId) { throw new NotImplementedException(); }
-
-        public void ChangeElementUnit(RequestForSales document, RequestForSalesElement element, int unitId) { throw new NotImplementedException(); }
-
-        public void ChangeElementQuantity(RequestForSales document, RequestForSalesElement element, decimal quantity) { throw new NotImplementedException(); }
-
-        public void UpdateElement(RequestForSales document, RequestForSalesElement element) { throw new NotImplementedException(); }
-
-        public void SaveToBuffer(RequestForSales document) { throw new NotImplementedException(); }
-
-        public void DeleteNewDocument(RequestForSales document) { throw new NotImplementedException(); }
-
-        public void DeleteDocument(int documentId) { throw new NotImplementedException(); }
-    }
-
     internal class PrintingService : IPrintingService
     {
         /// <summary>Prints each document of the printout to the file the callback names.</summary>
