@@ -405,9 +405,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 			var newDocumentCompanyUnitId = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600);
 			using (var companyScope = new PermissionScope(newDocumentCompanyUnitId))
 			{
-				// Under Mono's ASP.NET an action that truly goes asynchronous sends an empty reply, so the
-				// removal runs on the request's thread.
-				var result = await Task.FromResult(Remove(inquiryId));
+				var result = await Task.Run(() => Remove(inquiryId));
 				_isBusy = false;
 				return result;
 			}
