@@ -13,6 +13,7 @@ using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Generic.Const;
 using CustomerPanel.Data.Repositories.Altum;
 using CustomerPanel.Data.Repositories.XL;
+using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Security;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -57,6 +58,7 @@ namespace CustomerPanel.Tests
             identity.ContactId = 1;
             identity.CustomerGroupId = 1;
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter())) { User = new CpPrincipal(identity) };
+            ActiveLanguagesHolder.SetActiveLanguages(null);
         }
 
         [Theory]
@@ -111,7 +113,7 @@ namespace CustomerPanel.Tests
         private const string CartItem = "{\"ItemId\":1,\"CustomerId\":1,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":2,\"ArticleId\":3,\"UnitNo\":1,\"Quantity\":2,\"Price\":185.0,\"WarehouseId\":1,"
             + "\"Features\":\"\",\"Description\":\"\",\"FromQuote\":null}";
 
-        [ErpFact("GetCartDetails", "CheckPermissionToAddArticlesToCart", "GetParametersToEmail")]
+        [Fact]
         public async Task XlMakesAnInquiryOfTheCart()
         {
             var erp = DocumentsRuleTests.Erp(Cart, CartItem);
@@ -130,8 +132,7 @@ namespace CustomerPanel.Tests
             Assert.Contains("[KLU-13]", (string)list.SelectToken("list.Set1[0].Description"));
         }
 
-
-        [ErpFact("GetCartElements", "GetAttributesToFill", "CloseDocument")]
+        [Fact]
         public async Task AltumMakesAnInquiryOfTheCartThroughItsApi()
         {
             var erp = DocumentsRuleTests.Erp(Cart, CartItem);
@@ -150,16 +151,4 @@ namespace CustomerPanel.Tests
 
     [CollectionDefinition("Inquiries from carts", DisableParallelization = true)]
     public class InquiriesFromCartsCollection { }
-
-    /// <summary>A test that needs ERP procedures written elsewhere (the carts and orders ones): skipped while the
-    /// ERP database stand-in lacks one of them.</summary>
-    public class ErpFactAttribute : FactAttribute
-    {
-        public ErpFactAttribute(params string[] procedures)
-        {
-            var missing = procedures.Where(p => typeof(ErpDatabase.ErpProcedures).GetMethod(p) == null).ToList();
-            if (missing.Count > 0)
-                Skip = "The ERP database stand-in has no " + string.Join(", ", missing) + ".";
-        }
-    }
 }
