@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Comarch.B2.Common;
+using Comarch.B2.Core.Interfaces.Presentation;
 using Comarch.B2.Sales.Interfaces.Presentation;
 
 namespace Erp
@@ -17,7 +18,8 @@ namespace Erp
         private static readonly Dictionary<string, Database> Databases = new Dictionary<string, Database>(StringComparer.OrdinalIgnoreCase);
         private static Database _last;
 
-        /// <summary>Registers the tables of a database (table name to rows) and the lock its users take.</summary>
+        /// <summary>Registers the tables of a database (table name to rows) and the lock its users take; the Altum
+        /// services, which work on the database registered last, are registered with the service locator.</summary>
         public static void Register(string name, object syncRoot, Func<string, List<Dictionary<string, object>>> table)
         {
             lock (Databases)
@@ -27,6 +29,19 @@ namespace Erp
                     Databases[name] = database = new Database(name, syncRoot, table);
                 _last = database;
             }
+            var requests = new RequestsForSalesService();
+            Locator.Register<ISalesOrderService>(new SalesOrderService());
+            Locator.Register<ISalesQuotationsService>(new SalesQuotationsService());
+            Locator.Register<ISalesComplaintsService>(new SalesComplaintsService());
+            Locator.Register<IPrintingService>(new PrintingService());
+            Locator.Register<IRequestsForSalesService>(requests);
+            Locator.Register<INumeratorService>(requests);
+            Locator.Register<IAttributesService>(requests);
+            Locator.Register<ICustomerService>(new CustomerDataService());
+            Locator.Register<IDocumentCustomerAddressService>(new CustomerDataService());
+            Locator.Register<ISeriesService>(new CustomerDataService());
+            Locator.Register<ICompanyUnitService>(new CustomerDataService());
+            Locator.Register<IPermissionService>(new CustomerDataService());
         }
 
         /// <summary>The database of this name, or null.</summary>

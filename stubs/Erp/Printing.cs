@@ -1,5 +1,5 @@
 // Stand-in for the ERP itself behind its APIs: the ERP data that the XL API and the Altum API read (the tables of the
-// ERP database stand-in, which attaches them when it loads them) and the ERP's print renderer, which writes a document
+// ERP database stand-in, registered in ErpStore when it loads them) and the ERP's print renderer, which writes a document
 // of that data as a plain one-page PDF (number, date, customer, lines, total).
 using System;
 using System.Collections;
@@ -8,16 +8,20 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Comarch.B2.Common;
-using Comarch.B2.Core.Interfaces.Presentation;
-using Comarch.B2.Sales.Interfaces.Presentation;
 
 namespace Erp
 {
     public static class Store
     {
-        private static Func<string, IEnumerable<IDictionary<string, object>>> _table = name => Enumerable.Empty<IDictionary<string, object>>();
-        private static object _syncRoot = new object();
+        private static object SyncRoot
+        {
+            get { return ErpStore.Last.SyncRoot; }
+        }
+
+        private static IEnumerable<IDictionary<string, object>> Table(string name)
+        {
+            return ErpStore.Last.Table(name);
+        }
 
         /// <summary>The kind of document (seed "documents") an ERP document type stands for: the XL types (the order
         /// 960 and its print type 9472, the quote 8960, the inquiry 11008, the complaint 3584) and the Altum types (13,
@@ -34,21 +38,10 @@ namespace Erp
             }
         }
 
-        /// <summary>Gives the APIs the ERP's tables and registers the Altum services that read them.</summary>
-        public static void Attach(Func<string, IEnumerable<IDictionary<string, object>>> table, object syncRoot)
-        {
-            _table = table;
-            _syncRoot = syncRoot;
-            Locator.Register<ISalesOrderService>(new SalesOrderService());
-            Locator.Register<ISalesQuotationsService>(new SalesQuotationsService());
-            Locator.Register<ISalesComplaintsService>(new SalesComplaintsService());
-            Locator.Register<IPrintingService>(new PrintingService());
-        }
-
         /// <summary>A copy of the document of that kind and id, or null.</summary>
         public static IDictionary<string, object> Document(string kind, int id)
         {
-            lock (_syncRoot)
+            lock (SyncRoot)
             {
                 var document = Find(kind, id);
                 return document == null ? null : new Dictionary<string, object>(document);
@@ -58,14 +51,14 @@ namespace Erp
         /// <summary>The ERP's operators (Ident, Password).</summary>
         public static IList<IDictionary<string, object>> Operators()
         {
-            lock (_syncRoot)
-                return _table("operators").Select(o => (IDictionary<string, object>)new Dictionary<string, object>(o)).ToList();
+            lock (SyncRoot)
+                return Table("operators").Select(o => (IDictionary<string, object>)new Dictionary<string, object>(o)).ToList();
         }
 
         /// <summary>Writes the document of that kind and id as a one-page PDF; false when there is no such document.</summary>
         public static bool Print(string kind, int id, string path)
         {
-            lock (_syncRoot)
+            lock (SyncRoot)
             {
                 var document = Find(kind, id);
                 if (document == null)
@@ -97,12 +90,12 @@ namespace Erp
 
         private static IDictionary<string, object> Find(string kind, int id)
         {
-            return _table("documents").FirstOrDefault(d => Equals(d["Kind"], kind) && Convert.ToInt32(d["Id"]) == id);
+            return Table("documents").FirstOrDefault(d => Equals(d["Kind"], kind) && Convert.ToInt32(d["Id"]) == id);
         }
 
         private static IDictionary<string, object> Row(string table, string key, object value)
         {
-            return _table(table).FirstOrDefault(r => Convert.ToInt32(r[key]) == Convert.ToInt32(value));
+            return Table(table).FirstOrDefault(r => Convert.ToInt32(r[key]) == Convert.ToInt32(value));
         }
 
         /// <summary>A PDF of one A4 page with the lines in Helvetica (letters outside Latin-1 lose their marks).</summary>

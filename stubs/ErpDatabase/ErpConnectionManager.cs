@@ -26,9 +26,7 @@ namespace ErpDatabase
             var path = Path.GetFullPath(seedPath);
             _data = Databases.GetOrAdd(path, p => new Lazy<ErpData>(() => new ErpData(p))).Value;
             // The ERP's APIs (stubs/Erp) read the same data.
-            Erp.Store.Attach(_data.Table, _data.SyncRoot);
             Erp.ErpStore.Register(path, _data.SyncRoot, _data.Table);
-            Comarch.B2.Common.ErpTables.Use(_data.Table, _data.SyncRoot);
         }
 
         public ISqlRepository Connection
