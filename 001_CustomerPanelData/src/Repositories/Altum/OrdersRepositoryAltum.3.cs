@@ -74,7 +74,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 }
                 // Only precisions 1 to 4 are reformatted; any other value leaves Price as the raw
                 // database value, not a string.
-                switch (Convert.ToInt16(records["Precision"]))
+                switch ((short)Convert.ToInt16(records["Precision"]))
                 {
                     case 1:
                         // The invariant "." is swapped for the current culture's separator so

@@ -65,7 +65,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
                 // Only precisions 1 to 4 are handled; any other value leaves Price exactly as the
                 // database returned it, unformatted.
-                switch (Convert.ToInt16(item["Precision"]))
+                switch ((short)Convert.ToInt16(item["Precision"]))
                 {
                     case 1:
                         // The invariant "." is swapped for the current culture's separator before
@@ -100,7 +100,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                     // amounts can lose digits.
                     var stockLevel = Convert.ToDouble(item["StockLevel"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
 
-                    switch (Convert.ToInt16(item["UnitPrecision"]))
+                    switch ((short)Convert.ToInt16(item["UnitPrecision"]))
                     {
                         // Precision 0 rounds down: 7.9 becomes "7". Values outside 0 to 4 keep the
                         // raw stock value.
