@@ -119,7 +119,7 @@ namespace ErpDatabase
             var items = CartItemsOf(cart);
             if (items.Count == 0)
                 return ErpResult.Sets(none, none, none, none);
-            var login = _data.Table("xlOperators").Select(o => Row("Operator", o["Ident"], "Password", o["Password"], "Database", Erp.ErpStore.NameOf(_data.SyncRoot), "KeyServer", o["KeyServer"])).Take(1).ToList();
+            var login = _data.Table("xlApiLogin").Select(o => Row("Operator", o["Operator"], "Password", o["Password"], "Database", Erp.ErpStore.NameOf(_data.SyncRoot), "KeyServer", o["KeyServer"])).Take(1).ToList();
             var header = Row("CartId", (int)cartId, "CustomerAddressGIDFirm", 0, "GeneralCustomerId", customerId, "CustomerPayerType", 32, "CustomerPayerId", customerId,
                 "AddressType", 864, "AddressId", Int(cart["AddressId"]), "Description", cart["Description"] ?? string.Empty,
                 "DeliveryMethod", _data.Table("deliveryMethods").Where(d => Int(d["Id"]) == Int(cart["DeliveryMethodId"])).Select(d => (string)d["Name"]).FirstOrDefault() ?? string.Empty,

@@ -1,5 +1,5 @@
 // Stand-in for the ERP's SQL database (the CustomerPanel schema), in memory: the procedure of the print parameters.
-// Tables: printConfiguration (the XL API operator the panel prints as, its password stored encoded as the ERP stores
+// Tables: xlApiLogin (the XL API operator the panel works as, its password stored encoded as the ERP stores
 // it, the database and the key server) and documents (their kind by the ERP's document type, Erp.Store.Kind).
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +18,7 @@ namespace ErpDatabase
             var document = _data.Table("documents").FirstOrDefault(d => Same(d["Kind"], kind) && Int(d["Id"]) == documentId && Int(d["CustomerId"]) == customerId);
             if (document == null)
                 return ErpResult.Sets(null, null);
-            var settings = _data.Table("printConfiguration").FirstOrDefault() ?? new Dictionary<string, object>();
+            var settings = _data.Table("xlApiLogin").FirstOrDefault() ?? new Dictionary<string, object>();
             return ErpResult.Sets(
                 new[] { Row("Operator", settings["Operator"], "Password", settings["Password"], "Database", settings["Database"], "KeyServer", settings["KeyServer"],
                     "DocumentId", document["Id"], "Number", document["Number"]) },

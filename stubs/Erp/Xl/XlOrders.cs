@@ -23,7 +23,8 @@ namespace cdn_api
             if (database == null)
                 return 1;
             lock (database.SyncRoot)
-                if (!database.Table("xlOperators").Any(o => string.Equals((string)o["Ident"], info.OpeIdent, StringComparison.OrdinalIgnoreCase)) || string.IsNullOrEmpty(info.OpeHaslo))
+                if (!database.Table("operators").Any(o => string.Equals((string)o["Ident"], info.OpeIdent, StringComparison.OrdinalIgnoreCase)
+                    && string.Equals((string)o["Password"], info.OpeHaslo, StringComparison.Ordinal)))
                     return 2;
             lock (Sessions)
             {
