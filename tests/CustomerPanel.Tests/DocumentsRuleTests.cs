@@ -49,18 +49,6 @@ namespace CustomerPanel.Tests
                 settings["ApplicationId"] = applicationId.ToString();
         }
 
-        /// <summary>JAN (contact 1) of DEMO (customer 1) in company group 1 is the signed-in user.</summary>
-        internal static void SignIn()
-        {
-            var identity = (CpIdentity)FormatterServices.GetUninitializedObject(typeof(CpIdentity));
-            identity.Identity = new GenericIdentity("DEMO|JAN", "Forms");
-            identity.CustomerId = 1;
-            identity.ContactId = 1;
-            identity.CustomerGroupId = 1;
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter())) { User = new CpPrincipal(identity) };
-            ActiveLanguagesHolder.SetActiveLanguages(null);
-        }
-
         [Theory]
         [InlineData(-1, "2026-01-01", "2026-12-31", new[] { 102, 5, 6, 101 })]
         [InlineData(1, "2026-01-01", "2026-12-31", new[] { 102, 5 })]
@@ -118,7 +106,7 @@ namespace CustomerPanel.Tests
         {
             var erp = DocumentsRuleTests.Erp(Cart, CartItem);
             DocumentsRuleTests.Flavour(0);
-            DocumentsRuleTests.SignIn();
+            SignedInRequest.Start();
             var configurations = new ConfigurationRepositoryXL(erp);
             ConfigurationHolder.SetGlobalConfiguration(await configurations.GetGlobalConfiguration());
             // No mail server is configured: the inquiry is made and no mail is sent (the answer is then null).
@@ -137,7 +125,7 @@ namespace CustomerPanel.Tests
         {
             var erp = DocumentsRuleTests.Erp(Cart, CartItem);
             DocumentsRuleTests.Flavour(1);
-            DocumentsRuleTests.SignIn();
+            SignedInRequest.Start();
             var repository = new InquiriesRepositoryAltum(erp, null, null);
             var added = await repository.AddInquiryFromCart(1, 1, 1, 2);
             DocumentsRuleTests.Flavour(null);

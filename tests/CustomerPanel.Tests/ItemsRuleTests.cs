@@ -32,17 +32,7 @@ namespace CustomerPanel.Tests
             File.WriteAllText(path, seed.ToString());
             var configuration = new Configuration(((JObject)seed["globalConfiguration"]).Properties()
                 .Concat(((JObject)seed["customerConfigurations"][0]).Properties()).ToDictionary(p => p.Name, p => ((JValue)p.Value).Value));
-            var identity = (CpIdentity)FormatterServices.GetUninitializedObject(typeof(CpIdentity));
-            identity.Identity = new GenericIdentity("DEMO|JAN", "Forms");
-            identity.CustomerId = 1;
-            identity.ContactId = 1;
-            identity.CustomerGroupId = 1;
-            ActiveLanguagesHolder.SetActiveLanguages(null);
-            // Under Mono the appSettings of a fake request's context are read through the web configuration, which
-            // needs the application's paths.
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter())) { User = new CpPrincipal(identity) };
+            SignedInRequest.Start();
             var erp = new ErpDatabase.ErpConnectionManager(path);
             return altum ? new ItemsRepositoryAltum(erp, configuration, null) : (ItemsRepositoryBase)new ItemsRepositoryXL(erp, configuration, null);
         }

@@ -42,21 +42,6 @@ namespace CustomerPanel.Tests
             _xlConfiguration = new ConfigurationProviderXL(setter);
         }
 
-        /// <summary>JAN of DEMO signed in on a request of this thread; the test folder is the application's folder
-        /// (without it Mono's configuration fails while a request is current).</summary>
-        private static void SignIn()
-        {
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            AppDomain.CurrentDomain.SetData(".hostingVirtualPath", "/");
-            var identity = (CpIdentity)FormatterServices.GetUninitializedObject(typeof(CpIdentity));
-            identity.Identity = new GenericIdentity("DEMO|JAN");
-            identity.CustomerId = 1;
-            identity.ContactId = 1;
-            identity.CustomerGroupId = 1;
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null)) { User = new CpPrincipal(identity) };
-        }
-
         /// <summary>Cart 1 with 2 drills (article 1) and 3 packs of 100 screws (article 4, unit 1; 300 base units).</summary>
         private static async Task FillCart(CartRepositoryBase carts, int otherArticleId = 4, short otherUnit = 1)
         {
@@ -85,7 +70,7 @@ namespace CustomerPanel.Tests
         [Fact]
         public async Task XlWritesTheOrderOfTheCartThroughTheXlApi()
         {
-            SignIn();
+            SignedInRequest.Start();
             var carts = new CartRepositoryXL(_manager, _xlConfiguration, new DiscountRepositoryXL());
             await FillCart(carts);
             var orders = new PlacingOrdersXL(_manager, carts, _xlConfiguration);
@@ -95,12 +80,12 @@ namespace CustomerPanel.Tests
         [Fact]
         public async Task AltumWritesTheOrderOfTheCart()
         {
-            SignIn();
+            SignedInRequest.Start();
             var configuration = new ConfigurationProviderAltum(new ConfigurationSetter(new ConfigurationRepositoryAltum(_manager)));
             var carts = new CartRepositoryAltum(_manager, configuration, new DiscountRepositoryAltum());
             await FillCart(carts);
             var placed = await new PlacingOrdersAltum(_manager, carts, configuration).Place(1);
-            SignIn();
+            SignedInRequest.Start();
             await AssertPlaced(placed);
         }
 
@@ -110,7 +95,7 @@ namespace CustomerPanel.Tests
         [InlineData("no stock", 0, false, true)]
         public async Task OrderPermission(string change, int forbidden, bool parametersMissing, bool stockExceeded)
         {
-            SignIn();
+            SignedInRequest.Start();
             await FillCart(new CartRepositoryXL(_manager, _xlConfiguration, new DiscountRepositoryXL()), change == "no stock" ? 5 : 4, 0);
             var erp = Erp.ErpStore.Find(Path.GetFullPath(_seed));
             if (change == "hidden")
