@@ -54,8 +54,8 @@ namespace ErpDatabase
         public ErpResult CheckUnits(int customerId, int contactId, byte cartId, int documentTypeId, int? customerGroupId)
         {
             return ErpResult.Sets(CartItemsOf(FindCart(customerId, contactId, cartId))
-                .Where(i => CartUnit(CartArticle(i["ArticleId"]), i["UnitNo"]) == null)
-                .Select(i => Row("Name", CartArticle(i["ArticleId"])["Name"])).ToList());
+                .Where(i => CartUnit(FindArticle(i["ArticleId"]), i["UnitNo"]) == null)
+                .Select(i => Row("Name", FindArticle(i["ArticleId"])["Name"])).ToList());
         }
 
         /// <summary>The cart's header (first set) and its lines (second set), as a document is made from them.</summary>
@@ -83,7 +83,7 @@ namespace ErpDatabase
             var configuration = _data.Table("customerConfigurations").FirstOrDefault(c => Int(c["CustomerId"]) == customerId);
             var calculate = (calculateDiscount ?? true) && (defaultCalculateDiscount ?? (configuration != null && Bool(configuration["CalculateDiscount"])));
             var cart = FindCart(customerId, contactId, cartId);
-            var article = articleId.HasValue ? CartArticle(articleId.Value) : null;
+            var article = articleId.HasValue ? FindArticle(articleId.Value) : null;
             var unit = article == null ? null : CartUnit(article, unitNo ?? 0);
             var price = article == null ? null : CartPrices(article).FirstOrDefault();
             return ErpResult.Sets(new[] { Row(
@@ -138,7 +138,7 @@ namespace ErpDatabase
                 throw new InvalidOperationException("There is no cart header " + headerId + ".");
             if (!CartArticleAllowed(articleId, customerId))
                 throw new InvalidOperationException("The customer may not buy the article " + articleId + ".");
-            var article = CartArticle(articleId);
+            var article = FindArticle(articleId);
             var unit = CartUnit(article, unitDefault);
             if (unit == null || quantity <= 0)
                 throw new InvalidOperationException("Wrong unit or quantity of the article " + articleId + ".");
@@ -167,7 +167,7 @@ namespace ErpDatabase
                 .Where(l => CartArticleAllowed(Int(l["ArticleId"]), customerId)).ToList();
             var rows = lines.Select(l =>
             {
-                var unit = CartUnit(CartArticle(l["ArticleId"]), l["UnitNo"]);
+                var unit = CartUnit(FindArticle(l["ArticleId"]), l["UnitNo"]);
                 return Row("Id", Int(l["ArticleId"]), "Quantity", Convert.ToDecimal(l["Quantity"]) * Int(unit["Numerator"]) / Int(unit["Denominator"]),
                     "BasePriceNo", (short)0, "FinalPrice", Convert.ToDecimal(l["Price"]), "Currency", CartCurrency, "Discount", 0m, "DiscountPromotion", 0m,
                     "DiscountCorrection", 0m, "Promotions", 0, "KgoValue", 0m, "FeatureClassId", 0, "Feature", null, "UnitNo", (short)Int(l["UnitNo"]),
@@ -195,7 +195,7 @@ namespace ErpDatabase
             {
                 var productId = Int(CartProperty(p, "ProductId"));
                 var unitName = (string)CartProperty(p, "UnitName");
-                var unit = CartArticle(productId) == null ? null : CartUnitByName(CartArticle(productId), unitName);
+                var unit = FindArticle(productId) == null ? null : CartUnitByName(FindArticle(productId), unitName);
                 return Row("ProductId", productId, "UnitName", unitName, "No", unit == null ? (object)null : Int(unit["No"]));
             }).ToList();
             var availability = (aticleIds ?? new object[0]).Cast<object>().Select(i => Int(CartProperty(i, "Value")))
@@ -208,7 +208,7 @@ namespace ErpDatabase
             return ErpResult.Sets((articleIdsWithUnitName ?? new object[0]).Cast<object>().Select(p =>
             {
                 var productId = Int(CartProperty(p, "ProductId"));
-                var unit = CartArticle(productId) == null ? null : CartUnitByName(CartArticle(productId), (string)CartProperty(p, "UnitName"));
+                var unit = FindArticle(productId) == null ? null : CartUnitByName(FindArticle(productId), (string)CartProperty(p, "UnitName"));
                 return Row("ProductId", productId, "UnitName", CartProperty(p, "UnitName"), "UnitNo", unit == null ? (object)null : Int(unit["No"]), "Warning", unit == null);
             }).ToList());
         }
@@ -226,7 +226,7 @@ namespace ErpDatabase
             if (item == null)
                 return ErpResult.Sets(new Dictionary<string, object>[0], new Dictionary<string, object>[0], new Dictionary<string, object>[0], new Dictionary<string, object>[0]);
             var priced = new Dictionary<string, object>(item, StringComparer.OrdinalIgnoreCase);
-            var unit = CartUnit(CartArticle(item["ArticleId"]), item["UnitNo"]);
+            var unit = CartUnit(FindArticle(item["ArticleId"]), item["UnitNo"]);
             if (quantity.HasValue)
                 priced["Quantity"] = CartQuantityInUnit(quantity.Value, unit);
             var line = CartLine(priced);
@@ -251,7 +251,7 @@ namespace ErpDatabase
             var cart = item == null ? null : ContactCarts(customerId, Int(item["ContactId"])).FirstOrDefault(c => Int(c["CartId"]) == Int(item["CartId"]));
             if (cart == null || quantity <= 0)
                 return ErpResult.Sets(new Dictionary<string, object>[0], new[] { Row("Exceeded", false) });
-            var unit = CartUnit(CartArticle(item["ArticleId"]), item["UnitNo"]);
+            var unit = CartUnit(FindArticle(item["ArticleId"]), item["UnitNo"]);
             item["Quantity"] = CartQuantityInUnit(quantity, unit);
             if (finalPrice.HasValue)
                 item["Price"] = finalPrice.Value;
@@ -392,14 +392,14 @@ namespace ErpDatabase
             return _data.Table("customerAddresses").Where(a => Int(a["CustomerId"]) == customerId && Same(a["Kind"], "shipping"));
         }
 
-        private Dictionary<string, object> CartArticle(object articleId)
+        private Dictionary<string, object> FindArticle(object articleId)
         {
             return _data.Table("articles").FirstOrDefault(a => Int(a["Id"]) == Int(articleId));
         }
 
         private bool CartArticleAllowed(int articleId, int customerId)
         {
-            var article = CartArticle(articleId);
+            var article = FindArticle(articleId);
             return article != null && !((IEnumerable)article["HiddenFromCustomers"] ?? new object[0]).Cast<object>().Any(c => Int(c) == customerId);
         }
 
@@ -431,7 +431,7 @@ namespace ErpDatabase
 
         private bool CartItemExceedsStock(Dictionary<string, object> cart, Dictionary<string, object> item)
         {
-            var article = CartArticle(item["ArticleId"]);
+            var article = FindArticle(item["ArticleId"]);
             var unit = CartUnit(article, item["UnitNo"]);
             return Convert.ToDecimal(item["Quantity"]) * Int(unit["Numerator"]) / Int(unit["Denominator"]) > CartStock(article, cart["WarehouseId"]);
         }
@@ -445,7 +445,7 @@ namespace ErpDatabase
         /// <summary>A line as the panel shows it: article, units, prices and values (net and gross), stock in base units.</summary>
         private Dictionary<string, object> CartLine(Dictionary<string, object> item)
         {
-            var article = CartArticle(item["ArticleId"]);
+            var article = FindArticle(item["ArticleId"]);
             var unit = CartUnit(article, item["UnitNo"]);
             var quantity = Convert.ToDecimal(item["Quantity"]);
             var price = Convert.ToDecimal(item["Price"]);
@@ -479,7 +479,7 @@ namespace ErpDatabase
         {
             var found = (ids ?? new object[0]).Cast<object>().Select(i => Int(CartProperty(i, "ResultId"))).ToList();
             var items = CartItemsOf(cart).Where(i => found.Count == 0 || found.Contains(Int(i["ArticleId"]))).ToList();
-            var lines = items.Skip(skip).Take(OrderPageSize(take)).Select((item, n) =>
+            var lines = Page(items, skip, take).Select((item, n) =>
             {
                 var line = CartLine(item);
                 line["No"] = skip + n + 1;
@@ -487,7 +487,7 @@ namespace ErpDatabase
             }).ToList();
             var header = cart == null ? new Dictionary<string, object>[0] : new[] { CartHeader(cart) };
             var totals = cart == null ? new Dictionary<string, object>[0] : new[] { CartTotals(cart) };
-            var units = items.Select(i => CartArticle(i["ArticleId"])).Distinct()
+            var units = items.Select(i => FindArticle(i["ArticleId"])).Distinct()
                 .SelectMany(a => ((IEnumerable)a["Units"]).Cast<Dictionary<string, object>>().Select(u => Row("ArticleId", a["Id"], "No", u["No"], "Name", u["Name"]))).ToList();
             var none = new Dictionary<string, object>[0];
             // The third set: the cart's source number and description for an inquiry (SI).

@@ -136,7 +136,7 @@ namespace ErpDatabase
         public ErpResult GetArticleDetails(byte languageId, int articleId, int customerId, int contactId, byte cartId, short unitNo, int? warehouseId,
             List<Feature> features, int? defaultWarehouseId)
         {
-            var article = CatalogueArticle(articleId);
+            var article = FindArticle(articleId);
             var visible = article != null && CatalogueVisible(article, customerId);
             var inPriceList = visible && CatalogueInPriceList(article, unitNo);
             var rows = new List<Dictionary<string, object>>();
@@ -166,7 +166,7 @@ namespace ErpDatabase
         /// <summary>The units of the articles.</summary>
         public ErpResult GetUnits(byte languageId, List<IntegerDatabase> articleIds)
         {
-            return ErpResult.Sets((articleIds ?? new List<IntegerDatabase>()).Select(i => CatalogueArticle(i.Value)).Where(a => a != null)
+            return ErpResult.Sets((articleIds ?? new List<IntegerDatabase>()).Select(i => FindArticle(i.Value)).Where(a => a != null)
                 .SelectMany(a => CatalogueUnits(a).Select(u => Row("ArticleId", a["Id"], "No", u["No"], "Name", u["Name"], "Numerator", u["Numerator"], "Denominator", u["Denominator"]))));
         }
 
@@ -176,7 +176,7 @@ namespace ErpDatabase
         public ErpResult GetUnitConverter(int customerId, int contactId, byte cartId, int articleId, short unitNo, List<Feature> features, int? warehouseId,
             int? defaultWarehouseId)
         {
-            var article = CatalogueArticle(articleId);
+            var article = FindArticle(articleId);
             var inPriceList = article != null && CatalogueVisible(article, customerId) && CatalogueInPriceList(article, unitNo);
             var rows = new List<Dictionary<string, object>>();
             if (article != null)
@@ -197,7 +197,7 @@ namespace ErpDatabase
         /// warehouse (0: the configured one), for the price calculation.</summary>
         public ErpResult GetStockLevelAndCurrency(int customerId, int contactId, int articleId, int warehouseId, List<Feature> features, int? defaultWarehouseId)
         {
-            var article = CatalogueArticle(articleId);
+            var article = FindArticle(articleId);
             if (article == null)
                 return ErpResult.Sets(new[] { Row("ItemExistsInCurrentPriceList", false) });
             var auxiliary = CatalogueUnits(article).FirstOrDefault(u => Int(u["No"]) > 0);
@@ -217,7 +217,7 @@ namespace ErpDatabase
         /// (all warehouses when none).</summary>
         public ErpResult GetArticlePricesAndStockLevel(int customerId, int contactId, int articleId, int? warehouseId, List<Feature> features, int customerGroupId, string unit)
         {
-            var article = CatalogueArticle(articleId);
+            var article = FindArticle(articleId);
             var unitRow = article == null ? null : CatalogueUnits(article).FirstOrDefault(u => string.IsNullOrEmpty(unit) ? Int(u["No"]) == 0 : Same(u["Name"], unit));
             if (unitRow == null)
                 return ErpResult.Sets(new[] { Row("ItemExistsInCurrentPriceList", false) });
@@ -229,7 +229,7 @@ namespace ErpDatabase
         /// <summary>The prices of the article in the unit named (the base unit when none) and the system currency.</summary>
         public ErpResult GetArticlePrices(int customerId, int contactId, int articleId, string unit, List<Feature> features, int customerGroupId)
         {
-            var article = CatalogueArticle(articleId);
+            var article = FindArticle(articleId);
             var unitRow = article == null || !CatalogueVisible(article, customerId) ? null
                 : CatalogueUnits(article).FirstOrDefault(u => string.IsNullOrEmpty(unit) ? Int(u["No"]) == 0 : Same(u["Name"], unit));
             var prices = unitRow == null ? new Dictionary<string, object>[0] : new[] { Row("ArticleId", articleId, "Unit", unitRow["Name"],
@@ -242,7 +242,7 @@ namespace ErpDatabase
         {
             return ErpResult.Sets((articlesIds ?? new List<ArticleWithCartPosition>()).Select(a =>
             {
-                var article = CatalogueArticle(a.ArticleId);
+                var article = FindArticle(a.ArticleId);
                 var allowed = article != null && (defaultTwrGroup.GetValueOrDefault() == 0 || CatalogueGroupIds(defaultTwrGroup.Value).Contains(Int(article["GroupId"])));
                 return Row("CartPosition", a.CartPosition, "ArticleId", a.ArticleId, "Value", a.ArticleId, "Result", allowed);
             }));
@@ -297,11 +297,6 @@ namespace ErpDatabase
         #endregion
 
         #region Catalogue helpers
-
-        private Dictionary<string, object> CatalogueArticle(int articleId)
-        {
-            return _data.Table("articles").FirstOrDefault(a => Int(a["Id"]) == articleId);
-        }
 
         /// <summary>The articles of the customer's price list (priced, not hidden from the customer).</summary>
         private IEnumerable<Dictionary<string, object>> CatalogueArticles(int customerId)
@@ -417,7 +412,7 @@ namespace ErpDatabase
                     return row;
                 }).ToList();
             return ErpResult.Sets(access ? page : new List<Dictionary<string, object>>(), new[] { Row("groupAvailable", access) }, new[] { Row("haveAccess", access) },
-                page.Take(take ?? int.MaxValue).SelectMany(r => CatalogueFeatures(CatalogueArticle(Int(r["Id"])))).Select(f => Row("PTE_ClassId", f["ClassId"], "PTE_Value", f["Value"])));
+                page.Take(take ?? int.MaxValue).SelectMany(r => CatalogueFeatures(FindArticle(Int(r["Id"])))).Select(f => Row("PTE_ClassId", f["ClassId"], "PTE_Value", f["Value"])));
         }
 
         /// <summary>The base-unit quantity of the article in the contact's cart.</summary>
@@ -449,7 +444,7 @@ namespace ErpDatabase
         private IEnumerable<Dictionary<string, object>> CataloguePromotionArticles(Dictionary<string, object> promotion, int customerId)
         {
             return ((promotion["Articles"] as IEnumerable) ?? new object[0]).Cast<Dictionary<string, object>>()
-                .Select(p => CatalogueArticle(Int(p["ArticleId"]))).Where(a => a != null && CatalogueVisible(a, customerId));
+                .Select(p => FindArticle(Int(p["ArticleId"]))).Where(a => a != null && CatalogueVisible(a, customerId));
         }
 
         private static decimal CataloguePromotionDiscount(Dictionary<string, object> promotion, Dictionary<string, object> article)

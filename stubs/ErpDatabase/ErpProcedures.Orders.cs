@@ -20,7 +20,7 @@ namespace ErpDatabase
         {
             var found = (ids ?? new object[0]).Cast<object>().Select(i => Int(CartProperty(i, "ResultId"))).ToList();
             var orders = CustomerOrders(customerId, dateFrom, dateTo).Where(o => (!isFiltered && found.Count == 0) || found.Contains(Int(o["Id"]))).ToList();
-            var page = orders.Where(o => state < 0 || Int(o["State"]) == state).Skip(skip).Take(OrderPageSize(take)).ToList();
+            var page = Page(orders.Where(o => state < 0 || Int(o["State"]) == state), skip, take).ToList();
             var quotes = page.SelectMany(o => OrderRelatedQuotes(o).Select(q => Row("DocumentId", o["Id"], "Id", q["Id"], "Number", q["Number"]))).ToList();
             var counts = orders.GroupBy(o => Int(o["State"])).Select(g => Row("State", g.Key, "Count", g.Count())).ToList();
             return ErpResult.Sets(page.Select(o => OrderRow(o, languageId)).ToList(), quotes, counts);
@@ -34,9 +34,9 @@ namespace ErpDatabase
             var documents = (docIds ?? new object[0]).Cast<object>().Select(i => Int(CartProperty(i, "ResultId"))).ToList();
             var lines = CustomerOrders(customerId, dateFrom, dateTo).Where(o => Int(o["State"]) != 3)
                 .Where(o => documents.Count == 0 || documents.Contains(Int(o["Id"])))
-                .SelectMany(o => OrderLines(o).Where(l => articles.Count == 0 || articles.Contains(Int(l["ArticleId"])))
+                .SelectMany(o => Lines(o).Where(l => articles.Count == 0 || articles.Contains(Int(l["ArticleId"])))
                     .Select(l => OrderLineRow(o, l, showCode != false))).ToList();
-            return ErpResult.Sets(lines.Skip(skip).Take(OrderPageSize(take)).ToList(), new[] { Row("Number", lines.Count, "ShowImages", showImages ?? false) });
+            return ErpResult.Sets(Page(lines, skip, take).ToList(), new[] { Row("Number", lines.Count, "ShowImages", showImages ?? false) });
         }
 
         /// <summary>An order of the customer: its details as name and value, attachments (none), VAT summary, header,
@@ -50,7 +50,7 @@ namespace ErpDatabase
             var header = OrderRow(order, languageId);
             header["ShowCode"] = showCode != false;
             var details = new[] { "Number", "Date", "StateName", "SourceNumber" }.Select(k => Row("Name", k, "Value", Convert.ToString(header[k]))).ToList();
-            var lines = OrderLines(order).Select(l => OrderLineRow(order, l, showCode != false)).ToList();
+            var lines = Lines(order).Select(l => OrderLineRow(order, l, showCode != false)).ToList();
             foreach (var line in lines)
                 line["Precision"] = (byte)(precision ?? 2);
             var taxes = lines.GroupBy(l => l["Vat"]).Select(g => Row("Vat", g.Key, "NetValue", g.Sum(l => (decimal)l["NetValue"]), "GrossValue", g.Sum(l => (decimal)l["GrossValue"]))).ToList();
@@ -224,7 +224,7 @@ namespace ErpDatabase
             var header = OrderRow(document, languageId);
             header.Remove("Id");
             header.Remove("State");
-            var lines = OrderLines(document).Select(l => OrderLineRow(document, l, true))
+            var lines = Lines(document).Select(l => OrderLineRow(document, l, true))
                 .Select(l => Row("LineNo", l["No"], "Code", l["Code"], "Name", l["Name"], "Quantity", l["Quantity"], "Unit", l["AuxiliaryUnit"], "UnitPrice", l["Price"], "LineValue", l["NetValue"])).ToList();
             // The mail puts every value in its text: none may be null.
             foreach (var row in lines.Concat(new[] { header }))
@@ -251,16 +251,6 @@ namespace ErpDatabase
                 .OrderByDescending(d => Convert.ToDateTime(d["Date"])).ThenByDescending(d => Int(d["Id"]));
         }
 
-        private static int OrderPageSize(int take)
-        {
-            return take == int.MaxValue ? take : take + 1;
-        }
-
-        private static IEnumerable<Dictionary<string, object>> OrderLines(Dictionary<string, object> order)
-        {
-            return ((IEnumerable)order["Lines"]).Cast<Dictionary<string, object>>();
-        }
-
         private IEnumerable<Dictionary<string, object>> OrderRelatedQuotes(Dictionary<string, object> order)
         {
             var ids = ((order.ContainsKey("RelatedQuotes") ? order["RelatedQuotes"] as IEnumerable : null) ?? new object[0]).Cast<object>().Select(Int).ToList();
@@ -270,7 +260,7 @@ namespace ErpDatabase
         /// <summary>An order's header with its state's name, delivery, payment and values (net and gross).</summary>
         private Dictionary<string, object> OrderRow(Dictionary<string, object> order, byte languageId)
         {
-            var lines = OrderLines(order).Select(l => OrderLineRow(order, l, true)).ToList();
+            var lines = Lines(order).Select(l => OrderLineRow(order, l, true)).ToList();
             var stateKey = _data.Table("documentFilterStates").Where(s => Int(s["DocumentType"]) == 960 && Int(s["DFV_Id"]) == Int(order["State"])).Select(s => (string)s["DFV_ResourceKey"]).FirstOrDefault();
             var contact = ContactById(Int(order["CustomerId"]), Int(order["ContactId"]));
             var delivery = order.ContainsKey("DeliveryMethodId") ? _data.Table("deliveryMethods").Where(d => Int(d["Id"]) == Int(order["DeliveryMethodId"])).Select(d => d["Name"]).FirstOrDefault() : null;
@@ -285,7 +275,7 @@ namespace ErpDatabase
 
         private Dictionary<string, object> OrderLineRow(Dictionary<string, object> order, Dictionary<string, object> line, bool showCode)
         {
-            var article = CartArticle(line["ArticleId"]);
+            var article = FindArticle(line["ArticleId"]);
             var unit = CartUnit(article, line["UnitNo"]) ?? CartUnit(article, 0);
             var quantity = Convert.ToDecimal(line["Quantity"]);
             var price = Convert.ToDecimal(line["Price"]);
