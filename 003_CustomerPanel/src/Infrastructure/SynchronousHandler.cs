@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Threading;
 using System.Web;
 
@@ -11,6 +12,13 @@ namespace CustomerPanel.Infrastructure
     /// </summary>
     public class SynchronousHandler : IHttpHandler
     {
+        /// <summary>
+        /// Mono's HttpContext.EndTimeoutPossible: outside that period Response.End completes the request, as it does in an
+        /// asynchronous handler under IIS, instead of aborting the thread (the handler's own catch would then write after
+        /// the end of the response, and a kept-alive connection would read those bytes as the next answer).
+        /// </summary>
+        private static readonly MethodInfo EndTimeoutPossible = typeof(HttpContext).GetMethod("EndTimeoutPossible", BindingFlags.Instance | BindingFlags.NonPublic);
+
         private readonly IHttpAsyncHandler _handler;
 
         public SynchronousHandler(IHttpAsyncHandler handler)
@@ -25,6 +33,7 @@ namespace CustomerPanel.Infrastructure
 
         public void ProcessRequest(HttpContext context)
         {
+            EndTimeoutPossible?.Invoke(context, null);
             using (var done = new ManualResetEvent(false))
             {
                 var result = _handler.BeginProcessRequest(context, r => done.Set(), null);
