@@ -33,6 +33,10 @@ namespace Erp
             Locator.Register<ISalesOrderService>(new SalesOrderService());
             Locator.Register<ISalesQuotationsService>(new SalesQuotationsService());
             Locator.Register<ISalesComplaintsService>(new SalesComplaintsService());
+            Locator.Register<ISalesInvoiceService>(new SalesInvoiceService());
+            Locator.Register<ISalesInvoiceValueCorrectionService>(new SalesInvoiceValueCorrectionService());
+            Locator.Register<ISalesInvoiceQuantityCorrectionService>(new SalesInvoiceQuantityCorrectionService());
+            Locator.Register<IExternalReleaseService>(new ExternalReleaseService());
             Locator.Register<IPrintingService>(new PrintingService());
             Locator.Register<IRequestsForSalesService>(requests);
             Locator.Register<INumeratorService>(requests);

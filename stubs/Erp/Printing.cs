@@ -24,8 +24,10 @@ namespace Erp
         }
 
         /// <summary>The kind of document (seed "documents") an ERP document type stands for: the XL types (the order
-        /// 960 and its print type 9472, the quote 8960, the inquiry 11008, the complaint 3584) and the Altum types (13,
-        /// 47, 54, 80); null for any other type.</summary>
+        /// 960 and its print type 9472, the quote 8960, the inquiry 11008, the complaint 3584, the payments of the page
+        /// 737: the sales invoice 2033 and its correction 2041, the delivery 340) and the Altum types (13, 47, 54, 80,
+        /// the sales invoice 8, its value and quantity corrections 10 and 11, the external release 28); null for any
+        /// other type.</summary>
         public static string Kind(int documentTypeId)
         {
             switch (documentTypeId)
@@ -34,16 +36,18 @@ namespace Erp
                 case 8960: case 47: return "quote";
                 case 11008: case 54: return "inquiry";
                 case 3584: case 80: return "complaint";
+                case 737: case 2033: case 2041: case 8: case 10: case 11: return "payment";
+                case 340: case 28: return "package";
                 default: return null;
             }
         }
 
-        /// <summary>A copy of the document of that kind and id, or null.</summary>
-        public static IDictionary<string, object> Document(string kind, int id)
+        /// <summary>A copy of the document of that type and id, or null.</summary>
+        public static IDictionary<string, object> Document(int documentTypeId, int id)
         {
             lock (SyncRoot)
             {
-                var document = Find(kind, id);
+                var document = Find(documentTypeId, id);
                 return document == null ? null : new Dictionary<string, object>(document);
             }
         }
@@ -55,14 +59,15 @@ namespace Erp
                 return Table("operators").Select(o => (IDictionary<string, object>)new Dictionary<string, object>(o)).ToList();
         }
 
-        /// <summary>Writes the document of that kind and id as a one-page PDF; false when there is no such document.</summary>
-        public static bool Print(string kind, int id, string path)
+        /// <summary>Writes the document of that type and id as a one-page PDF; false when there is no such document.</summary>
+        public static bool Print(int documentTypeId, int id, string path)
         {
             lock (SyncRoot)
             {
-                var document = Find(kind, id);
+                var document = Find(documentTypeId, id);
                 if (document == null)
                     return false;
+                var kind = Kind(documentTypeId);
                 var customer = Row("customers", "CustomerId", document["CustomerId"]);
                 var text = new List<string>
                 {
@@ -77,20 +82,36 @@ namespace Erp
                     var article = Row("articles", "Id", line["ArticleId"]);
                     var unit = ((IEnumerable)article?["Units"] ?? new object[0]).Cast<IDictionary<string, object>>()
                         .FirstOrDefault(u => Convert.ToInt32(u["No"]) == Convert.ToInt32(line["UnitNo"]));
+                    var entry = string.Format(CultureInfo.InvariantCulture, "{0}. {1} {2}: {3} {4}",
+                        line["No"], article?["Code"], article?["Name"], line["Quantity"], unit?["Name"]);
+                    if (!line.ContainsKey("Price"))
+                    {
+                        // A delivery's lines have no prices.
+                        text.Add(entry);
+                        continue;
+                    }
                     var value = Convert.ToDecimal(line["Quantity"]) * Convert.ToDecimal(line["Price"]);
                     total += value;
-                    text.Add(string.Format(CultureInfo.InvariantCulture, "{0}. {1} {2}: {3} {4} x {5:0.00} = {6:0.00}",
-                        line["No"], article?["Code"], article?["Name"], line["Quantity"], unit?["Name"], line["Price"], value));
+                    text.Add(string.Format(CultureInfo.InvariantCulture, "{0} x {1:0.00} = {2:0.00}", entry, line["Price"], value));
                 }
-                text.Add(string.Format(CultureInfo.InvariantCulture, "Total net: {0:0.00}", total));
+                if (document.ContainsKey("Value"))
+                    text.Add(string.Format(CultureInfo.InvariantCulture, "Value: {0:0.00}", document["Value"]));
+                else if (kind != "package")
+                    text.Add(string.Format(CultureInfo.InvariantCulture, "Total net: {0:0.00}", total));
                 File.WriteAllBytes(path, Pdf(text));
                 return true;
             }
         }
 
-        private static IDictionary<string, object> Find(string kind, int id)
+        /// <summary>The document of the kind of that type and of that id. A document with types of its own (seed
+        /// DocumentType for XL, AltumDocumentType for Altum) is found by those and by the type of its list page (737
+        /// payments, 340 deliveries) only.</summary>
+        private static IDictionary<string, object> Find(int documentTypeId, int id)
         {
-            return Table("documents").FirstOrDefault(d => Equals(d["Kind"], kind) && Convert.ToInt32(d["Id"]) == id);
+            var kind = Kind(documentTypeId);
+            return Table("documents").FirstOrDefault(d => Equals(d["Kind"], kind) && Convert.ToInt32(d["Id"]) == id
+                && (documentTypeId == 737 || documentTypeId == 340 || !(d.ContainsKey("DocumentType") || d.ContainsKey("AltumDocumentType"))
+                    || new[] { "DocumentType", "AltumDocumentType" }.Any(t => d.ContainsKey(t) && Convert.ToInt32(d[t]) == documentTypeId)));
         }
 
         private static IDictionary<string, object> Row(string table, string key, object value)

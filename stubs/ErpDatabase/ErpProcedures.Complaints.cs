@@ -70,7 +70,7 @@ namespace ErpDatabase
             var found = new HashSet<int>((ids ?? new List<ResultIds>()).Select(i => i.ResultId));
             return ErpResult.Sets(PurchaseDocuments(customerId).Where(d => found.Count == 0 || found.Contains(Int(d["Id"])))
                 .Where(d => Date(d["Date"]) >= dateFrom.Date && Date(d["Date"]) < dateTo.Date.AddDays(1)).OrderByDescending(d => Date(d["Date"]))
-                .Select(d => Row("Id", d["Id"], "Type", Field(d, "DocumentType"), "Number", d["Number"], "Date", Date(d["Date"]))));
+                .Select(d => Row("Id", d["Id"], "Type", DocumentType("payment", d), "Number", d["Number"], "Date", Date(d["Date"]))));
         }
 
         /// <summary>Adds a complaint of one article. When it names a purchase document line, that line must be the
@@ -106,7 +106,7 @@ namespace ErpDatabase
         {
             return Lines(complaint).Where(l => Field(l, "SourceDocumentId") != null).Select(l => Int(Field(l, "SourceDocumentId"))).Distinct()
                 .Select(id => _data.Table("documents").FirstOrDefault(d => Int(d["Id"]) == id)).Where(d => d != null)
-                .Select(d => Row("DocumentId", complaint["Id"], "Id", d["Id"], "Type", Field(d, "DocumentType"), "Number", d["Number"]));
+                .Select(d => Row("DocumentId", complaint["Id"], "Id", d["Id"], "Type", DocumentType("payment", d), "Number", d["Number"]));
         }
 
         private IEnumerable<Dictionary<string, object>> PurchaseDocuments(int customerId)
@@ -120,7 +120,7 @@ namespace ErpDatabase
             var row = LineRow(document, line);
             row["Number"] = document["Number"];
             row["Date"] = Date(document["Date"]);
-            row["DocumentType"] = Field(document, "DocumentType");
+            row["DocumentType"] = DocumentType("payment", document);
             return row;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the ERP's SQL database (the CustomerPanel schema), in memory: the procedures of deliveries (documents of
-// Kind "package": Waybill (a tracking link or number, may be empty), Carrier, OrderId (the order shipped) and Lines
-// without prices). States: 1 prepared, 2 on the way, 3 delivered.
+// Kind "package": AltumDocumentType (Altum's external release; XL's type is the page's, 340), Waybill (a tracking link
+// or number, may be empty), Carrier, OrderId (the order shipped) and Lines without prices). States: 1 prepared, 2 on the
+// way, 3 delivered.
 using System;
 using System.Collections.Generic;
 using System.Linq;

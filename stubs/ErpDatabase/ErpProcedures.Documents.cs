@@ -52,6 +52,14 @@ namespace ErpDatabase
             return DocumentTypes[kind][IsAltum ? 1 : 0];
         }
 
+        /// <summary>The ERP type of a document: its own (DocumentType in XL, AltumDocumentType in Altum), else the
+        /// type of its kind.</summary>
+        private static int DocumentType(string kind, Dictionary<string, object> document)
+        {
+            var own = Field(document, IsAltum ? "AltumDocumentType" : "DocumentType");
+            return own == null ? DocumentType(kind) : Int(own);
+        }
+
         /// <summary>The documents of a kind of the customer (and company group, when given), found by the search
         /// (when it ran), in the state (-1: any) and dated within the days of the range; newest first.</summary>
         private List<Dictionary<string, object>> Documents(string kind, int customerId, int? customerGroupId, List<ResultIds> ids, bool isFiltered,
@@ -120,7 +128,7 @@ namespace ErpDatabase
         private Dictionary<string, object> DocumentRow(string kind, Dictionary<string, object> document, byte languageId)
         {
             var lines = Lines(document);
-            return Row("Id", document["Id"], "Number", document["Number"], "Date", Date(document["Date"]), "Type", DocumentType(kind),
+            return Row("Id", document["Id"], "Number", document["Number"], "Date", Date(document["Date"]), "Type", DocumentType(kind, document),
                 "StateId", document["State"], "State", StateName(kind, document["State"], languageId),
                 "NetValue", lines.Sum(Net), "GrossValue", lines.Sum(Gross), "Currency", Field(document, "Currency") ?? "PLN");
         }

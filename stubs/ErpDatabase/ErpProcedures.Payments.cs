@@ -1,7 +1,7 @@
 // Stand-in for the ERP's SQL database (the CustomerPanel schema), in memory: the procedures of payments (documents of
-// Kind "payment": the customer's invoices and other settlements, with DocumentType, DueDate, Currency, PaymentTypeId
-// (1 the customer owes, 2 the customer is owed), PaymentForm, Paid (the amount settled) and, for invoices, Lines;
-// a document without lines is worth its Value). States: 1 unpaid, 2 paid.
+// Kind "payment": the customer's invoices and other settlements, with DocumentType (the XL type; AltumDocumentType, the
+// Altum one), DueDate, Currency, PaymentTypeId (1 the customer owes, 2 the customer is owed), PaymentForm, Paid (the
+// amount settled) and, for invoices, Lines; a document without lines is worth its Value). States: 1 unpaid, 2 paid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +30,7 @@ namespace ErpDatabase
         /// and its settlement (value, paid, remaining).</summary>
         public ErpResult GetPaymentDetails(byte languageId, int customerId, int contactId, int documentTypeId, int documentId, int? customerGroupId, bool? showCode)
         {
-            var payment = CustomerDocuments("payment", customerId, customerGroupId).FirstOrDefault(d => Int(d["Id"]) == documentId && Int(Field(d, "DocumentType")) == documentTypeId);
+            var payment = CustomerDocuments("payment", customerId, customerGroupId).FirstOrDefault(d => Int(d["Id"]) == documentId && DocumentType("payment", d) == documentTypeId);
             if (payment == null)
                 return ErpResult.Sets(null, null, null, null, null, null, null);
             var settings = _data.Table("globalConfiguration").First();
@@ -55,7 +55,6 @@ namespace ErpDatabase
             var row = DocumentRow("payment", payment, languageId);
             var value = Lines(payment).Count > 0 ? (decimal)row["GrossValue"] : Dec(Field(payment, "Value"));
             var dueDate = Date(Field(payment, "DueDate"));
-            row["Type"] = Field(payment, "DocumentType");
             row["DueDate"] = dueDate;
             row["PaymentTypeId"] = Field(payment, "PaymentTypeId");
             row["PaymentForm"] = Field(payment, "PaymentForm");

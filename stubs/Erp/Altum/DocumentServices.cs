@@ -1,6 +1,6 @@
-// Stand-in for the ERP Altum API: the document services (orders, quotations, requests for sales, complaints) that load a
-// document of the ERP data (Erp.Store) by its id, and the printing service that exports documents to PDF through the
-// ERP's print renderer. Registered in the Locator when the ERP data is attached; members other than loading and
+// Stand-in for the ERP Altum API: the document services (orders, quotations, requests for sales, complaints, sales
+// invoices and their value and quantity corrections, external releases) that load a document of the ERP data
+// (Erp.Store) by its id, and the printing service that exports documents to PDF through the ERP's print renderer. Registered in the Locator when the ERP data is attached; members other than loading and
 // printing are not written yet and throw.
 using System;
 using Comarch.B2.Common.Reporting;
@@ -26,7 +26,7 @@ namespace Erp
         /// <summary>The document of this service's type; B2NotFoundException when there is none.</summary>
         public TradeDocument GetDetails(int documentId)
         {
-            var document = Store.Document(Store.Kind(_documentTypeId), documentId);
+            var document = Store.Document(_documentTypeId, documentId);
             if (document == null)
                 throw new B2NotFoundException("No document " + documentId + " of type " + _documentTypeId);
             return new TradeDocument { Id = documentId, DocumentTypeId = _documentTypeId, Number = (string)document["Number"] };
@@ -74,6 +74,26 @@ namespace Erp
         public SalesComplaintsService() : base(80) { }
     }
 
+    internal class SalesInvoiceService : TradeDocumentService, ISalesInvoiceService
+    {
+        public SalesInvoiceService() : base(8) { }
+    }
+
+    internal class SalesInvoiceValueCorrectionService : TradeDocumentService, ISalesInvoiceValueCorrectionService
+    {
+        public SalesInvoiceValueCorrectionService() : base(10) { }
+    }
+
+    internal class SalesInvoiceQuantityCorrectionService : TradeDocumentService, ISalesInvoiceQuantityCorrectionService
+    {
+        public SalesInvoiceQuantityCorrectionService() : base(11) { }
+    }
+
+    internal class ExternalReleaseService : TradeDocumentService, IExternalReleaseService
+    {
+        public ExternalReleaseService() : base(28) { }
+    }
+
     internal class PrintingService : IPrintingService
     {
         /// <summary>Prints each document of the printout to the file the callback names.</summary>
@@ -87,7 +107,7 @@ namespace Erp
                     throw new ArgumentException("Nothing to print: the printout holds no loaded document.");
                 var typeId = trade != null ? trade.DocumentTypeId : request.DocumentTypeId;
                 var kind = Store.Kind(typeId);
-                if (!Store.Print(kind, trade != null ? trade.Id : request.Id, fileNameCallback(entity, new ReportDetails { Name = kind })))
+                if (!Store.Print(typeId, trade != null ? trade.Id : request.Id, fileNameCallback(entity, new ReportDetails { Name = kind })))
                     throw new B2NotFoundException("No document to print of type " + typeId);
             }
         }

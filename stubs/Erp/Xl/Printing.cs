@@ -54,9 +54,8 @@ namespace cdn_api
                 info.Komunikat = "Only printing to a file is supported";
                 return 2;
             }
-            var kind = Store.Kind(info.ObiTyp);
             var path = Path.Combine(Path.GetTempPath(), "xl" + Guid.NewGuid().ToString("N") + ".pdf");
-            if (kind == null || !Store.Print(kind, info.ObiNumer, path))
+            if (Store.Kind(info.ObiTyp) == null || !Store.Print(info.ObiTyp, info.ObiNumer, path))
             {
                 info.Komunikat = "No document " + info.ObiNumer + " of type " + info.ObiTyp;
                 return 3;

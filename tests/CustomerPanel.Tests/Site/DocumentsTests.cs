@@ -65,7 +65,7 @@ namespace CustomerPanel.Tests.Site
             var list = await Json(client, "api/Payments?filter=&currencyId=0&currencyName=PLN&stateId=1&paymentTypeId=-1&" + Range);
             Assert.Equal(new[] { "FSK/1/2026", "FS/1/2026" }, list.SelectTokens("$..set1[*].number").Select(n => (string)n));
             Assert.Equal(684.74m, (decimal)list.SelectToken("$..set2[0].remaining"));
-            Assert.Equal("641.69", ((decimal)(await Json(client, "api/Payments/105/2033")).SelectToken("set7[0].remaining")).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("641.69", ((decimal)(await Json(client, "api/Payments/105/" + list.SelectToken("$..set1[?(@.number == 'FS/1/2026')].type"))).SelectToken("set7[0].remaining")).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
             Assert.Equal(new[] { "EUR", "PLN" }, (await Json(client, "api/Payments/paymentCurrency")).Select(c => (string)c["name"]));
         }
 

@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CustomerPanel.Tests.Site
@@ -19,6 +20,28 @@ namespace CustomerPanel.Tests.Site
         internal static async Task<HttpResponseMessage> Print(HttpClient client, int documentId)
         {
             return await client.GetAsync("PrintHandler.axd?pageId=2&documentId=" + documentId);
+        }
+
+        internal const string Payments = "api/Payments?filter=&currencyId=0&currencyName=&stateId=-1&paymentTypeId=-1&" + Range;
+        internal const string Deliveries = "api/Delivery?filter=&stateId=-1&" + Range;
+        private const string Range = "dateFrom=2026-01-01&dateTo=2026-12-31&skip=0&top=20&getFilter=false&updateFilter=false&controlDate=false";
+
+        /// <summary>The answer's text for the document of that number on the list at listUrl of the page, printed
+        /// with the type that its list row gives.</summary>
+        internal static async Task<string> PrintListed(HttpClient client, int pageId, string listUrl, string number)
+        {
+            var row = JToken.Parse(await client.GetStringAsync(listUrl)).SelectToken("$..set1[?(@.number == '" + number + "')]");
+            var response = await client.GetAsync("PrintHandler.axd?pageId=" + pageId + "&documentId=" + row["id"] + "&documentTypeId=" + row["type"]);
+            return Encoding.ASCII.GetString(await response.Content.ReadAsByteArrayAsync());
+        }
+
+        [Fact]
+        public async Task PaymentsAndDeliveriesPrintWithTheTypeOfTheirRowAndOfTheirPage()
+        {
+            var client = await _site.SignedInClient();
+            Assert.Contains("(Payment FSK/1/2026)", await PrintListed(client, 7, Payments, "FSK/1/2026"));
+            Assert.Contains("(Package WZ/2/2026)", await PrintListed(client, 3, Deliveries, "WZ/2/2026"));
+            Assert.Contains("(Payment FS/1/2026)", await (await client.GetAsync("PrintHandler.axd?pageId=7&documentId=105")).Content.ReadAsStringAsync());
         }
 
         [Fact]
@@ -55,6 +78,15 @@ namespace CustomerPanel.Tests.Site
         {
             var response = await PrintTests.Print(await _site.SignedInClient(), 1);
             Assert.Contains("(Order ZS/1/2026)", Encoding.ASCII.GetString(await response.Content.ReadAsByteArrayAsync()));
+        }
+
+        [Fact]
+        public async Task PaymentsAndDeliveriesPrintWithTheTypeOfTheirRowButNotOfTheirPage()
+        {
+            var client = await _site.SignedInClient();
+            Assert.Contains("(Payment FSK/1/2026)", await PrintTests.PrintListed(client, 7, PrintTests.Payments, "FSK/1/2026"));
+            Assert.Contains("(Package WZ/2/2026)", await PrintTests.PrintListed(client, 3, PrintTests.Deliveries, "WZ/2/2026"));
+            Assert.Contains("Print failed", await (await client.GetAsync("PrintHandler.axd?pageId=7&documentId=105")).Content.ReadAsStringAsync());
         }
     }
 }
