@@ -109,9 +109,11 @@ namespace Erp
         private static IDictionary<string, object> Find(int documentTypeId, int id)
         {
             var kind = Kind(documentTypeId);
-            return Table("documents").FirstOrDefault(d => Equals(d["Kind"], kind) && Convert.ToInt32(d["Id"]) == id
-                && (documentTypeId == 737 || documentTypeId == 340 || !(d.ContainsKey("DocumentType") || d.ContainsKey("AltumDocumentType"))
-                    || new[] { "DocumentType", "AltumDocumentType" }.Any(t => d.ContainsKey(t) && Convert.ToInt32(d[t]) == documentTypeId)));
+            return Table("documents").Where(d => Equals(d["Kind"], kind) && Convert.ToInt32(d["Id"]) == id).FirstOrDefault(d =>
+            {
+                var own = new[] { "DocumentType", "AltumDocumentType" }.Where(d.ContainsKey).Select(t => Convert.ToInt32(d[t])).ToList();
+                return own.Count == 0 || own.Contains(documentTypeId) || documentTypeId == 737 || documentTypeId == 340;
+            });
         }
 
         private static IDictionary<string, object> Row(string table, string key, object value)

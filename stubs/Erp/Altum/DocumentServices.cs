@@ -1,7 +1,8 @@
 // Stand-in for the ERP Altum API: the document services (orders, quotations, requests for sales, complaints, sales
 // invoices and their value and quantity corrections, external releases) that load a document of the ERP data
-// (Erp.Store) by its id, and the printing service that exports documents to PDF through the ERP's print renderer. Registered in the Locator when the ERP data is attached; members other than loading and
-// printing are not written yet and throw.
+// (Erp.Store) by its id, and the printing service that exports documents to PDF through the ERP's print renderer.
+// Registered in the Locator when the ERP data is attached; members other than loading and printing are not written yet
+// and throw.
 using System;
 using Comarch.B2.Common.Reporting;
 using Comarch.B2.Core;

@@ -55,7 +55,7 @@ namespace cdn_api
                 return 2;
             }
             var path = Path.Combine(Path.GetTempPath(), "xl" + Guid.NewGuid().ToString("N") + ".pdf");
-            if (Store.Kind(info.ObiTyp) == null || !Store.Print(info.ObiTyp, info.ObiNumer, path))
+            if (!Store.Print(info.ObiTyp, info.ObiNumer, path))
             {
                 info.Komunikat = "No document " + info.ObiNumer + " of type " + info.ObiTyp;
                 return 3;

@@ -11,7 +11,7 @@ namespace CustomerPanel.Tests.Site
     /// <summary>Quotes, inquiries, complaints, payments and deliveries as the client calls them, for each ERP flavour.</summary>
     public abstract class DocumentsTests
     {
-        private const string Range = "dateFrom=2026-01-01&dateTo=2026-12-31&skip=0&top=20&getFilter=false&updateFilter=false&controlDate=false";
+        internal const string Range = "dateFrom=2026-01-01&dateTo=2026-12-31&skip=0&top=20&getFilter=false&updateFilter=false&controlDate=false";
 
         private readonly SiteFixture _site;
 

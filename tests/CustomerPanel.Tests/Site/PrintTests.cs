@@ -22,9 +22,8 @@ namespace CustomerPanel.Tests.Site
             return await client.GetAsync("PrintHandler.axd?pageId=2&documentId=" + documentId);
         }
 
-        internal const string Payments = "api/Payments?filter=&currencyId=0&currencyName=&stateId=-1&paymentTypeId=-1&" + Range;
-        internal const string Deliveries = "api/Delivery?filter=&stateId=-1&" + Range;
-        private const string Range = "dateFrom=2026-01-01&dateTo=2026-12-31&skip=0&top=20&getFilter=false&updateFilter=false&controlDate=false";
+        internal const string Payments = "api/Payments?filter=&currencyId=0&currencyName=&stateId=-1&paymentTypeId=-1&" + DocumentsTests.Range;
+        internal const string Deliveries = "api/Delivery?filter=&stateId=-1&" + DocumentsTests.Range;
 
         /// <summary>The answer's text for the document of that number on the list at listUrl of the page, printed
         /// with the type that its list row gives.</summary>
