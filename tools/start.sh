@@ -16,8 +16,8 @@ esac
 
 dotnet build "$root/CustomerPanel.sln" -nologo -v q
 "$root/tools/xsp/build.sh"
-# Web.config reads its appSettings overrides from Flavour.config.
-printf '<appSettings>\n  <add key="ApplicationId" value="%s" />\n</appSettings>\n' "$applicationId" > "$site/Flavour.config"
+# Web.config reads its appSettings overrides from Flavour.config: the flavour and the address that mailed links name.
+printf '<appSettings>\n  <add key="ApplicationId" value="%s" />\n  <add key="ApplicationUrl" value="http://127.0.0.1:%s/" />\n</appSettings>\n' "$applicationId" "$port" > "$site/Flavour.config"
 
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null || true' EXIT

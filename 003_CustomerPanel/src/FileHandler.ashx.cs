@@ -86,9 +86,8 @@ namespace CustomerPanel
                 var data = image.Data;
                 var contentType = "application/octet-stream";
                 // Only the last three characters are used, so "jpeg" maps by "peg", "html" by
-                // "tml" and "docx" by "ocx". An extension under three characters throws and ends
-                // in the redirect.
-                var extension = image.Extension.Substring(image.Extension.Length - 3);
+                // "tml" and "docx" by "ocx". A shorter extension is used whole.
+                var extension = image.Extension.Substring(Math.Max(0, image.Extension.Length - 3));
                 switch (extension)
                 {
                     // Markup and script types are sent as a plain download and never as renderable
@@ -154,8 +153,8 @@ namespace CustomerPanel
                 var fileLegth = Convert.ToInt64(image.Size);
 
                 // Bytes 31, 139, 8 are the gzip signature with the deflate method. Data with fewer
-                // than three bytes throws here.
-                if (data[0] == 31 && data[1] == 139 && data[2] == 8)
+                // than three bytes is not compressed.
+                if (data.Length > 2 && data[0] == 31 && data[1] == 139 && data[2] == 8)
                     data = Helper.Uncompress(data);
 
                 // Images get an explicit length and are shown inline. Other types are sent as

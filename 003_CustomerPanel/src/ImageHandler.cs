@@ -14,6 +14,9 @@ namespace CustomerPanel
 {
     public class ImageHandler : HttpTaskAsyncHandler
     {
+        /// <summary>The largest width and height an image is drawn at; larger requests are cut to it.</summary>
+        private const int MaxSize = 2000;
+
         public override async Task ProcessRequestAsync(HttpContext context)
         {
             var imageRepository = DependencyResolver.Current.GetService<IImageRepository>();
@@ -23,8 +26,8 @@ namespace CustomerPanel
             {
                 return;
             }
-            var width = context.Request.Params["width"] != null ? Convert.ToInt32(context.Request.Params["width"]) : 75;
-            var height = context.Request.Params["height"] != null ? Convert.ToInt32(context.Request.Params["height"]) : 75;
+            var width = context.Request.Params["width"] != null ? Math.Min(MaxSize, Convert.ToInt32(context.Request.Params["width"])) : 75;
+            var height = context.Request.Params["height"] != null ? Math.Min(MaxSize, Convert.ToInt32(context.Request.Params["height"])) : 75;
 
             if (string.IsNullOrEmpty(context.Request.Params["id"]))
             {
@@ -125,7 +128,7 @@ namespace CustomerPanel
                 case ApplicationType.Altum:
 
                     // gzip header
-                    if (binaryData[0] == 31 && binaryData[1] == 139 && binaryData[2] == 8)
+                    if (binaryData.Length > 2 && binaryData[0] == 31 && binaryData[1] == 139 && binaryData[2] == 8)
                     {
                         binaryData = Infrastructure.Helper.Uncompress(binaryData);
                     }

@@ -21,6 +21,7 @@ namespace CustomerPanel.Tests
         [InlineData("QUANTITY;CODE;UNIT\n", CsvParserResponseEnum.CodeShouldBeFirst)]
         [InlineData("CODE;UNIT;QUANTITY\n", CsvParserResponseEnum.QuantityShouldBeSecond)]
         [InlineData("code;quantity;unit\n", CsvParserResponseEnum.HeadersOkNoProductsToImport)]
+        [InlineData("\"CODE\";\"QUANTITY\";\"UNIT\"\n", CsvParserResponseEnum.HeadersOkNoProductsToImport)]
         public void HeadersAreChecked(string text, CsvParserResponseEnum expected)
         {
             Assert.Equal(expected, Parse(text).CsvParserResponseEnum);

@@ -37,7 +37,7 @@ namespace CustomerPanel.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"), _seed);
             _manager = new ErpDatabase.ErpConnectionManager(_seed);
             var setter = new ConfigurationSetter(new ConfigurationRepositoryXL(_manager));
-            setter.SetGlobalConfigurationInHolder();
+            setter.SetGlobalConfigurationInHolder().Wait();
             ActiveLanguagesHolder.SetActiveLanguages(null);
             _xlConfiguration = new ConfigurationProviderXL(setter);
         }

@@ -169,10 +169,11 @@ namespace CustomerPanel.Controllers
                     var t = Thread.CurrentThread.CurrentCulture;
                     if (!AltumApi.IsInitialized)
                     {
-                        Task.Run(() =>
+                        // The task is set here, not in the lambda, so the wait below never misses it.
+                        task = Task.Run(() =>
                         {
                             var repository = DependencyResolver.Current.GetService<IAccountRepository>();
-                            task = repository.InitializeAltumApi(t, model.CustomerName, model.UserName,
+                            return repository.InitializeAltumApi(t, model.CustomerName, model.UserName,
                                 Convert.ToInt32(model.CompanyGroupId));
                         });
                     }

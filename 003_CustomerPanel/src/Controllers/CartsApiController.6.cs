@@ -77,15 +77,6 @@ namespace CustomerPanel.Controllers
                         finalPrice, header.Set1[0]["VatDirection"].ToString(), Convert.ToByte(header.Set1[0]["VatExport"]),
                         currency, discount, discountPromotion, discountCorrection, promotions, kgoValue, featuresList,
                         data.DocumentId, unitNo, description);
-
-                    // This runs after each copied article, not once per request, whenever StateId
-                    // is 2.
-                    if (data.StateId == 2)
-                    {
-                        //wszystko się udało, więc zmieniam status ofercie
-                        await _repository.UpdateQuoteState(identity.CustomerId, data.DocumentId, data.SourceNumber,
-                            data.StateId, data.ReasonForRejectionId);
-                    }
                 }
                 else
                 {
@@ -132,6 +123,14 @@ namespace CustomerPanel.Controllers
                     await _repository.UpdateAttribute(header.Set1[0]["HeaderId"], itemId,
                         Convert.ToInt32(attribute["AttributeClassId"]), attribute["Value"], 0);
                 }
+            }
+
+            // Once every article of a quote (page 5) is copied, its state changes when StateId is 2.
+            if (data.PageId == 5 && data.StateId == 2)
+            {
+                //wszystko się udało, więc zmieniam status ofercie
+                await _repository.UpdateQuoteState(identity.CustomerId, data.DocumentId, data.SourceNumber,
+                    data.StateId, data.ReasonForRejectionId);
             }
 
             return Ok();

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Dynamic;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
@@ -65,6 +67,11 @@ namespace CustomerPanel.Controllers
         [ValidateAntiForgeryHeader]
         public async Task<IHttpActionResult> UpdateAttribute(AttributeData data)
         {
+            // Only the header of one of the contact's own carts is changed.
+            var identity = IdentityService.GetIdentity();
+            if (!(await _repository.GetCartsSummary(identity.CustomerId, identity.ContactId)).Any(c => Convert.ToInt32(((IDictionary<string, object>)c)["HeaderId"]) == data.HeaderId))
+                return StatusCode(HttpStatusCode.Forbidden);
+
             if (data.Type == 7 && data.ApplicationId == 0 && !string.IsNullOrEmpty(data.Value))
             {
                 DateTime startDate = new DateTime(1800, 12, 28);
@@ -191,6 +198,11 @@ namespace CustomerPanel.Controllers
         [ValidateAntiForgeryHeader]
         public async Task<IHttpActionResult> UpdateCartItem(UpdateCartItemData data)
         {
+            // Only an item of one of the contact's own carts is changed.
+            var identity = IdentityService.GetIdentity();
+            if ((await _repository.GetCartItemDetails(Language.Current, identity.CustomerId, identity.ContactId, data.CartId, data.ItemId)).Set1.Count == 0)
+                return StatusCode(HttpStatusCode.Forbidden);
+
             await _repository.UpdateCartItem(data.ItemId, data.Features, data.Description);
             return Ok();
         }
@@ -248,6 +260,7 @@ namespace CustomerPanel.Controllers
 
         [Route("importFromCsv/{id:int}")]
         [HttpPost]
+        [ValidateAntiForgeryHeader]
         public async Task<IHttpActionResult> ImportFromCsv(int id)
         {
             var identity = IdentityService.GetIdentity();

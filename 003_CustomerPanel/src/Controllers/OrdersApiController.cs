@@ -82,6 +82,8 @@ namespace CustomerPanel.Controllers
         /// customer can act on the order.
         /// </summary>
         [Route("remove/{id:int}")]
+        [HttpPost]
+        [ValidateAntiForgeryHeader]
         public async Task<IHttpActionResult> RemoveOrder(int id)
         {
             var identity = Data.Security.IdentityService.GetIdentity();
@@ -91,6 +93,8 @@ namespace CustomerPanel.Controllers
         }
 
         [Route("close/{id:int}")]
+        [HttpPost]
+        [ValidateAntiForgeryHeader]
         public async Task<IHttpActionResult> CloseOrder(int id)
         {
             var identity = Data.Security.IdentityService.GetIdentity();
@@ -100,8 +104,7 @@ namespace CustomerPanel.Controllers
         }
 
         /// <summary>
-        /// State-changing actions require the anti-forgery header and POST; remove and close above
-        /// carry neither attribute.
+        /// State-changing actions require the anti-forgery header and POST, as remove and close above.
         /// </summary>
         [Route("confirm/{id:int}")]
         [HttpPost]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -239,7 +240,8 @@ namespace CustomerPanel.Controllers
 
         private string[] PrepareUrlsToCreatePasswordRemind()
         {
-            string changeRemindPasswordUrl = HttpContext.Request.Url.Scheme + "://" + HttpContext.Request.Url.Authority + Url.Action("PasswordReminder");
+            // The link goes to the panel's own address (appSetting ApplicationUrl), whatever host the request names.
+            string changeRemindPasswordUrl = ConfigurationManager.AppSettings["ApplicationUrl"].TrimEnd('/') + Url.Action("PasswordReminder");
             changeRemindPasswordUrl = changeRemindPasswordUrl.ToLower();
             var mailPath = System.Web.HttpContext.Current.Server.MapPath($"~/Templates/Mails/remindPassword{System.Threading.Thread.CurrentThread.CurrentCulture.Name.Remove(2)}.html");
             return new[] {changeRemindPasswordUrl, mailPath};

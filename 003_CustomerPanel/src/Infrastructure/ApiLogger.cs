@@ -25,12 +25,12 @@ namespace CustomerPanel.Infrastructure
         {
             var exception = context.Exception;
             Logger.Log(exception, true);
-            // The identity name is expected as "userCode|controllerName". A missing identity, or a
-            // name without '|', throws here.
-            var nameSplit = IdentityService.GetIdentity().Name.Split('|');
+            // The identity name is expected as "userCode|controllerName"; without an identity, or
+            // without '|', the missing parts are empty.
+            var nameSplit = (IdentityService.GetIdentity()?.Name ?? string.Empty).Split('|');
             var request = context.Request;
             var headers = request.Headers;
-            var controllerName = nameSplit[1];
+            var controllerName = nameSplit.Length > 1 ? nameSplit[1] : string.Empty;
             var userCode = nameSplit[0];
             _errorsRepository.LogError(
                                        controllerName,

@@ -116,6 +116,7 @@ namespace CustomerPanel.Infrastructure
                                      resizedImageWidth,
                                      resizedImageHeight);
                 stream.DrawImage(loadedImage, 0, 0, resizedImageWidth, resizedImageHeight);
+                stream.Dispose();
                 // The source bitmap is disposed only after drawing, since DrawImage reads from it.
                 loadedImage.Dispose();
                 return resizedImage;
@@ -128,6 +129,7 @@ namespace CustomerPanel.Infrastructure
                 stream.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 stream.FillRectangle(Drawing.Brushes.White, 0, 0, width, height);
                 stream.DrawImage(loadedImage, 0, 0, width, height);
+                stream.Dispose();
                 loadedImage.Dispose();
                 return image;
             }

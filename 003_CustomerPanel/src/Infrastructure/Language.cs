@@ -52,8 +52,8 @@ namespace CustomerPanel.Infrastructure
         }
 
         /// <summary>
-        /// Culture-to-id map used for resources. en-GB and en-US share id 2, and ru-RU and es-ES
-        /// both return 8. Unknown cultures fall back to 2.
+        /// Culture-to-id map used for resources (the ids of ApplicationLanguage). en-GB and en-US
+        /// share id 2. Unknown cultures fall back to 2.
         /// </summary>
         public static byte GetLangId(string culture)
         {
@@ -75,7 +75,7 @@ namespace CustomerPanel.Infrastructure
                 case "bg-BG": return 9;
                 case "da-DK": return 10;
                 case "el-GR": return 11;
-                case "es-ES": return 8;
+                case "es-ES": return 12;
                 case "fi-FI": return 13;
                 case "nl-NL": return 16;
                 case "pt-PT": return 17;
@@ -99,8 +99,7 @@ namespace CustomerPanel.Infrastructure
         }
 
         /// <summary>
-        /// This map does not invert GetLangId: here 3 is en-US and 4 is de-DE, while GetLangId
-        /// gives de-DE 3. Round trips between the two therefore change the language.
+        /// The inverse of GetLangId for the ids 1 to 13 (id 2 gives en-GB).
         /// </summary>
         public static string GetCulture(byte lang)
         {
@@ -108,17 +107,17 @@ namespace CustomerPanel.Infrastructure
             {
                 case 1: return "pl-PL";
                 case 2: return "en-GB";
-                case 3: return "en-US";
-                case 4: return "de-DE";
+                case 3: return "de-DE";
+                case 4: return "uk-UA";
                 case 5: return "fr-FR";
-                case 6: return "ru-RU";
-                case 7: return "uk-UA";
-                case 8: return "sk-SK";
-                case 9: return "cs-CZ";
-                case 10: return "lt-LT";
-                case 11: return "hu-HU";
-                case 12: return "nn-NO";
-                case 13: return "it-IT";
+                case 6: return "cs-CZ";
+                case 7: return "sk-SK";
+                case 8: return "ru-RU";
+                case 9: return "bg-BG";
+                case 10: return "da-DK";
+                case 11: return "el-GR";
+                case 12: return "es-ES";
+                case 13: return "fi-FI";
                 // Ids with no entry fall back to English, choosing US or GB by application type.
                 default:
                     {

@@ -3,8 +3,8 @@ using System.ComponentModel.DataAnnotations;
 namespace CustomerPanel.Infrastructure
 {
     /// <summary>
-    /// Required attribute whose message comes from the resource store, language 1 ("FieldRequired"
-    /// with "%s" replaced by the field label).
+    /// Required attribute whose message comes from the resource store, resources of type 1 in the
+    /// language of the request's culture ("FieldRequired" with "%s" replaced by the field label).
     /// </summary>
     public class LocalizedRequiredAttribute : RequiredAttribute
     {

@@ -81,7 +81,7 @@ namespace CustomerPanel.Tests.Site
             for (var i = 0; i < 50 && (mail = _site.MailTo("piotr@other.example")) == null; i++)
                 await Task.Delay(200);
             Assert.StartsWith("<html>", mail);
-            var hash = WebUtility.HtmlDecode(Regex.Match(mail, "/remindpassword/passwordreminder\\?hash=([^']+)'").Groups[1].Value);
+            var hash = WebUtility.HtmlDecode(Regex.Match(mail, $"'http://localhost:{_site.BaseAddress.Port}/remindpassword/passwordreminder\\?hash=([^']+)'").Groups[1].Value);
             Assert.NotEmpty(hash);
 
             Assert.Contains("name=\"Hash\" value=\"", await client.GetStringAsync("RemindPassword/PasswordReminder?hash=" + hash));

@@ -44,11 +44,22 @@ namespace CustomerPanel.Tests.Site
 
             (await client.PutAsync("api/Carts/updateItemQuantity", Json($"{{\"CartId\":1,\"ItemId\":{itemId},\"Quantity\":5}}"))).EnsureSuccessStatusCode();
             Assert.Equal(673m, (decimal)(await Cart(client, 1))["netAmount"]);
+            (await client.PutAsync("api/Carts/updateCartItem", Json($"{{\"CartId\":1,\"ItemId\":{itemId},\"Features\":\"\",\"Description\":\"Na budowę\"}}"))).EnsureSuccessStatusCode();
+            Assert.Equal("Na budowę", (string)JObject.Parse(await client.GetStringAsync($"api/Carts/cartItemDetails?cartId=1&itemId={itemId}"))["set1"][0]);
 
             (await client.DeleteAsync($"api/Carts/removeCartItem?filter=&cartId=1&itemId={itemId}&skip=0&top=20")).EnsureSuccessStatusCode();
             Assert.Equal(1, (int)(await Cart(client, 1))["count"]);
             Assert.Equal("true", await (await client.DeleteAsync("api/Carts/1")).Content.ReadAsStringAsync());
             Assert.Null(await Cart(client, 1));
+        }
+
+        [Fact]
+        public async Task AnotherCustomersCartIsNotChanged()
+        {
+            var client = await _site.SignedInClient();
+            Assert.Equal(HttpStatusCode.Forbidden, (await client.PutAsync("api/Carts/updateCartItem", Json("{\"CartId\":1,\"ItemId\":50,\"Features\":\"\",\"Description\":\"x\"}"))).StatusCode);
+            var attribute = "{\"HeaderId\":50,\"ItemId\":0,\"AttributeClassId\":1,\"Value\":\"x\",\"DocumentId\":0,\"Type\":1}";
+            Assert.Equal(HttpStatusCode.Forbidden, (await client.PutAsync("api/Carts/attributeChanged", Json(attribute))).StatusCode);
         }
 
         [Fact]
@@ -69,6 +80,8 @@ namespace CustomerPanel.Tests.Site
         public async Task ImportReportsTheBadLines()
         {
             var client = await _site.SignedInClient();
+            var withoutHeader = await _site.SignedInClient(false);
+            Assert.Equal(HttpStatusCode.BadRequest, (await withoutHeader.PostAsync("api/Carts/importFromCsv/3", new StringContent("CODE;QUANTITY;UNIT\nKLU-13;1;szt\n"))).StatusCode);
             var response = await client.PostAsync("api/Carts/importFromCsv/3", new StringContent("CODE;QUANTITY;UNIT\n;2;szt\nKLU-13;abc;szt\n"));
             var lines = JObject.Parse(await response.Content.ReadAsStringAsync())["lineSummary"];
             Assert.Equal(new[] { (int)LineErrorEnum.CodeEmpty, (int)LineErrorEnum.CouldNotParseQuantity }, lines.Select(l => (int)l["lineError"]));

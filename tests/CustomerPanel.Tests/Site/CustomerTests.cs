@@ -18,10 +18,10 @@ namespace CustomerPanel.Tests.Site
             _site = site;
         }
 
-        /// <summary>The link of the first attachment that api/Customer gives (FileHandler.ashx with its token).</summary>
-        internal static async Task<string> AttachmentLink(HttpClient client, string id = null)
+        /// <summary>The link of an attachment (the first unless told) that api/Customer gives (FileHandler.ashx with its token).</summary>
+        internal static async Task<string> AttachmentLink(HttpClient client, string id = null, int index = 0)
         {
-            var attachment = JObject.Parse(await client.GetStringAsync("api/Customer"))["set2"][0];
+            var attachment = JObject.Parse(await client.GetStringAsync("api/Customer"))["set2"][index];
             return $"FileHandler.ashx?id={id ?? (string)attachment["id"]}&customerData={Uri.EscapeDataString((string)attachment["customerData"])}&FileName={attachment["fileName"]}";
         }
 
@@ -36,6 +36,7 @@ namespace CustomerPanel.Tests.Site
             var response = await client.GetAsync(await AttachmentLink(client));
             Assert.Equal("text/plain", response.Content.Headers.ContentType.MediaType);
             Assert.StartsWith("Warunki handlowe 2026 dla Demo Trading", await response.Content.ReadAsStringAsync());
+            Assert.Equal("# Cennik\n", await client.GetStringAsync(await AttachmentLink(client, index: 1)));
         }
 
         [Fact]

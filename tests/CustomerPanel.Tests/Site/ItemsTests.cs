@@ -103,6 +103,8 @@ namespace CustomerPanel.Tests.Site
             Assert.Equal(new[] { "35.00", "50" }, new[] { (string)article["netPrice"], (string)article["stockLevel"] });
             var prices = (await client.Json("api/Items/pricesAsyncAltum?articleId=4&unit=opak&features=&warehouseId=2"))["set1"][0];
             Assert.Equal(new[] { "35.00", "20" }, new[] { (string)prices["netPrice"], (string)prices["stockLevel"] });
+            var converted = (await client.Json("api/Items/unitconverter?cartId=1&id=4&unitNo=1&features=&warehouseId=1"))[0];
+            Assert.Equal(new[] { "35.00", "50" }, new[] { (string)converted["netPrice"], (string)converted["stockLevel"] });
             Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/Items/6?cartId=1&unitNo=0&warehouseId=&features=")).StatusCode);
         }
 

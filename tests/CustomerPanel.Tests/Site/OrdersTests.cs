@@ -31,6 +31,7 @@ namespace CustomerPanel.Tests.Site
 
             var details = JObject.Parse(await client.GetStringAsync("api/Orders/1"));
             Assert.Equal(new[] { "498.00", "105.00" }, details["set5"].Select(l => (string)l["netValue"]));
+            Assert.Empty(JObject.Parse(await client.GetStringAsync("api/Orders/99"))["set5"]);
 
             Assert.Equal(3, JArray.Parse(await client.GetStringAsync("api/Orders/states?getDescription=false")).Count);
             Assert.Equal(4, JArray.Parse(await client.GetStringAsync("api/Orders/filterStates")).Count);
@@ -53,6 +54,9 @@ namespace CustomerPanel.Tests.Site
         public async Task CloseButRemoveNoClosedOrder()
         {
             var client = await _site.SignedInClient();
+            var withoutHeader = await _site.SignedInClient(false);
+            Assert.Equal(HttpStatusCode.BadRequest, (await withoutHeader.PostAsync("api/Orders/close/2", null)).StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, (await withoutHeader.PostAsync("api/Orders/remove/1", null)).StatusCode);
             Assert.Equal("true", await (await client.PostAsync("api/Orders/close/2", null)).Content.ReadAsStringAsync());
             Assert.Equal("false", await (await client.PostAsync("api/Orders/remove/2", null)).Content.ReadAsStringAsync());
             Assert.Equal("false", await (await client.PostAsync("api/Orders/remove/3", null)).Content.ReadAsStringAsync());

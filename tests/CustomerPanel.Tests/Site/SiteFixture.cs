@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace CustomerPanel.Tests.Site
@@ -38,12 +39,20 @@ namespace CustomerPanel.Tests.Site
 
             _root = Path.Combine(Path.GetTempPath(), "customerpanel-" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(repository, "003_CustomerPanel", "src"), _root);
+            // The users' address of the panel (the host of mailed links) is another name of the site's address.
+            var port = FreePort();
             File.WriteAllText(Path.Combine(_root, "Flavour.config"),
-                $"<appSettings><add key=\"ApplicationId\" value=\"{applicationId}\" /></appSettings>");
+                $"<appSettings><add key=\"ApplicationId\" value=\"{applicationId}\" /><add key=\"ApplicationUrl\" value=\"http://localhost:{port}/\" /></appSettings>");
 
             var smtpPort = FreePort();
             var seed = Path.Combine(_root, "bin", "seed.json");
-            File.WriteAllText(seed, Regex.Replace(File.ReadAllText(seed), "\"PortSMTP\": \"\\d+\"", $"\"PortSMTP\": \"{smtpPort}\""));
+            var data = JObject.Parse(Regex.Replace(File.ReadAllText(seed), "\"PortSMTP\": \"\\d+\"", $"\"PortSMTP\": \"{smtpPort}\""));
+            // ERP rows of the tests: a cart of OTHER (header 50, item 50) and DEMO's attachment with a two-letter extension.
+            ((JArray)data["carts"]).Add(JObject.Parse("{\"HeaderId\":50,\"CustomerId\":2,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":1,\"WarehouseId\":1}"));
+            ((JArray)data["cartItems"]).Add(JObject.Parse("{\"ItemId\":50,\"CustomerId\":2,\"ContactId\":1,\"CustomerGroupId\":1,\"CartId\":1,\"ArticleId\":1,\"UnitNo\":0,\"Quantity\":1,\"Price\":249.0,\"WarehouseId\":1}"));
+            ((JArray)data["binaryData"]).Add(JObject.Parse("{\"Id\":50,\"Extension\":\"md\",\"LastMod\":\"2026-11-04T08:00:00\",\"Data\":\"IyBDZW5uaWsK\"}"));
+            ((JArray)data["attachments"]).Add(JObject.Parse("{\"CustomerId\":1,\"BinaryDataId\":50,\"Name\":\"Cennik\",\"FileName\":\"cennik.md\"}"));
+            File.WriteAllText(seed, data.ToString());
             _smtp = Process.Start(new ProcessStartInfo("python3", $"-u -m smtpd -n -c DebuggingServer 127.0.0.1:{smtpPort}")
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
@@ -61,7 +70,6 @@ namespace CustomerPanel.Tests.Site
             });
             Assert.Equal("ready", _index.StandardOutput.ReadLine());
 
-            var port = FreePort();
             var start = new ProcessStartInfo("mono", $"\"{Path.Combine(xspFolder, "xsp4.exe")}\" --root \"{_root}\" --port {port} --address 127.0.0.1 --nonstop")
             {
                 WorkingDirectory = _root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true
@@ -126,11 +134,13 @@ namespace CustomerPanel.Tests.Site
             return response.StatusCode;
         }
 
-        /// <summary>A client signed in as JAN of DEMO, with the anti-forgery header (and cookie) set.</summary>
-        public async Task<HttpClient> SignedInClient()
+        /// <summary>A client signed in as JAN of DEMO, with the anti-forgery header (and cookie) set unless told not to.</summary>
+        public async Task<HttpClient> SignedInClient(bool antiForgeryHeader = true)
         {
             var client = NewClient();
             Assert.Equal(HttpStatusCode.OK, await SignIn(client, "DEMO", "JAN", "Panel123"));
+            if (!antiForgeryHeader)
+                return client;
             var token = (await client.GetStringAsync("Account/AntiForgeryTokenForAjaxGet")).Trim('"');
             client.DefaultRequestHeaders.Add("__RequestVerificationToken", token);
             return client;

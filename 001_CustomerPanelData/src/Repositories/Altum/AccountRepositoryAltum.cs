@@ -230,7 +230,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             // PR_CustomerGroupId may be NULL in the database. Parsing its string form leaves
             // customerGroupId null whenever the value is not an integer, instead of letting a cast
             // fail.
-            if (Int32.TryParse(results.Set1[0].PR_CustomerGroupId.ToString(), out customerGroupTempInt))
+            if (Int32.TryParse(Convert.ToString(results.Set1[0].PR_CustomerGroupId), out customerGroupTempInt))
                 customerGroupId = customerGroupTempInt;
             string hash = (string)results.Set1[0].PR_Hash;
             string name = (string)results.Set1[0].PR_Name;

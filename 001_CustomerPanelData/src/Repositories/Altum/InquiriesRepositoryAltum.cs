@@ -167,103 +167,111 @@ namespace CustomerPanel.Data.Repositories.Altum
 			}
 			_isBusy = true;
 
-			var newDocumentCompanyUnitId = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600);
-            using (var companyScope = new PermissionScope(newDocumentCompanyUnitId))
+			// Whatever fails on the way, the API is free again afterwards.
+			try
 			{
-				Customer customer = CustomerService.GetCustomer(customerId);
-				RequestForSales requestForSales = RequestsForSalesService.CreateEmptyDocument();
-				requestForSales.DocumentDate = DateTime.Now;
-				requestForSales.CompanyUnitId = companyUnitId;
-				requestForSales.PurchaserFullData = requestForSales.RecipientFullData = customer;
-				requestForSales.PuchaserId = customerId;
-				requestForSales.PurchaserDataId = customer.CustomerDataId;
-				requestForSales.RecipientId = customerId;
-				requestForSales.RecipientDataId = customer.CustomerDataId;
-
-				requestForSales.SelectedRecipientDocumentAddress = DocumentCustomerAddressService.GetDefaultCustomerAddress(customer, Convert.ToByte(CustomerType.CustomerDataAddress), RequestsForSalesService.DocuemntTypeId);
-                requestForSales.SelectedPurchaserDocumentAddress =
-                    DocumentCustomerAddressService.GetDefaultCustomerAddress(customer, Convert.ToByte(default(CustomerType)), RequestsForSalesService.DocuemntTypeId);
-
-                requestForSales.Description = description;
-				requestForSales.ForeignNumber = foreignNumber;
-
-				int seriesId = await Manager.Connection.GetInquiryParameters(customerId, 600);
-
-                try
+				var newDocumentCompanyUnitId = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600);
+	            using (var companyScope = new PermissionScope(newDocumentCompanyUnitId))
 				{
-					// początek części skopiowanej z RequestForSalesFinalVM.SaveDocument()
-					int numeratorId = NumeratorService.GetDefaultNumeratorId(requestForSales.DocumentTypeId, requestForSales.CompanyUnitId);
-					if (numeratorId != requestForSales.Numerator.NumeratorId)
+					Customer customer = CustomerService.GetCustomer(customerId);
+					RequestForSales requestForSales = RequestsForSalesService.CreateEmptyDocument();
+					requestForSales.DocumentDate = DateTime.Now;
+					requestForSales.CompanyUnitId = companyUnitId;
+					requestForSales.PurchaserFullData = requestForSales.RecipientFullData = customer;
+					requestForSales.PuchaserId = customerId;
+					requestForSales.PurchaserDataId = customer.CustomerDataId;
+					requestForSales.RecipientId = customerId;
+					requestForSales.RecipientDataId = customer.CustomerDataId;
+
+					requestForSales.SelectedRecipientDocumentAddress = DocumentCustomerAddressService.GetDefaultCustomerAddress(customer, Convert.ToByte(CustomerType.CustomerDataAddress), RequestsForSalesService.DocuemntTypeId);
+	                requestForSales.SelectedPurchaserDocumentAddress =
+	                    DocumentCustomerAddressService.GetDefaultCustomerAddress(customer, Convert.ToByte(default(CustomerType)), RequestsForSalesService.DocuemntTypeId);
+
+	                requestForSales.Description = description;
+					requestForSales.ForeignNumber = foreignNumber;
+
+					int seriesId = await Manager.Connection.GetInquiryParameters(customerId, 600);
+
+	                try
 					{
-						NumeratorService.ReGenerateNumerator(requestForSales, numeratorId);
-					}
-					// koniec części skopiowanej z RequestForSalesFinalVM.SaveDocument()
-				}
-				catch (B2NotFoundException) { }
-
-				Numerator numerator = requestForSales.Numerator;
-				numerator.StartObservingEntity();
-
-				Serie series = null;
-				try
-				{
-					series = SeriesService.GetSeriesById(seriesId);
-				}
-				catch (B2NotFoundException) { }
-
-				// ** ta sekcja jest niezbędna, by wywołał się event PermissionService.CachedParameters[AllowedValuesPermissionCacheKey].PropertyChanged
-				var companyUnit = CompanyUnitService.GetCompanyUnit(await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600));
-				PermissionService.CacheUserParameters(companyUnit);
-				List<int> serieIds = PermissionService.GetDocumentTypeRelatedObjectIds(
-					requestForSales.DocumentTypeId,
-					requestForSales.CompanyUnitId,
-					SystemObjectTypes.SeriesCashRegister);
-
-				if (series != null && serieIds != null && serieIds.Contains(series.ID))
-					numerator.TryChangeModuleValue(NumeratorFunctions.DocumentSeries, series.Code);
-				// koniec sekcji
-
-				foreach (object item in elements)
-				{
-					Type test = item.GetType();
-					int articleId = Convert.ToInt32(test.GetProperty("articleId").GetValue(item, null).ToString());
-					decimal quantity = Convert.ToDecimal(test.GetProperty("quantity").GetValue(item, null).ToString());
-					int unitId = Convert.ToInt32(test.GetProperty("unitId").GetValue(item, null).ToString());
-					if (quantity != decimal.Zero)
-					{
-						var element = RequestsForSalesService.CreateEmptyElement(requestForSales, articleId, await Manager.Connection.GetPriceTypeIdForArticle(articleId, customerId, 600));
-						if (test.GetProperty("bundleId") != null)
+						// początek części skopiowanej z RequestForSalesFinalVM.SaveDocument()
+						int numeratorId = NumeratorService.GetDefaultNumeratorId(requestForSales.DocumentTypeId, requestForSales.CompanyUnitId);
+						if (numeratorId != requestForSales.Numerator.NumeratorId)
 						{
-							element.BundleId = Convert.ToInt32(test.GetProperty("bundleId").GetValue(item, null).ToString());
-							element.BundleQuantity = Convert.ToDecimal(test.GetProperty("bundleQuantity").GetValue(item, null).ToString());
-							element.BundleCode = Convert.ToString(test.GetProperty("bundleCode").GetValue(item, null).ToString());
+							NumeratorService.ReGenerateNumerator(requestForSales, numeratorId);
 						}
-						
-						if (unitId != 0)
-							RequestsForSalesService.ChangeElementUnit(requestForSales, element, unitId);
-						RequestsForSalesService.ChangeElementQuantity(requestForSales, element, quantity);
-						RequestsForSalesService.UpdateElement(requestForSales, element);
+						// koniec części skopiowanej z RequestForSalesFinalVM.SaveDocument()
 					}
-				}
+					catch (B2NotFoundException) { }
 
-				try
-				{
-					RequestsForSalesService.SaveToBuffer(requestForSales);
-				}
-				catch (Exception e)
-				{
-					if (requestForSales.DocumentState.HasFlag(DocumentState.New))
-						RequestsForSalesService.DeleteNewDocument(requestForSales);
+					Numerator numerator = requestForSales.Numerator;
+					numerator.StartObservingEntity();
+
+					Serie series = null;
+					try
+					{
+						series = SeriesService.GetSeriesById(seriesId);
+					}
+					catch (B2NotFoundException) { }
+
+					// ** ta sekcja jest niezbędna, by wywołał się event PermissionService.CachedParameters[AllowedValuesPermissionCacheKey].PropertyChanged
+					var companyUnit = CompanyUnitService.GetCompanyUnit(await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600));
+					PermissionService.CacheUserParameters(companyUnit);
+					List<int> serieIds = PermissionService.GetDocumentTypeRelatedObjectIds(
+						requestForSales.DocumentTypeId,
+						requestForSales.CompanyUnitId,
+						SystemObjectTypes.SeriesCashRegister);
+
+					if (series != null && serieIds != null && serieIds.Contains(series.ID))
+						numerator.TryChangeModuleValue(NumeratorFunctions.DocumentSeries, series.Code);
+					// koniec sekcji
+
+					foreach (object item in elements)
+					{
+						Type test = item.GetType();
+						int articleId = Convert.ToInt32(test.GetProperty("articleId").GetValue(item, null).ToString());
+						decimal quantity = Convert.ToDecimal(test.GetProperty("quantity").GetValue(item, null).ToString());
+						int unitId = Convert.ToInt32(test.GetProperty("unitId").GetValue(item, null).ToString());
+						if (quantity != decimal.Zero)
+						{
+							var element = RequestsForSalesService.CreateEmptyElement(requestForSales, articleId, await Manager.Connection.GetPriceTypeIdForArticle(articleId, customerId, 600));
+							if (test.GetProperty("bundleId") != null)
+							{
+								element.BundleId = Convert.ToInt32(test.GetProperty("bundleId").GetValue(item, null).ToString());
+								element.BundleQuantity = Convert.ToDecimal(test.GetProperty("bundleQuantity").GetValue(item, null).ToString());
+								element.BundleCode = Convert.ToString(test.GetProperty("bundleCode").GetValue(item, null).ToString());
+							}
+						
+							if (unitId != 0)
+								RequestsForSalesService.ChangeElementUnit(requestForSales, element, unitId);
+							RequestsForSalesService.ChangeElementQuantity(requestForSales, element, quantity);
+							RequestsForSalesService.UpdateElement(requestForSales, element);
+						}
+					}
+
+					try
+					{
+						RequestsForSalesService.SaveToBuffer(requestForSales);
+					}
+					catch (Exception e)
+					{
+						if (requestForSales.DocumentState.HasFlag(DocumentState.New))
+							RequestsForSalesService.DeleteNewDocument(requestForSales);
+						_isBusy = false;
+						throw new Exception($"SaveDocumentError {requestForSales.Numerator.Text} {e.Message}");
+					}
+
+					// dodawanie atrybutów
+					AddAttributes(requestForSales.Id, (short)SystemObjectTypes.RequestForSales, attributes);
+
 					_isBusy = false;
-					throw new Exception($"SaveDocumentError {requestForSales.Numerator.Text} {e.Message}");
+
+					return new object[] { requestForSales.Numerator.Text, requestForSales.Id };
 				}
-
-				// dodawanie atrybutów
-				AddAttributes(requestForSales.Id, (short)SystemObjectTypes.RequestForSales, attributes);
-
+			}
+			finally
+			{
 				_isBusy = false;
-
-				return new object[] { requestForSales.Numerator.Text, requestForSales.Id };
 			}
 		}
 		public override async Task<RepositoryGenericResponse> AddInquiry(byte languageId, int customerId, int contactId, byte cartId)
@@ -322,7 +330,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 			}
 		}
 
-		private async void AddAttributes(int objectId, short objectTypeId, IList<dynamic> attributes)
+		private void AddAttributes(int objectId, short objectTypeId, IList<dynamic> attributes)
 		{
 			if (attributes.Count == 0)
 			{
@@ -346,7 +354,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 			AttributesService.SaveAttributeValue(attData);
 		}
 
-		public async void AddAttribute(AttributeData attData, int objectId, short objectTypeId, int attributeClassId, string value, short type)
+		public void AddAttribute(AttributeData attData, int objectId, short objectTypeId, int attributeClassId, string value, short type)
 		{
 			if (value.Trim() == String.Empty)
 			{
@@ -402,12 +410,19 @@ namespace CustomerPanel.Data.Repositories.Altum
 			}
 			_isBusy = true;
 
-			var newDocumentCompanyUnitId = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600);
-			using (var companyScope = new PermissionScope(newDocumentCompanyUnitId))
+			try
 			{
-				var result = await Task.Run(() => Remove(inquiryId));
+				var newDocumentCompanyUnitId = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600);
+				using (var companyScope = new PermissionScope(newDocumentCompanyUnitId))
+				{
+					var result = await Task.Run(() => Remove(inquiryId));
+					_isBusy = false;
+					return result;
+				}
+			}
+			finally
+			{
 				_isBusy = false;
-				return result;
 			}
 		}
 		public bool Remove(int documentId)

@@ -16,7 +16,7 @@ namespace CustomerPanel.Data.Repositories.Altum
         /// </summary>
         private static Boolean ProductDetailsAreEmpty(Results<dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic, dynamic> items)
         {
-            // Set1 holds Decimal values, so a single returned row is enough to count as a found
+            // Set1 holds the article's row, so a single returned row is enough to count as a found
             // product.
             return items.Set1.Count == 0;
         }

@@ -98,10 +98,10 @@ namespace CustomerPanel.Data.Repositories.Altum
             var results = await Manager.Connection.GetUnitConverter( customerId, contactId, cartId, articleId, unitNo, features, warehouseId, customerGroupId: IdentityService.GetIdentity().CustomerGroupId, quantity: quantity );
 
             // Check if item exists
-            if ( (bool)results.Set1[ 0 ][ "ItemExistsInCurrentPriceList" ] )
+            if ( !(bool)results.Set1[ 0 ][ "ItemExistsInCurrentPriceList" ] )
             {
-                // Rows for an article in the current price list are returned as the database gave
-                // them; only articles outside it are converted.
+                // Rows for an article outside the current price list are returned as the database
+                // gave them; only articles in it are converted, as in GetPricesAsync.
                 return new Infrastructure.Article.GettingUnitConverter.Concrete.GetUnitConverterResponse( results.Set1, results.Set1[ 0 ][ "ItemExistsInCurrentPriceList" ] );
             }
 

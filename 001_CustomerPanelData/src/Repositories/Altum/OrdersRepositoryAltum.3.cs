@@ -20,9 +20,8 @@ namespace CustomerPanel.Data.Repositories.Altum
         {
             var results = await Manager.Connection.GetOrderDetails(languageId, customerId, contactId, orderId, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
                 ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId(), IdentityService.GetIdentity().CustomerGroupId);
-            // Reads Set4[0] before any check on Set4, so an empty Set4 throws here even though the
-            // block at the end tests Count > 0.
-            dynamic showCode = Convert.ToBoolean(results.Set4[0]["ShowCode"]);
+            // An order that gives no Set4 row (no such order) has no lines to show codes of.
+            dynamic showCode = results.Set4.Count > 0 && Convert.ToBoolean(results.Set4[0]["ShowCode"]);
 
             // Languages 6 and 7 only: text columns in Set1, Set4 and Set5 are re-encoded from ANSI
             // before any other processing reads them.

@@ -34,14 +34,18 @@ namespace CustomerPanel.Data.Repositories.Altum
                 AltumApi.InitializeAltumApi(companyUnitId, null);
             }
 
-            if (_isBusy)
+            // The flag is tested and set under the lock of the order queue, whose timer shares it.
+            lock (ordersToAdd)
             {
-                Logger.Log("Api is busy", true);
+                if (_isBusy)
+                {
+                    Logger.Log("Api is busy", true);
 
-                return new { ErrorMessage = new ErrorMessage("Api is busy", false) };
+                    return new { ErrorMessage = new ErrorMessage("Api is busy", false) };
+                }
+
+                _isBusy = true;
             }
-
-            _isBusy = true;
 
             dynamic result;
             try
@@ -83,21 +87,24 @@ namespace CustomerPanel.Data.Repositories.Altum
 
         public override async Task<bool> RemoveOrder(int customerId, int orderId)
         {
-            if (_isBusy)
+            lock (ordersToAdd)
             {
-                Logger.Log("Api is busy", true);
+                if (_isBusy)
+                {
+                    Logger.Log("Api is busy", true);
 
-                return false;
+                    return false;
+                }
+
+                _isBusy = true;
             }
-
-            _isBusy = true;
 
             bool isRemoved;
 
-            var companyUnit = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId);
-
             try
             {
+                var companyUnit = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId);
+
                 using (new PermissionScope(companyUnit))
                 {
                     isRemoved = await Task.Run(() => Remove(orderId));

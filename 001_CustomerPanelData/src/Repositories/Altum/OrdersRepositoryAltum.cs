@@ -150,16 +150,21 @@ namespace CustomerPanel.Data.Repositories.Altum
 			try
 			{
 				// AutoReset fires every second even while a previous tick is still working; this
-				// flag makes an overlapping tick return at once instead of running orders twice.
-				if (_isBusy)
-					return;
-				if (ordersToAdd.Count == 0)
-					return;
-				_isBusy = true;
-				// Iterates over a snapshot because AddApiOrder adds and removes entries on other
-				// threads while this loop runs; enumerating the live list could throw.
-				AddOrderRequest[] arr = new AddOrderRequest[ordersToAdd.Count];
-				ordersToAdd.CopyTo(arr);
+				// flag, tested and set under the queue's lock, makes an overlapping tick return at
+				// once instead of running orders twice.
+				AddOrderRequest[] arr;
+				lock (ordersToAdd)
+				{
+					if (_isBusy)
+						return;
+					if (ordersToAdd.Count == 0)
+						return;
+					_isBusy = true;
+					// Iterates over a snapshot because AddApiOrder adds and removes entries on other
+					// threads while this loop runs; enumerating the live list could throw.
+					arr = new AddOrderRequest[ordersToAdd.Count];
+					ordersToAdd.CopyTo(arr);
+				}
 
 				foreach (var request in arr)
 				{
@@ -167,7 +172,9 @@ namespace CustomerPanel.Data.Repositories.Altum
 					{
 						// Looks the request up again in the live list; if its caller has already
 						// removed it, nothing is executed for it.
-						var item = ordersToAdd.FirstOrDefault(x =>
+						AddOrderRequest item;
+						lock (ordersToAdd)
+							item = ordersToAdd.FirstOrDefault(x =>
 							x.CartId == request.CartId && x.ContactId == request.ContactId && x.CustomerId == request.CustomerId && x.CustomerGroupId == request.CustomerGroupId);
 						if (item != null)
 						{
@@ -209,34 +216,39 @@ namespace CustomerPanel.Data.Repositories.Altum
 		/// <summary>
 		/// Queues the cart and waits until the timer has processed it. The queue key is cart,
 		/// contact, customer and customer group; a second submission with the same key throws
-		/// straight away.
+		/// straight away. Every use of the queue holds its lock, as the timer's thread uses it too.
 		/// </summary>
 		public override async Task<Results<object>> AddApiOrder(byte languageId, int customerId, int contactId, byte cartId, Results<object, object, object, object> items)
 		{
 			var customerGroupId = IdentityService.GetIdentity().CustomerGroupId;
-			if (ordersToAdd.Exists(req =>
-				req.CartId == cartId && req.ContactId == contactId && req.CustomerId == customerId && req.CustomerGroupId == customerGroupId))
-				throw new Exception("Cart has already been added to generation buffer");
-			ordersToAdd.Add(new AddOrderRequest
+			lock (ordersToAdd)
 			{
-				LanguageId = languageId,
-				CartId = cartId,
-				ContactId = contactId,
-				CustomerId = customerId,
-				Items = items,
-				CustomerGroupId = customerGroupId
-			});
+				if (ordersToAdd.Exists(req =>
+					req.CartId == cartId && req.ContactId == contactId && req.CustomerId == customerId && req.CustomerGroupId == customerGroupId))
+					throw new Exception("Cart has already been added to generation buffer");
+				ordersToAdd.Add(new AddOrderRequest
+				{
+					LanguageId = languageId,
+					CartId = cartId,
+					ContactId = contactId,
+					CustomerId = customerId,
+					Items = items,
+					CustomerGroupId = customerGroupId
+				});
+			}
 			AddOrderRequest request;
 			// Polls once a second until the timer sets Result. If the entry has disappeared from
 			// the list, request becomes null and the loop exits.
 			do
 			{
 				await Task.Delay(1000);
-				request = ordersToAdd.FirstOrDefault(req => req.CartId == cartId && req.ContactId == contactId && req.CustomerId == customerId && req.CustomerGroupId == customerGroupId);
+				lock (ordersToAdd)
+					request = ordersToAdd.FirstOrDefault(req => req.CartId == cartId && req.ContactId == contactId && req.CustomerId == customerId && req.CustomerGroupId == customerGroupId);
 			} while (request != null && request.Result == null);
 			// Removes the entry so the same cart can be submitted again later; the duplicate check
 			// above would reject it otherwise.
-			ordersToAdd.Remove(request);
+			lock (ordersToAdd)
+				ordersToAdd.Remove(request);
 			if (request.Result is Exception)
 				throw new Exception("Order generation failed", (Exception)request.Result);
 			// Yields null when Result holds anything other than an exception or Results<object>.
@@ -256,7 +268,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 		/// Copies each dynamic attribute (AttributeClassId, Value, Type) into the object's
 		/// attribute data and saves everything in one call. An empty list saves nothing.
 		/// </summary>
-		private async void AddAttributes(int objectId, short objectTypeId, IList<dynamic> attributes)
+		private void AddAttributes(int objectId, short objectTypeId, IList<dynamic> attributes)
 		{
 			var count = attributes.Count;
 			if (count == 0)
@@ -284,7 +296,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 		/// Adds or updates one row in attData in memory only; the caller must save it. Blank or
 		/// whitespace-only values are ignored and leave any existing row unchanged.
 		/// </summary>
-		public async void AddAttribute(AttributeData attData, int objectId, short objectTypeId, int attributeClassId, string value, short type)
+		public void AddAttribute(AttributeData attData, int objectId, short objectTypeId, int attributeClassId, string value, short type)
 		{
 			if (value.Trim() == string.Empty)
 				return;
@@ -335,9 +347,9 @@ namespace CustomerPanel.Data.Repositories.Altum
 
 		/// <summary>
 		/// Tries a direct update first and falls back to adding a new row and saving it only when
-		/// that reports no update. Blank values are ignored.
+		/// that reports no update. Blank values are ignored. A caller can await the save and see its errors.
 		/// </summary>
-		public async void AddAttribute(int objectId, short objectTypeId, int attributeClassId, string value, short type)
+		public async Task AddAttribute(int objectId, short objectTypeId, int attributeClassId, string value, short type)
 		{
 			if (value.Trim() == string.Empty)
 				return;
@@ -359,9 +371,17 @@ namespace CustomerPanel.Data.Repositories.Altum
 			var record = ObjectFactory.CreateEntity<AttributeRow>();
 			record.AttributeClassId = attributeClassId;
 			record.Type = RepositoriesHelper.ChangeTypeOnAltum(type);
-			// Unlike the other overload, this one sets only ValueName and does not map type 4 to
-			// "true" or "false".
-			record.ValueName = value;
+			// As in the other overload, type 4 maps "1" to "true" and anything else to "false".
+			if (record.Type == 4)
+			{
+				record.Value = value == "1" ? "true" : "false";
+				record.ValueName = value == "1" ? "true" : "false";
+			}
+			else
+			{
+				record.Value = value;
+				record.ValueName = value;
+			}
 			record.ObjectTypeId = objectTypeId;
 
 			attData.AttributeRowList.Add(record);

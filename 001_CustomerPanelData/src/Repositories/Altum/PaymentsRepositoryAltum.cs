@@ -157,9 +157,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 if (languageId == (byte)Infrastructure.Languages.Const.ApplicationLanguage.Russian || languageId == (byte)Infrastructure.Languages.Const.ApplicationLanguage.Hungarian)
                 {
                     product["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(product["Name"]);
-                    // Unit is overwritten with the re-encoded auxiliary unit, so for these
-                    // languages Unit shows the auxiliary unit.
-                    product["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(product["AuxiliaryUnit"]);
+                    product["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(product["Unit"]);
                     product["UnitConversion"] = AnsiToUnicode.ConvertAnsiToUnicode(product["UnitConversion"]);
                 }
             }

@@ -272,10 +272,8 @@ namespace CustomerPanel.Data.Repositories.Altum
             // using block so the scope is active.
             using (new Comarch.B2.Core.Interfaces.Security.PermissionScope(await Manager.Connection.GetCompanyUnitId(Security.IdentityService.GetIdentity().CustomerGroupId)))
             {
-                // A random number keeps concurrent exports from sharing a name, but names can
-                // still collide, because Random is seeded from the clock and Next() has a finite
-                // range; a collision overwrites the other file.
-                var tempPath = Path.Combine(Path.GetTempPath(), string.Format("file{0}.pdf", new Random().Next()));
+                // A new Guid keeps concurrent exports from sharing a name.
+                var tempPath = Path.Combine(Path.GetTempPath(), string.Format("file{0}.pdf", Guid.NewGuid().ToString("N")));
                 Comarch.B2.Core.Interfaces.Reports.Printout printout;
                 // The exporter asks this callback for the output name; it ignores both arguments
                 // and always returns tempPath, so the file ends up at the path this method

@@ -32,10 +32,12 @@ namespace CustomerPanel.Data.Repositories.Base
             bool isC = false;
             // For a cyclic promotion only the time of day matters: with 08:00 to 16:00, a call at
             // 17:30 on any date gives true. A window that crosses midnight, such as 22:00 to
-            // 02:00, gives true at every time of day.
+            // 02:00, is active from its start to midnight and from midnight to its end.
             if (cyclic > 0)
             {
                 isC = !(DateTime.Now.TimeOfDay >= dateFrom.TimeOfDay && DateTime.Now.TimeOfDay <= dateTo.TimeOfDay);
+                if (dateFrom.TimeOfDay > dateTo.TimeOfDay)
+                    isC = !(DateTime.Now.TimeOfDay >= dateFrom.TimeOfDay || DateTime.Now.TimeOfDay <= dateTo.TimeOfDay);
             }
             // A start date still in the future overrides the cyclic check, so a promotion that has
             // not yet begun always gives true.

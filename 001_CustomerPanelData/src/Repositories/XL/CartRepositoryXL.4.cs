@@ -56,9 +56,9 @@ namespace CustomerPanel.Data.Repositories.XL
                 // prices are then sent as null.
                 bool fromQuote = Convert.ToInt32(cartItemDetails[0]["FromQuote"]) > 0;
 
-                // Only a quantity above the bulk quantity goes through the update paths; any other
-                // value leaves the cart untouched and returns the current item details.
-                if (quantity > bulkQuantity)
+                // Only a quantity of at least the bulk quantity goes through the update paths; a
+                // smaller value leaves the cart untouched and returns the current item details.
+                if (quantity >= bulkQuantity)
                 {
                     // The header id is read here because UpdateCartItem works out header
                     // discounts only when this id is not null.
@@ -142,8 +142,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 decimal basePrice, discountPromotion, discountCorrection;
 
                 // Without discount permission the base price is used and promotion, correction and
-                // effective discount in the returned pair are zero. The effective discount sent to
-                // UpdateOrder still comes from the calculation.
+                // effective discount are zero, in the returned pair and in what UpdateOrder saves.
                 if (discountPermission.Value)
                 {
                     basePrice = totalDiscount.DiscountPrice;
@@ -164,7 +163,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 }
 
                 result = await Manager.Connection.UpdateOrder(headerId, itemId, customerId, quantity, basePrice,
-                    totalDiscount.DiscountEffective, discountPromotion, discountCorrection, discountGlobal,
+                    discountPrice[1], discountPromotion, discountCorrection, discountGlobal,
                     discountPaymentForm, null, null, companyUnitId, stockFunctionXl, stockFromWarehouse, 600);
             }
             else

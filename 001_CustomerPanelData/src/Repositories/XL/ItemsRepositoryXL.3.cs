@@ -33,8 +33,6 @@ namespace CustomerPanel.Data.Repositories.XL
             var quantityPriceMode = System.Convert.ToInt32(configuration["QuantityPriceValue"]);
             var showState = configuration["ShowState"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["ShowState"]);
 
-            // The quantity argument is never forwarded; the ERP call always gets null, and results
-            // are cached for 600 minutes, or ten hours.
             var response = await Manager.Connection.GetUnitConverter(
                 customerId: customerId,
                 contactId: contactId,
@@ -45,7 +43,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 warehouseId: warehouseId,
                 calculateDiscount: calculateDiscount,
                 customerGroupId: null,
-                quantity: null,
+                quantity: quantity,
                 erpLanguageId: erpLanguageId,
                 companyUnitPath: companyUnitPath,
                 companyUnitId: companyUnitId,

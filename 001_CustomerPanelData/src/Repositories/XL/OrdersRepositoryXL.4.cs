@@ -49,144 +49,157 @@ namespace CustomerPanel.Data.Repositories.XL
             if (r != 0)
                 throw new Exception(string.Format("Wystąpił błąd w XLLogin o numerze {0}", r));
 
-            var item2 = items.Set2[0];
+            // A failure after XLLogin (a missing or mistyped field, a quantity that does not parse) logs out
+            // before it goes on, so the session and its open document are not left behind.
+            cdn_api.XLDokumentZamNagInfo_20182 x_zam2;
+            try
+            {
+                var item2 = items.Set2[0];
 
-            var x_zam2 = new cdn_api.XLDokumentZamNagInfo_20182
-            {
-                IgnorujRodzajKnt = 1,
-                Wersja = ApiVersion,
-                Tryb = 2,
-                Typ = 6,
-                KntTyp = 32,
-                KntFirma = (int)item2["CustomerAddressGIDFirm"],
-                KntNumer = (int)item2["GeneralCustomerId"],
-                KnDTyp = 32,
-                KnDNumer = customerId,
-                KnPTyp = (int)item2["CustomerPayerType"],
-                KnPNumer = (int)item2["CustomerPayerId"],
-                AdwTyp = (int)item2["AddressType"],
-                AdwNumer = (int)item2["AddressId"],
-                Opis = item2["Description"],
-                SposobDst = item2["DeliveryMethod"],
-                RealWCalosci = (int)item2["CompletionEntirely"],
-                DataRealizacji = (int)item2["ReceiptDate"],
-                TerminPlatnosci = (int)item2["PaymentDate"],
-                GIDLp = 1,
-                RezerwujZasoby = -1,
-                RabatyOdCenyBezKGO = -1,
-                MagNumer = (int)item2["WarehouseId"],
-            };
-            if (x_zam2.MagNumer > 0)
-            {
-                x_zam2.MagTyp = 208;
-                x_zam2.MagFirma = (int)item2["WarehouseGIDFirm"];
-            }
-            x_zam2.FlagaNB = item2["VatDirection"];
-            x_zam2.ExpoNorm = -1;
-            x_zam2.DokumentObcy = string.Format("{0}{1}", item2["SourcePrefix"], item2["SourceNumber"]);
-            x_zam2.ZamSeria = item2["OrderSerieName"];
-            x_zam2.OpeIdentM = item2["IssueOperator"];
-            x_zam2.OpeFirmaM = (int)item2["IssueOperatorGIDFirm"];
-            x_zam2.RezerwacjeNaNiepotwierdzonym = 0;
-            x_zam2.WspolnaWaluta = 0;
-            x_zam2.Waluta = item2["Currency"];
-            x_zam2.FormaPl = (int)item2["PaymentFormId"];
+                x_zam2 = new cdn_api.XLDokumentZamNagInfo_20182
+                {
+                    IgnorujRodzajKnt = 1,
+                    Wersja = ApiVersion,
+                    Tryb = 2,
+                    Typ = 6,
+                    KntTyp = 32,
+                    KntFirma = (int)item2["CustomerAddressGIDFirm"],
+                    KntNumer = (int)item2["GeneralCustomerId"],
+                    KnDTyp = 32,
+                    KnDNumer = customerId,
+                    KnPTyp = (int)item2["CustomerPayerType"],
+                    KnPNumer = (int)item2["CustomerPayerId"],
+                    AdwTyp = (int)item2["AddressType"],
+                    AdwNumer = (int)item2["AddressId"],
+                    Opis = item2["Description"],
+                    SposobDst = item2["DeliveryMethod"],
+                    RealWCalosci = (int)item2["CompletionEntirely"],
+                    DataRealizacji = (int)item2["ReceiptDate"],
+                    TerminPlatnosci = (int)item2["PaymentDate"],
+                    GIDLp = 1,
+                    RezerwujZasoby = -1,
+                    RabatyOdCenyBezKGO = -1,
+                    MagNumer = (int)item2["WarehouseId"],
+                };
+                if (x_zam2.MagNumer > 0)
+                {
+                    x_zam2.MagTyp = 208;
+                    x_zam2.MagFirma = (int)item2["WarehouseGIDFirm"];
+                }
+                x_zam2.FlagaNB = item2["VatDirection"];
+                x_zam2.ExpoNorm = -1;
+                x_zam2.DokumentObcy = string.Format("{0}{1}", item2["SourcePrefix"], item2["SourceNumber"]);
+                x_zam2.ZamSeria = item2["OrderSerieName"];
+                x_zam2.OpeIdentM = item2["IssueOperator"];
+                x_zam2.OpeFirmaM = (int)item2["IssueOperatorGIDFirm"];
+                x_zam2.RezerwacjeNaNiepotwierdzonym = 0;
+                x_zam2.WspolnaWaluta = 0;
+                x_zam2.Waluta = item2["Currency"];
+                x_zam2.FormaPl = (int)item2["PaymentFormId"];
 
-            var x = 0;
-            r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref x, x_zam2);
-            // If the API returns 42 for the header with the warehouse set, the header is retried
-            // once with all warehouse fields cleared and the output reference reset to 0.
-            if (r == 42)
-            {
-                x_zam2.MagTyp = 0;
-                x_zam2.MagFirma = 0;
-                x_zam2.MagNumer = 0;
-                x = 0;
+                var x = 0;
                 r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref x, x_zam2);
-            }
-            // Each failure after login logs out before throwing, so the session is not left open.
-            if (r != 0)
-            {
-                Logout(id);
-                throw new Exception(string.Format("Wystąpił błąd w XLNowyDokumentZam o numerze {0}", r));
-            }
-
-            int stock = Convert.ToInt32(item2["StockFromWarehouse"]);
-            for (int i = 0; i < items.Set3.Count; i++)
-            {
-                var item = items.Set3[i];
-                var x_zam3 = new cdn_api.XLDokumentZamElemInfo_20182();
-                // Spaces are stripped and a dot is swapped for the current culture's decimal
-                // separator before parsing. For example, "1 234.5" under a comma culture becomes
-                // "1234,5", which parses to 1234.5.
-                var quantity = Convert.ToDouble(item["Quantity"].ToString().Replace(" ", "").Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
-                if (quantity == 0)
-                    continue;
-                var price = Convert.ToDouble(item["FinalPrice"].ToString().Replace(" ", ""));
-                x_zam3.RezMagPulpitKnt = stock;
-                x_zam3.Wersja = ApiVersion;
-                // When IsUnitTotal is false, the quantity is rounded down, so 2.7 is sent as 2.
-                // The line value below still multiplies the unrounded quantity by the price.
-                x_zam3.Ilosc = Convert.ToBoolean(item["IsUnitTotal"]) ? quantity.ToString() : Math.Floor(Convert.ToDecimal(quantity)).ToString();
-                x_zam3.CenaKatalogowa = Convert.ToDouble(item["BasePrice"].ToString().Replace(" ", "")).ToString();
-                x_zam3.CenaOferowana = price.ToString();
-                x_zam3.Wartosc = (quantity * price).ToString();
-                x_zam3.Rabat = item["Discount"].ToString();
-                x_zam3.RabatReq = 1;
-                x_zam3.Waluta = item["Currency"];
-                x_zam3.TwrNumer = (int)item["ArticleId"];
-                x_zam3.JmZ = item["AuxiliaryUnit"];
-                x_zam3.JmFormat = (int)item["UnitFormat"];
-                x_zam3.TypJm = (int)item["UnitType"];
-                x_zam3.PrzeliczM = (int)item["Denominator"];
-                x_zam3.PrzeliczL = (int)item["Numerator"];
-                x_zam3.TwrTyp = 16;
-                x_zam3.CChNumer = (int)item["FeatureClassId"];
-                x_zam3.CChTyp = x_zam3.CChNumer > 0 ? 192 : 0;
-                x_zam3.Cecha = item["Feature"];
-
-                // The extra note is added only when the header allows ordering above available
-                // stock and the line is blocked.
-                if (Convert.ToByte(item2["AboveAvailableStockLevel"]) == 1 && Convert.ToBoolean(item["Block"]))
-                    x_zam3.Opis = string.Format("{0} {1}", item["Description"], "Informacje dodatkowe: Kontrahent potwierdził złożenie zamówienia pomimo przekroczonych dostępnych ilości towaru");
-                else
-                    x_zam3.Opis = item["Description"].ToString();
-                r = cdn_api.cdn_api.XLDodajPozycjeZam(x, x_zam3);
+                // If the API returns 42 for the header with the warehouse set, the header is retried
+                // once with all warehouse fields cleared and the output reference reset to 0.
+                if (r == 42)
+                {
+                    x_zam2.MagTyp = 0;
+                    x_zam2.MagFirma = 0;
+                    x_zam2.MagNumer = 0;
+                    x = 0;
+                    r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref x, x_zam2);
+                }
+                // Each failure after login logs out before throwing, so the session is not left open.
                 if (r != 0)
                 {
                     Logout(id);
-                    throw new Exception(string.Format("Wystąpił błąd w XLDodajPozycjeZam o numerze {0}", r));
+                    throw new Exception(string.Format("Wystąpił błąd w XLNowyDokumentZam o numerze {0}", r));
                 }
 
-                // ret was filled in the same order as items.Set3, so ret[i] holds the attributes
-                // for this line. Lines skipped for zero quantity get no attributes.
-                foreach (var attribute in ret[i].Set1)
+                int stock = Convert.ToInt32(item2["StockFromWarehouse"]);
+                for (int i = 0; i < items.Set3.Count; i++)
                 {
-                    // These attributes use the line's GID fields, read from x_zam3 after
-                    // XLDodajPozycjeZam has filled them in.
-                    AddAttribute(id, x_zam3.GIDTyp, x_zam3.GIDNumer, x_zam3.GIDLp, attribute["Name"].ToString(), attribute["Value"].ToString());
+                    var item = items.Set3[i];
+                    var x_zam3 = new cdn_api.XLDokumentZamElemInfo_20182();
+                    // Spaces are stripped and a dot is swapped for the current culture's decimal
+                    // separator before parsing. For example, "1 234.5" under a comma culture becomes
+                    // "1234,5", which parses to 1234.5.
+                    var quantity = Convert.ToDouble(item["Quantity"].ToString().Replace(" ", "").Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
+                    if (quantity == 0)
+                        continue;
+                    var price = Convert.ToDouble(item["FinalPrice"].ToString().Replace(" ", ""));
+                    x_zam3.RezMagPulpitKnt = stock;
+                    x_zam3.Wersja = ApiVersion;
+                    // When IsUnitTotal is true (a unit counted in whole pieces), the quantity is rounded
+                    // down, so 2.7 is sent as 2. The line value below still multiplies the unrounded
+                    // quantity by the price.
+                    x_zam3.Ilosc = Convert.ToBoolean(item["IsUnitTotal"]) ? Math.Floor(Convert.ToDecimal(quantity)).ToString() : quantity.ToString();
+                    x_zam3.CenaKatalogowa = Convert.ToDouble(item["BasePrice"].ToString().Replace(" ", "")).ToString();
+                    x_zam3.CenaOferowana = price.ToString();
+                    x_zam3.Wartosc = (quantity * price).ToString();
+                    x_zam3.Rabat = item["Discount"].ToString();
+                    x_zam3.RabatReq = 1;
+                    x_zam3.Waluta = item["Currency"];
+                    x_zam3.TwrNumer = (int)item["ArticleId"];
+                    x_zam3.JmZ = item["AuxiliaryUnit"];
+                    x_zam3.JmFormat = (int)item["UnitFormat"];
+                    x_zam3.TypJm = (int)item["UnitType"];
+                    x_zam3.PrzeliczM = (int)item["Denominator"];
+                    x_zam3.PrzeliczL = (int)item["Numerator"];
+                    x_zam3.TwrTyp = 16;
+                    x_zam3.CChNumer = (int)item["FeatureClassId"];
+                    x_zam3.CChTyp = x_zam3.CChNumer > 0 ? 192 : 0;
+                    x_zam3.Cecha = item["Feature"];
+
+                    // The extra note is added only when the header allows ordering above available
+                    // stock and the line is blocked.
+                    if (Convert.ToByte(item2["AboveAvailableStockLevel"]) == 1 && Convert.ToBoolean(item["Block"]))
+                        x_zam3.Opis = string.Format("{0} {1}", item["Description"], "Informacje dodatkowe: Kontrahent potwierdził złożenie zamówienia pomimo przekroczonych dostępnych ilości towaru");
+                    else
+                        x_zam3.Opis = item["Description"].ToString();
+                    r = cdn_api.cdn_api.XLDodajPozycjeZam(x, x_zam3);
+                    if (r != 0)
+                    {
+                        Logout(id);
+                        throw new Exception(string.Format("Wystąpił błąd w XLDodajPozycjeZam o numerze {0}", r));
+                    }
+
+                    // ret was filled in the same order as items.Set3, so ret[i] holds the attributes
+                    // for this line. Lines skipped for zero quantity get no attributes.
+                    foreach (var attribute in ret[i].Set1)
+                    {
+                        // These attributes use the line's GID fields, read from x_zam3 after
+                        // XLDodajPozycjeZam has filled them in.
+                        AddAttribute(id, x_zam3.GIDTyp, x_zam3.GIDNumer, x_zam3.GIDLp, attribute["Name"].ToString(), attribute["Value"].ToString());
+                    }
                 }
-            }
 
-            foreach (var attribute in items.Set4)
-            {
-                AddAttribute(id, x_zam2.GIDTyp, x_zam2.GIDNumer, 0, attribute["Name"].ToString(), attribute["Value"].ToString());
-            }
+                foreach (var attribute in items.Set4)
+                {
+                    AddAttribute(id, x_zam2.GIDTyp, x_zam2.GIDNumer, 0, attribute["Name"].ToString(), attribute["Value"].ToString());
+                }
 
-            var x_zam4 = new cdn_api.XLZamkniecieDokumentuZamInfo_20182();
+                var x_zam4 = new cdn_api.XLZamkniecieDokumentuZamInfo_20182();
 
-            x_zam4.Wersja = ApiVersion;
-            // IsConfirm becomes the closing mode passed to the API.
-            x_zam4.TrybZamkniecia = Convert.ToInt32(item2["IsConfirm"]);
-            r = cdn_api.cdn_api.XLZamknijDokumentZam(x, x_zam4);
-            if (r != 0)
-            {
+                x_zam4.Wersja = ApiVersion;
+                // IsConfirm becomes the closing mode passed to the API.
+                x_zam4.TrybZamkniecia = Convert.ToInt32(item2["IsConfirm"]);
+                r = cdn_api.cdn_api.XLZamknijDokumentZam(x, x_zam4);
+                if (r != 0)
+                {
+                    Logout(id);
+                    throw new Exception(string.Format("Wystąpił błąd w XLZamknijDokument o numerze {0}", r));
+                }
+                // Logout runs before the quote links and the cart close, which do not use the ERP
+                // session.
                 Logout(id);
-                throw new Exception(string.Format("Wystąpił błąd w XLZamknijDokument o numerze {0}", r));
             }
-            // Logout runs before the quote links and the cart close, which do not use the ERP
-            // session.
-            Logout(id);
+            catch
+            {
+                // A failure that has already logged out gets an error code here, which is not checked.
+                cdn_api.cdn_api.XLLogout(id);
+                throw;
+            }
 
             //UWAGA!!!!
             //poniższe zwiazane jest z przypadkiem w którym klient w koszyku składa zamowienie na tyle samo numerów inwentarzowych co widzi dostępne (tworzy wtedy id powiazanej oferty)

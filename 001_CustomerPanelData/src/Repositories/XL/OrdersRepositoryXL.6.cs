@@ -196,13 +196,21 @@ namespace CustomerPanel.Data.Repositories.XL
 
             /// <summary>
             /// Runs on the mail thread: restores the request's HttpContext and culture (the template
-            /// ~/Templates/Mails/order{xx}.html is chosen by the culture) and sends the order mail.
+            /// ~/Templates/Mails/order{xx}.html is chosen by the culture) and sends the order mail. A
+            /// failure is logged here: thrown on this thread, it would end the process.
             /// </summary>
             public void EmailSend()
             {
                 HttpContext.Current = context;
                 Thread.CurrentThread.CurrentCulture = culture;
-                new MailRepositoryBase().SendMail(to, emailConfiguration, (Results<dynamic, dynamic, dynamic>)mailParameters, MailType.Order, priceAndDeliveryPermissions).Wait();
+                try
+                {
+                    new MailRepositoryBase().SendMail(to, emailConfiguration, (Results<dynamic, dynamic, dynamic>)mailParameters, MailType.Order, priceAndDeliveryPermissions).Wait();
+                }
+                catch (Exception ex)
+                {
+                    Logger.Log(ex, true);
+                }
             }
         }
     }

@@ -64,11 +64,11 @@ namespace CustomerPanel.Data.Repositories.XL
 		}
 
 		/// <summary>
-		/// async void: callers cannot await this, so the update query and the XLDodajAtrybut call
-		/// may still be running when the caller moves on, and exceptions thrown here are not passed
-		/// back to the caller.
+		/// Runs to its end on the caller's thread, the one attached to the session (the update query on
+		/// the thread pool), so the attribute is written before the caller goes on and logs out, and
+		/// exceptions thrown here reach the caller.
 		/// </summary>
-		private async void AddAttribute(int sessionId, int gidType, int gidNumber, int gidNo, string className, string value)
+		private void AddAttribute(int sessionId, int gidType, int gidNumber, int gidNo, string className, string value)
 		{
 			// Null, empty or blank values are skipped entirely, so an attribute such as
 			// DATAWYSYLKI is not written when the line has no shipping date.
@@ -79,7 +79,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
 			// An existing attribute is updated in the database first; a new attribute is added
 			// through the API only when that update reports false.
-			if (await UpdateXLAttribute(gidType, gidNumber, gidNo, className, value))
+			if (Task.Run(() => UpdateXLAttribute(gidType, gidNumber, gidNo, className, value)).Result)
 			{
 				return;
 			}

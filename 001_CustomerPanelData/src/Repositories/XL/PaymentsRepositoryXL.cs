@@ -128,9 +128,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 if (languageId == (byte) ApplicationLanguage.English || languageId == (byte) ApplicationLanguage.Czech)
                 {
                     paymentValueLine["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(paymentValueLine["Name"]);
-                    // Unit is overwritten with the converted AuxiliaryUnit, not the converted
-                    // Unit, for these two languages.
-                    paymentValueLine["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(paymentValueLine["AuxiliaryUnit"]);
+                    paymentValueLine["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(paymentValueLine["Unit"]);
                     paymentValueLine["UnitConversion"] = AnsiToUnicode.ConvertAnsiToUnicode(paymentValueLine["UnitConversion"]);
                 }
             }

@@ -158,9 +158,7 @@ namespace CustomerPanel.Data.Repositories.XL
 				if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
 				{
 					row["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(row["Name"]);
-					// Unit is overwritten with the converted AuxiliaryUnit, not with the converted
-					// Unit.
-					row["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(row["AuxiliaryUnit"]);
+					row["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(row["Unit"]);
 					row["UnitConversion"] = AnsiToUnicode.ConvertAnsiToUnicode(row["UnitConversion"]);
 				}
 			}

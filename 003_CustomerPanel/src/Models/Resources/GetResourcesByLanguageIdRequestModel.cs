@@ -18,10 +18,9 @@ namespace CustomerPanel.Models.Resources
             get
             {
                 ApplicationLanguage enumFromString;
-                // A null LanguageId turns into an empty string, which fails to parse.
-                // Enum.TryParse also accepts any integer text, including numbers that are not
-                // defined enum members.
-                var result = Enum.TryParse(LanguageId.ToString(), out enumFromString);
+                // A null LanguageId turns into an empty string, which fails to parse. Enum.TryParse
+                // also accepts numbers that are not defined enum members; those are refused.
+                var result = Enum.TryParse(LanguageId.ToString(), out enumFromString) && Enum.IsDefined(typeof(ApplicationLanguage), enumFromString);
                 if (result)
                 {
                     // Read IsValid before ApplicationLanguage; until a check succeeds,

@@ -10,6 +10,6 @@ namespace CustomerPanel.Data.Infrastructure.Configuration.Abstract
     {
         Task SetCustomerConfigurationInHolder(CustomerIdentifier customerIdentifier);
         Task SetCustomerGroupConfigurationInHolder(int customerGroupId);
-        void SetGlobalConfigurationInHolder();
+        Task SetGlobalConfigurationInHolder();
     }
 }

@@ -45,10 +45,9 @@ namespace CustomerPanel.Data.Infrastructure.Configuration.Concrete
 		}
 
 		/// <summary>
-		/// async void: callers cannot await completion, and the global config may still be null
-		/// when the first requests arrive.
+		/// The start waits for it, so the global config is set before the first requests arrive.
 		/// </summary>
-		public async void SetGlobalConfigurationInHolder()
+		public async Task SetGlobalConfigurationInHolder()
 		{
 			try
 			{

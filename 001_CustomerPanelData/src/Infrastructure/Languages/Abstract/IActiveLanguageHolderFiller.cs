@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace CustomerPanel.Data.Infrastructure.Languages.Abstract
 {
     /// <summary>
@@ -5,6 +7,6 @@ namespace CustomerPanel.Data.Infrastructure.Languages.Abstract
     /// </summary>
     public interface IActiveLanguageHolderFiller
     {
-        void FillActiveLanguageHolder();
+        Task FillActiveLanguageHolder();
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using CustomerPanel.Data.Infrastructure.Languages.Abstract;
 
 namespace CustomerPanel.Data.Infrastructure.Languages.Concrete
@@ -15,7 +16,7 @@ namespace CustomerPanel.Data.Infrastructure.Languages.Concrete
         /// Fills the static ActiveLanguagesHolder from the provider; a null response leaves the
         /// holder with an empty list rather than null.
         /// </summary>
-        public async void FillActiveLanguageHolder()
+        public async Task FillActiveLanguageHolder()
         {
             ActiveLanguagesHolder.SetActiveLanguages(await _activeLanguagesProvider.GetActiveLanguages());
         }

@@ -32,13 +32,9 @@ namespace CustomerPanel.Data.Infrastructure.Languages.Concrete
 			return new GetTranslationsResponse(translations);
 		}
 
-		/// <summary>
-		/// Throws on a null dictionary; the null case is left to the GetTranslationsResponse
-		/// constructor.
-		/// </summary>
 		private static bool IsDictionaryEmpty(Dictionary<string, string> dictionary)
 		{
-			return dictionary.Count == 0;
+			return dictionary == null || dictionary.Count == 0;
 		}
 	}
 }

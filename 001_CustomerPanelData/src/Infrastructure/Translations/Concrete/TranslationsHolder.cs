@@ -6,10 +6,12 @@ namespace CustomerPanel.Data.Infrastructure.Translations.Concrete
 {
     /// <summary>
     /// Process-wide cache of translations per language. The dictionary is created lazily on first
-    /// add and stays null until then. Access is not synchronized.
+    /// add and stays null until then. Adds are synchronized, so concurrent requests lose none.
     /// </summary>
     public static class TranslationsHolder
     {
+        private static readonly object AddLock = new object();
+
         private static Dictionary<ApplicationLanguage, IGetTranslationsResponse> _translations;
 
         /// <summary>
@@ -29,20 +31,23 @@ namespace CustomerPanel.Data.Infrastructure.Translations.Concrete
                 return;
             }
 
-            // Before the first successful add the dictionary does not exist, so it must be created
-            // before adding.
-            if (TranslationsObjectDoesNotExist())
+            lock (AddLock)
             {
-                CreateInstance();
-                AddResources(applicationLanguage, translations);
+                // Before the first successful add the dictionary does not exist, so it must be created
+                // before adding.
+                if (TranslationsObjectDoesNotExist())
+                {
+                    CreateInstance();
+                    AddResources(applicationLanguage, translations);
 
-                return;
-            }
+                    return;
+                }
 
-            // The key check prevents Dictionary.Add from throwing on a duplicate language.
-            if (!_translations.ContainsKey(applicationLanguage))
-            {
-                AddResources(applicationLanguage, translations);
+                // The key check prevents Dictionary.Add from throwing on a duplicate language.
+                if (!_translations.ContainsKey(applicationLanguage))
+                {
+                    AddResources(applicationLanguage, translations);
+                }
             }
         }
 

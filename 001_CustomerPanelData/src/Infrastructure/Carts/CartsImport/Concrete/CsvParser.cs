@@ -42,16 +42,16 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                 }
 
                 // The separator is whichever non-alphanumeric character occurs most often in the
-                // header row, e.g. "CODE;QUANTITY;UNIT" gives ';'. A header with no such character
-                // falls back to ';'.
+                // header row, e.g. "CODE;QUANTITY;UNIT" gives ';'; quotes around the fields do not count. A
+                // header with no such character falls back to ';'.
                 char separator = DetectSeparator(firstLine);
                 var firstRowData = firstLine.Split(separator);
 
 
                 for (int i = 0; i < firstRowData.Length; i++)
                 {
-                    // Headers are compared trimmed and upper-case, so " code " matches CODE.
-                    firstRowData[i] = firstRowData[i].Trim().ToUpper();
+                    // Headers are compared trimmed of spaces and quotes and upper-case, so " code " and "CODE" match CODE.
+                    firstRowData[i] = firstRowData[i].Trim().Trim(QuoteChar).ToUpper();
                 }
 
                 CsvParserResponseEnum headersCheck = CheckHeaders(firstRowData);
@@ -164,7 +164,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
         /// </summary>
         private static char DetectSeparator(string line)
         {
-            var char1 = (line.Where(z => !char.IsLetterOrDigit(z))
+            var char1 = (line.Where(z => !char.IsLetterOrDigit(z) && z != QuoteChar)
                 .GroupBy(z => z)
                 .OrderByDescending(z => z.Count()))
                 .FirstOrDefault();

@@ -121,7 +121,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                         (decimal)convertedQuantity, Convert.ToInt16(calculationResults.Set1[0]["BasePriceNo"]), null,
                         headerResultSet.Set1[0]["VatDirection"].ToString(),
                         Convert.ToByte(headerResultSet.Set1[0]["VatExport"]), calculationResults.Set1[0]["Currency"].ToString(),
-                        0, 0, 0, 0, null, new List<Model.Feature>(), null, (byte)UnitId.Value, string.Empty);
+                        0, 0, 0, 0, null, new List<Model.Feature>(), null, (short)UnitId.Value, string.Empty);
                 }
                 ProductToImportState = ProductToImportState.ImportDone;
             }
