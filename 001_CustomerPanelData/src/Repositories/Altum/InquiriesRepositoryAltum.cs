@@ -167,7 +167,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 			}
 			_isBusy = true;
 
-			// Whatever fails on the way, the API is free again afterwards.
+			// The API is free again afterwards, whether the inquiry is saved or anything fails on the way.
 			try
 			{
 				var newDocumentCompanyUnitId = await Manager.Connection.GetCompanyUnitId(IdentityService.GetIdentity().CustomerGroupId, 600);
@@ -257,14 +257,11 @@ namespace CustomerPanel.Data.Repositories.Altum
 					{
 						if (requestForSales.DocumentState.HasFlag(DocumentState.New))
 							RequestsForSalesService.DeleteNewDocument(requestForSales);
-						_isBusy = false;
 						throw new Exception($"SaveDocumentError {requestForSales.Numerator.Text} {e.Message}");
 					}
 
 					// dodawanie atrybutów
 					AddAttributes(requestForSales.Id, (short)SystemObjectTypes.RequestForSales, attributes);
-
-					_isBusy = false;
 
 					return new object[] { requestForSales.Numerator.Text, requestForSales.Id };
 				}
@@ -416,7 +413,6 @@ namespace CustomerPanel.Data.Repositories.Altum
 				using (var companyScope = new PermissionScope(newDocumentCompanyUnitId))
 				{
 					var result = await Task.Run(() => Remove(inquiryId));
-					_isBusy = false;
 					return result;
 				}
 			}
