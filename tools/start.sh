@@ -7,7 +7,7 @@ set -euo pipefail
 root="$(cd "$(dirname "$0")/.." && pwd)"
 flavour="${1:-xl}"
 port="${2:-8080}"
-site="$root/003_CustomerPanel/src"
+site="$root/CustomerPanel"
 case "$flavour" in
     xl) applicationId=0 ;;
     altum) applicationId=1 ;;

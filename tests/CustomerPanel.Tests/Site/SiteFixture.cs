@@ -38,7 +38,7 @@ namespace CustomerPanel.Tests.Site
                 Run("bash", $"\"{Path.Combine(repository, "tools", "xsp", "build.sh")}\" \"{xspFolder}\"");
 
             _root = Path.Combine(Path.GetTempPath(), "customerpanel-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(repository, "003_CustomerPanel", "src"), _root);
+            Copy(Path.Combine(repository, "CustomerPanel"), _root);
             // The users' address of the panel (the host of mailed links) is another name of the site's address.
             var port = FreePort();
             File.WriteAllText(Path.Combine(_root, "Flavour.config"),
