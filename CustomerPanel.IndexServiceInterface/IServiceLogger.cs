@@ -7,7 +7,7 @@ namespace CustomerPanel.IndexServiceInterface
         /// <summary>
         /// The message goes in as a plain string, separate from the Exception overload.
         /// </summary>
-        void SaveLog(string exception, LogLvl type);
+        void SaveLog(string message, LogLvl type);
         void SaveLog(Exception exception);
     }
 
