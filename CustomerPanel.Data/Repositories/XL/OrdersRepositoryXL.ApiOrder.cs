@@ -16,21 +16,21 @@ namespace CustomerPanel.Data.Repositories.XL
         /// </summary>
         public override async Task<Results<object>> AddApiOrder(byte languageId, int customerId, int contactId, byte cartId, Results<dynamic, dynamic, dynamic, dynamic> items)
         {
-            var ret = new List<Results<dynamic>>();
+            var lineAttributes = new List<Results<dynamic>>();
 
             // Attribute values are fetched for every line before the ERP session is opened,
             // keeping the awaits outside the session.
             foreach (var item in items.Set3)
             {
-                var guid = await _cartRepository.GetAttributesToFill(DictionaryLangId(languageId), customerId, contactId, cartId, Dictionary.SalesOrderType, Convert.ToInt32(item["Id"]));
-                ret.Add(guid);
+                var attributes = await _cartRepository.GetAttributesToFill(DictionaryLangId(languageId), customerId, contactId, cartId, Dictionary.SalesOrderType, Convert.ToInt32(item["Id"]));
+                lineAttributes.Add(attributes);
             }
 
             // This runs before XLLogin, which must be called on the attached thread.
             new Helpers.Cdnsys().AttachThread();
 
             var id = 0;
-            var p = new cdn_api.XLLoginInfo_20182
+            var loginInfo = new cdn_api.XLLoginInfo_20182
             {
                 Wersja = ApiVersion,
                 TrybWsadowy = 1,
@@ -45,7 +45,7 @@ namespace CustomerPanel.Data.Repositories.XL
             };
 
             // On success, id holds the session handle that every later call and Logout uses.
-            var r = cdn_api.cdn_api.XLLogin(p, ref id);
+            var r = cdn_api.cdn_api.XLLogin(loginInfo, ref id);
             if (r != 0)
                 throw new Exception(string.Format("Wystąpił błąd w XLLogin o numerze {0}", r));
 
@@ -54,7 +54,7 @@ namespace CustomerPanel.Data.Repositories.XL
             cdn_api.XLDokumentZamNagInfo_20182 x_zam2;
             try
             {
-                var item2 = items.Set2[0];
+                var headerRow = items.Set2[0];
 
                 x_zam2 = new cdn_api.XLDokumentZamNagInfo_20182
                 {
@@ -63,42 +63,42 @@ namespace CustomerPanel.Data.Repositories.XL
                     Tryb = 2,
                     Typ = 6,
                     KntTyp = 32,
-                    KntFirma = (int)item2["CustomerAddressGIDFirm"],
-                    KntNumer = (int)item2["GeneralCustomerId"],
+                    KntFirma = (int)headerRow["CustomerAddressGIDFirm"],
+                    KntNumer = (int)headerRow["GeneralCustomerId"],
                     KnDTyp = 32,
                     KnDNumer = customerId,
-                    KnPTyp = (int)item2["CustomerPayerType"],
-                    KnPNumer = (int)item2["CustomerPayerId"],
-                    AdwTyp = (int)item2["AddressType"],
-                    AdwNumer = (int)item2["AddressId"],
-                    Opis = item2["Description"],
-                    SposobDst = item2["DeliveryMethod"],
-                    RealWCalosci = (int)item2["CompletionEntirely"],
-                    DataRealizacji = (int)item2["ReceiptDate"],
-                    TerminPlatnosci = (int)item2["PaymentDate"],
+                    KnPTyp = (int)headerRow["CustomerPayerType"],
+                    KnPNumer = (int)headerRow["CustomerPayerId"],
+                    AdwTyp = (int)headerRow["AddressType"],
+                    AdwNumer = (int)headerRow["AddressId"],
+                    Opis = headerRow["Description"],
+                    SposobDst = headerRow["DeliveryMethod"],
+                    RealWCalosci = (int)headerRow["CompletionEntirely"],
+                    DataRealizacji = (int)headerRow["ReceiptDate"],
+                    TerminPlatnosci = (int)headerRow["PaymentDate"],
                     GIDLp = 1,
                     RezerwujZasoby = -1,
                     RabatyOdCenyBezKGO = -1,
-                    MagNumer = (int)item2["WarehouseId"],
+                    MagNumer = (int)headerRow["WarehouseId"],
                 };
                 if (x_zam2.MagNumer > 0)
                 {
                     x_zam2.MagTyp = 208;
-                    x_zam2.MagFirma = (int)item2["WarehouseGIDFirm"];
+                    x_zam2.MagFirma = (int)headerRow["WarehouseGIDFirm"];
                 }
-                x_zam2.FlagaNB = item2["VatDirection"];
+                x_zam2.FlagaNB = headerRow["VatDirection"];
                 x_zam2.ExpoNorm = -1;
-                x_zam2.DokumentObcy = string.Format("{0}{1}", item2["SourcePrefix"], item2["SourceNumber"]);
-                x_zam2.ZamSeria = item2["OrderSerieName"];
-                x_zam2.OpeIdentM = item2["IssueOperator"];
-                x_zam2.OpeFirmaM = (int)item2["IssueOperatorGIDFirm"];
+                x_zam2.DokumentObcy = string.Format("{0}{1}", headerRow["SourcePrefix"], headerRow["SourceNumber"]);
+                x_zam2.ZamSeria = headerRow["OrderSerieName"];
+                x_zam2.OpeIdentM = headerRow["IssueOperator"];
+                x_zam2.OpeFirmaM = (int)headerRow["IssueOperatorGIDFirm"];
                 x_zam2.RezerwacjeNaNiepotwierdzonym = 0;
                 x_zam2.WspolnaWaluta = 0;
-                x_zam2.Waluta = item2["Currency"];
-                x_zam2.FormaPl = (int)item2["PaymentFormId"];
+                x_zam2.Waluta = headerRow["Currency"];
+                x_zam2.FormaPl = (int)headerRow["PaymentFormId"];
 
-                var x = 0;
-                r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref x, x_zam2);
+                var documentHandle = 0;
+                r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref documentHandle, x_zam2);
                 // If the API returns 42 for the header with the warehouse set, the header is retried
                 // once with all warehouse fields cleared and the output reference reset to 0.
                 if (r == 42)
@@ -106,8 +106,8 @@ namespace CustomerPanel.Data.Repositories.XL
                     x_zam2.MagTyp = 0;
                     x_zam2.MagFirma = 0;
                     x_zam2.MagNumer = 0;
-                    x = 0;
-                    r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref x, x_zam2);
+                    documentHandle = 0;
+                    r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref documentHandle, x_zam2);
                 }
                 // Each failure after login logs out before throwing, so the session is not left open.
                 if (r != 0)
@@ -116,7 +116,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     throw new Exception(string.Format("Wystąpił błąd w XLNowyDokumentZam o numerze {0}", r));
                 }
 
-                int stock = Convert.ToInt32(item2["StockFromWarehouse"]);
+                int stock = Convert.ToInt32(headerRow["StockFromWarehouse"]);
                 for (int i = 0; i < items.Set3.Count; i++)
                 {
                     var item = items.Set3[i];
@@ -153,20 +153,20 @@ namespace CustomerPanel.Data.Repositories.XL
 
                     // The extra note is added only when the header allows ordering above available
                     // stock and the line is blocked.
-                    if (Convert.ToByte(item2["AboveAvailableStockLevel"]) == 1 && Convert.ToBoolean(item["Block"]))
+                    if (Convert.ToByte(headerRow["AboveAvailableStockLevel"]) == 1 && Convert.ToBoolean(item["Block"]))
                         x_zam3.Opis = string.Format("{0} {1}", item["Description"], "Informacje dodatkowe: Kontrahent potwierdził złożenie zamówienia pomimo przekroczonych dostępnych ilości towaru");
                     else
                         x_zam3.Opis = item["Description"].ToString();
-                    r = cdn_api.cdn_api.XLDodajPozycjeZam(x, x_zam3);
+                    r = cdn_api.cdn_api.XLDodajPozycjeZam(documentHandle, x_zam3);
                     if (r != 0)
                     {
                         Logout(id);
                         throw new Exception(string.Format("Wystąpił błąd w XLDodajPozycjeZam o numerze {0}", r));
                     }
 
-                    // ret was filled in the same order as items.Set3, so ret[i] holds the attributes
+                    // lineAttributes was filled in the same order as items.Set3, so lineAttributes[i] holds the attributes
                     // for this line. Lines skipped for zero quantity get no attributes.
-                    foreach (var attribute in ret[i].Set1)
+                    foreach (var attribute in lineAttributes[i].Set1)
                     {
                         // These attributes use the line's GID fields, read from x_zam3 after
                         // XLDodajPozycjeZam has filled them in.
@@ -183,8 +183,8 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 x_zam4.Wersja = ApiVersion;
                 // IsConfirm becomes the closing mode passed to the API.
-                x_zam4.TrybZamkniecia = Convert.ToInt32(item2["IsConfirm"]);
-                r = cdn_api.cdn_api.XLZamknijDokumentZam(x, x_zam4);
+                x_zam4.TrybZamkniecia = Convert.ToInt32(headerRow["IsConfirm"]);
+                r = cdn_api.cdn_api.XLZamknijDokumentZam(documentHandle, x_zam4);
                 if (r != 0)
                 {
                     Logout(id);
@@ -204,19 +204,19 @@ namespace CustomerPanel.Data.Repositories.XL
             //UWAGA!!!!
             //poniższe zwiazane jest z przypadkiem w którym klient w koszyku składa zamowienie na tyle samo numerów inwentarzowych co widzi dostępne (tworzy wtedy id powiazanej oferty)
             //gdyby bylo utworzone z ilością > 1 powiązanie jest tworzone na zamknięciu zamowienia
-            var quote = 0;
+            var previousQuoteId = 0;
             foreach (var item in items.Set3)
             {
                 if (!string.IsNullOrEmpty(item["FromQuote"]))
                 {
-                    int tmp = Convert.ToInt32(item["FromQuote"]);
+                    int quoteId = Convert.ToInt32(item["FromQuote"]);
                     // The previous quote number is remembered, so consecutive lines from the same
                     // quote add the link once. The same quote reappearing after a different one is
                     // linked again.
-                    if (tmp > 0 && (quote != tmp || quote == 0))
+                    if (quoteId > 0 && (previousQuoteId != quoteId || previousQuoteId == 0))
                     {
-                        quote = tmp;
-                        await AddRelatedQuote(x_zam2.GIDNumer, tmp);
+                        previousQuoteId = quoteId;
+                        await AddRelatedQuote(x_zam2.GIDNumer, quoteId);
                     }
                 }
             }
