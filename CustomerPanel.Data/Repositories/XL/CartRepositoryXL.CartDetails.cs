@@ -19,10 +19,10 @@ namespace CustomerPanel.Data.Repositories.XL
             if (!string.IsNullOrWhiteSpace(filter))
             {
                 // The out values are not used here; only the id list goes to the query.
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out Int32 totalHitsFilter, out Boolean tooManyResults);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out Int32 totalHitsFilter, out Boolean isFiltered);
 
                 //jeżeli nic nie znalazło to wstawiamy żeby wyszukało -1
-                if (tooManyResults && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                     ids.Add(new ResultIds(-1, -1));
             }
 

@@ -64,12 +64,12 @@ namespace CustomerPanel.Data.Repositories.XL
                     // discounts only when this id is not null.
                     int? headerId = Convert.ToInt32(cartItemDetails[0]["HeaderId"]);
 
-                    var kpv = await UpdateCartItem(headerId, itemId, customerId, Convert.ToInt32(cartItemDetails[0]["Id"]), quantity, Convert.ToString(cartItemDetails[0]["Currency"]), Convert.ToInt16(cartItemDetails[0]["BasePriceNo"]), calculateDiscount, fromQuote, Convert.ToInt32(dic["DeliveryMethodId"]), Convert.ToInt16(dic["PaymentFormId"]), 0, Convert.ToInt32(dic["VatExport"]), Convert.ToDouble(dic["PurchaseCost"]), Convert.ToString(dic["CompanyUnitPath"]), Convert.ToInt32(dic["WithoutKgo"]), warehouseId, 0, 0, Convert.ToInt32(dic["Precision"]), Convert.ToInt32(dic["QuantityPriceValue"]), Convert.ToInt32(dic["CalculateFromDeliveryValues"]), Convert.ToInt32(dic["CalculateFromAccountantValues"]), Convert.ToInt32(dic["Revenue"]),
+                    var updateResult = await UpdateCartItem(headerId, itemId, customerId, Convert.ToInt32(cartItemDetails[0]["Id"]), quantity, Convert.ToString(cartItemDetails[0]["Currency"]), Convert.ToInt16(cartItemDetails[0]["BasePriceNo"]), calculateDiscount, fromQuote, Convert.ToInt32(dic["DeliveryMethodId"]), Convert.ToInt16(dic["PaymentFormId"]), 0, Convert.ToInt32(dic["VatExport"]), Convert.ToDouble(dic["PurchaseCost"]), Convert.ToString(dic["CompanyUnitPath"]), Convert.ToInt32(dic["WithoutKgo"]), warehouseId, 0, 0, Convert.ToInt32(dic["Precision"]), Convert.ToInt32(dic["QuantityPriceValue"]), Convert.ToInt32(dic["CalculateFromDeliveryValues"]), Convert.ToInt32(dic["CalculateFromAccountantValues"]), Convert.ToInt32(dic["Revenue"]),
                            Convert.ToInt32(dic["DiscountRevenue"]), Convert.ToInt32(cartItemDetails[0]["Numerator"]), Convert.ToInt32(cartItemDetails[0]["Denominator"]), dic);
 
                     // Both branches run the same query, so the result is the re-read item
                     // details whatever the discount prices returned.
-                    result = kpv.Key.Length == 0 ? (await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600)) : (await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600));
+                    result = updateResult.Key.Length == 0 ? (await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600)) : (await Manager.Connection.GetCartItemParameters(customerId, contactId, cartId, itemId, null, null, commandTimeout: 600));
 
                     return result;
                 }

@@ -33,14 +33,14 @@ namespace CustomerPanel.Data.Repositories.XL
             // With a blank or whitespace filter, ids stays empty and the search step is skipped.
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                int offset;
-                bool containErrorWord;
+                int total;
+                bool isFiltered;
 
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out offset, out containErrorWord);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out total, out isFiltered);
 
                 // Stops early, before any configuration read or database call, when the search
                 // returned nothing and flagged a bad word. In this case the item is not removed.
-                if (containErrorWord && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                 {
                     return new { result = new EmptyResult(), ResultMoreThan99 = false };
                 }

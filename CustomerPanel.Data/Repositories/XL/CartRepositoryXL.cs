@@ -103,11 +103,11 @@ namespace CustomerPanel.Data.Repositories.XL
             // The price stored on the item depends on the permission: with permission the
             // discounted price is used, without it the base price; the discount fields below are
             // still passed through in both cases.
-            var currencyMoment = discountPermission.Value ? discount.DiscountPrice : discount.BasePrice;
+            var finalPrice = discountPermission.Value ? discount.DiscountPrice : discount.BasePrice;
 
             // itemId is always null here and the currency sent is the one returned by the discount
             // calculation, not the currency argument.
-            return await this.Manager.Connection.AddCartItems(languageId, headerId, null, customerId, articleId, quantity, basePriceNo, currencyMoment, vatDirection, vatExport, discount.Currency, discount.DiscountEffective, discount.DiscountPromotion, discount.DiscountCorrection, discount.Promotions, discount.KgoValue, features, fromQuote, unitDefault, null, erpLanguageId, null, defaultTwrGroup, isReverseCharge, 600);
+            return await this.Manager.Connection.AddCartItems(languageId, headerId, null, customerId, articleId, quantity, basePriceNo, finalPrice, vatDirection, vatExport, discount.Currency, discount.DiscountEffective, discount.DiscountPromotion, discount.DiscountCorrection, discount.Promotions, discount.KgoValue, features, fromQuote, unitDefault, null, erpLanguageId, null, defaultTwrGroup, isReverseCharge, 600);
         }
 
         /// <inheritdoc/>

@@ -33,9 +33,9 @@ namespace CustomerPanel.Data.Repositories.XL
             // null.
             var isReverseCharge = Convert.ToBoolean(configuration["IsReverseCharge"]);
             var reverseChargeVatValue = configuration["ReverseChargeVatValue"] == null ? default(decimal?) : Convert.ToDecimal(configuration["ReverseChargeVatValue"]);
-            var defaultSalePriceType = Convert.ToInt32(configuration["WarehouseId"]);
-            var defaultWarehouse = configuration["WarehouseName"]?.ToString();
-            var companyIndexStockLimiter = Convert.ToInt32(configuration["QuantityPriceValue"]);
+            var defaultWarehouseId = Convert.ToInt32(configuration["WarehouseId"]);
+            var warehouseName = configuration["WarehouseName"]?.ToString();
+            var quantityPriceValue = Convert.ToInt32(configuration["QuantityPriceValue"]);
             var showCode = configuration["ShowCode"] == null ? default(bool?) : Convert.ToBoolean(configuration["ShowCode"]);
             var showState = configuration["ShowState"] == null ? default(bool?) : Convert.ToBoolean(configuration["ShowState"]);
             var showImages = configuration["ShowImages"] == null ? default(bool?) : Convert.ToBoolean(configuration["ShowImages"]);
@@ -65,9 +65,9 @@ namespace CustomerPanel.Data.Repositories.XL
                 priceMode,
                 isReverseCharge,
                 reverseChargeVatValue,
-                defaultSalePriceType,
-                defaultWarehouse,
-                companyIndexStockLimiter,
+                defaultWarehouseId,
+                warehouseName,
+                quantityPriceValue,
                 600);
             
             // The restricted result returns as soon as any one of these three flags is false, so

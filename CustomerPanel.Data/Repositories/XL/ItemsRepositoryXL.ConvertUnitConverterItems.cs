@@ -53,9 +53,9 @@ namespace CustomerPanel.Data.Repositories.XL
                     // The price is scaled by Numerator/Denominator to give the price per chosen
                     // unit, e.g. net 10.00 with 5/1 gives 50.00. A zero Denominator throws
                     // DecimalDivideException.
-                    var c = Convert.ToDecimal(item["Numerator"]) / Convert.ToDecimal(item["Denominator"]);
-                    item["NetPrice"] = string.Format(nrPrecision == 1 ? "{0:n2}" : "{0:n4}", Convert.ToDecimal(item["NetPrice"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) * c);
-                    item["GrossPrice"] = string.Format(nrPrecision == 1 ? "{0:n2}" : "{0:n4}", Convert.ToDecimal(item["GrossPrice"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) * c);
+                    var unitRatio = Convert.ToDecimal(item["Numerator"]) / Convert.ToDecimal(item["Denominator"]);
+                    item["NetPrice"] = string.Format(nrPrecision == 1 ? "{0:n2}" : "{0:n4}", Convert.ToDecimal(item["NetPrice"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) * unitRatio);
+                    item["GrossPrice"] = string.Format(nrPrecision == 1 ? "{0:n2}" : "{0:n4}", Convert.ToDecimal(item["GrossPrice"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)) * unitRatio);
                 }
 
                 // Przeliczenie stanu magazynowego

@@ -33,48 +33,48 @@ namespace CustomerPanel.Data.Repositories.XL
         {
             Discount discount = new Discount();
 
-            var item = new DiscountRepositoryBase().CalculateItemDiscount(customerId, articleId, quantity, currency, basePriceNo, deliveryMethodId, paymentFormId, paymentDate,
+            var itemDiscount = new DiscountRepositoryBase().CalculateItemDiscount(customerId, articleId, quantity, currency, basePriceNo, deliveryMethodId, paymentFormId, paymentDate,
                 vatExport, purchasePrice, companyUnitPath, priceWithoutKgo, warehouseId, reverseCharge, vatDirection, precision, quantityPriceValue, priceCalculatedDiscount, calculateFromAccountantValues, revenue, discountRevenue);
 
             // With no permission object, or one whose Value is true, the discounted price is used;
             // otherwise the customer sees the list price (CenaTowaru) in the net and gross totals.
-            var priceUsed = discountPermission == null || discountPermission.Value ? item.CenaPoRabacie : item.CenaTowaru;
+            var priceUsed = discountPermission == null || discountPermission.Value ? itemDiscount.CenaPoRabacie : itemDiscount.CenaTowaru;
 
             // BasePrice and DiscountPrice always carry both unit prices, whatever the permission
             // allows.
-            discount.BasePrice = Convert.ToDecimal(item.CenaTowaru);
-            discount.DiscountPrice = Convert.ToDecimal(item.CenaPoRabacie);
+            discount.BasePrice = Convert.ToDecimal(itemDiscount.CenaTowaru);
+            discount.DiscountPrice = Convert.ToDecimal(itemDiscount.CenaPoRabacie);
 
             // When vatDirection is 0 the prices are net and VAT is added; otherwise they are gross
             // and VAT is taken out. Example: 2 units at 100 with 23% VAT gives net 200 and gross
             // 246, or from gross 123, net 2 × 100 = 200.
             if (vatDirection == 0)
             {
-                discount.NetPrice = item.Ilosc * priceUsed;
-                discount.GrossPrice = item.Ilosc * (priceUsed + priceUsed * item.StawkaVAT / 100.0);
-                discount.BaseNetPrice = item.Ilosc * item.CenaTowaru;
-                discount.BaseGrossPrice = item.Ilosc * (item.CenaTowaru + item.CenaTowaru * item.StawkaVAT / 100.0);
+                discount.NetPrice = itemDiscount.Ilosc * priceUsed;
+                discount.GrossPrice = itemDiscount.Ilosc * (priceUsed + priceUsed * itemDiscount.StawkaVAT / 100.0);
+                discount.BaseNetPrice = itemDiscount.Ilosc * itemDiscount.CenaTowaru;
+                discount.BaseGrossPrice = itemDiscount.Ilosc * (itemDiscount.CenaTowaru + itemDiscount.CenaTowaru * itemDiscount.StawkaVAT / 100.0);
             }
             else
             {
-                discount.GrossPrice = item.Ilosc * priceUsed;
-                discount.NetPrice = item.Ilosc * (priceUsed * 100.0 / (100.0 + item.StawkaVAT));
-                discount.BaseGrossPrice = item.Ilosc * item.CenaTowaru;
-                discount.BaseNetPrice = item.Ilosc * (item.CenaTowaru * 100.0 / (100.0 + item.StawkaVAT));
+                discount.GrossPrice = itemDiscount.Ilosc * priceUsed;
+                discount.NetPrice = itemDiscount.Ilosc * (priceUsed * 100.0 / (100.0 + itemDiscount.StawkaVAT));
+                discount.BaseGrossPrice = itemDiscount.Ilosc * itemDiscount.CenaTowaru;
+                discount.BaseNetPrice = itemDiscount.Ilosc * (itemDiscount.CenaTowaru * 100.0 / (100.0 + itemDiscount.StawkaVAT));
             }
 
-            discount.DiscountEffective = Convert.ToDecimal(item.RabatEfektywny);
-            discount.DiscountPromotion = Convert.ToDecimal(item.RabatPromocji);
-            discount.DiscountCorrection = Convert.ToDecimal(item.RabatKorekcyjny);
+            discount.DiscountEffective = Convert.ToDecimal(itemDiscount.RabatEfektywny);
+            discount.DiscountPromotion = Convert.ToDecimal(itemDiscount.RabatPromocji);
+            discount.DiscountCorrection = Convert.ToDecimal(itemDiscount.RabatKorekcyjny);
 
-            discount.Currency = item.WalutaTowaru;
-            discount.Promotions = Convert.ToInt32(item.PromocjeInfo);
-            discount.KgoValue = Convert.ToDecimal(item.WartoscKGO);
-            discount.Precision = item.DokladnoscDwaMiejsca;
+            discount.Currency = itemDiscount.WalutaTowaru;
+            discount.Promotions = Convert.ToInt32(itemDiscount.PromocjeInfo);
+            discount.KgoValue = Convert.ToDecimal(itemDiscount.WartoscKGO);
+            discount.Precision = itemDiscount.DokladnoscDwaMiejsca;
 
             // The result is a COM object from the ERP API; every value needed is copied into the
-            // Discount above before it is released, so nothing may read item after this line.
-            Marshal.ReleaseComObject(item);
+            // Discount above before it is released, so nothing may read itemDiscount after this line.
+            Marshal.ReleaseComObject(itemDiscount);
 
             return discount;
         }

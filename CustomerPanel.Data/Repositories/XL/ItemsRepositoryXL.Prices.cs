@@ -36,8 +36,8 @@ namespace CustomerPanel.Data.Repositories.XL
             var warehouseIdConfig = configuration["WarehouseId"] == null ? (int?)null : Convert.ToInt32(configuration["WarehouseId"]);
 
             // Maps the portal language to the ERP's language id, which the stock query receives as
-            // paymentLanguageId.
-            int? paymentLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
+            // erpLanguageId.
+            int? erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
             var stockLevelAndCurrency = await Manager.Connection.GetStockLevelAndCurrency(
                                             customerId,
                                             contactId,
@@ -48,7 +48,7 @@ namespace CustomerPanel.Data.Repositories.XL
                                             features,
                                             stockFromWarehouse,
                                             warehouseIdConfig,
-                                            paymentLanguageId);
+                                            erpLanguageId);
 
             // Set1[0] is indexed without a count check, so the stored call must always return at
             // least one row. When the item is not in the customer's current price list, the raw
@@ -67,7 +67,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // The fourth argument is the unit ratio Numerator/Denominator from the ERP row, e.g.
             // 1/1000 gives 0.001. A zero Denominator yields infinity or NaN here rather than an
             // exception.
-            var arguments = CalculateArticleDiscount(
+            var discount = CalculateArticleDiscount(
                     customerId,
                     articleId,
                     Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Numerator"]) / Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Denominator"]),
@@ -93,9 +93,9 @@ namespace CustomerPanel.Data.Repositories.XL
 
             // Precision 1 formats prices with two decimals; any other value uses four. The n
             // format applies the current culture's group and decimal separators.
-            var decimalFormat = arguments.Precision == 1 ? "{0:n2}" : "{0:n4}";
-            var netPrice = String.Format(decimalFormat, arguments.NetPrice);
-            var grossPrice = String.Format(decimalFormat, arguments.GrossPrice);
+            var decimalFormat = discount.Precision == 1 ? "{0:n2}" : "{0:n4}";
+            var netPrice = String.Format(decimalFormat, discount.NetPrice);
+            var grossPrice = String.Format(decimalFormat, discount.GrossPrice);
 
 
             // Base (pre-discount) prices are added only when the customer holds discount
@@ -103,23 +103,23 @@ namespace CustomerPanel.Data.Repositories.XL
             // already carry these names.
             if (discountPermission.Value)
             {
-                var baseDecimalFormat = arguments.Precision == 1 ? "{0:n2}" : "{0:n4}";
-                var baseNetPrice = String.Format(baseDecimalFormat, arguments.BaseNetPrice);
-                var baseGrossPrice = String.Format(baseDecimalFormat, arguments.BaseGrossPrice);
+                var baseDecimalFormat = discount.Precision == 1 ? "{0:n2}" : "{0:n4}";
+                var baseNetPrice = String.Format(baseDecimalFormat, discount.BaseNetPrice);
+                var baseGrossPrice = String.Format(baseDecimalFormat, discount.BaseGrossPrice);
 
                 ((IDictionary<string, object>)stockLevelAndCurrency.Set1[0]).Add("BaseNetPrice", baseNetPrice);
                 ((IDictionary<string, object>)stockLevelAndCurrency.Set1[0]).Add("BaseGrossPrice", baseGrossPrice);
             }
             if (showState == true)
             {
-                double residue = Convert.ToDouble(stockLevelAndCurrency.Set1[0]["StockLevel"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
+                double stockLevel = Convert.ToDouble(stockLevelAndCurrency.Set1[0]["StockLevel"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
 
                 // Divides by Numerator/Denominator, the inverse of the ratio passed to
                 // CalculateArticleDiscount, to express stock in the other unit. With IsUnitTotal
                 // true the result is floored to a whole count, so 7.8 shows as 7; otherwise it
                 // keeps four decimals. A zero Numerator makes the double division yield infinity
                 // or NaN, which Convert.ToDecimal rejects.
-                stockLevelAndCurrency.Set1[0]["StockLevel"] = Convert.ToBoolean(stockLevelAndCurrency.Set1[0]["IsUnitTotal"]) ? String.Format("{0}", Math.Floor(Convert.ToDecimal((residue * Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Denominator"])) / Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Numerator"])))) : String.Format("{0:n4}", (residue * Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Denominator"])) / Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Numerator"]));
+                stockLevelAndCurrency.Set1[0]["StockLevel"] = Convert.ToBoolean(stockLevelAndCurrency.Set1[0]["IsUnitTotal"]) ? String.Format("{0}", Math.Floor(Convert.ToDecimal((stockLevel * Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Denominator"])) / Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Numerator"])))) : String.Format("{0:n4}", (stockLevel * Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Denominator"])) / Convert.ToDouble(stockLevelAndCurrency.Set1[0]["Numerator"]));
             }
             else
             {

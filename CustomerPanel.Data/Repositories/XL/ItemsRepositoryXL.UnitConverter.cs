@@ -30,7 +30,7 @@ namespace CustomerPanel.Data.Repositories.XL
             var isReverseCharge = System.Convert.ToBoolean(configuration["IsReverseCharge"]);
             var warehouseIdOfSettings = System.Convert.ToInt32(configuration["WarehouseId"]);
             var warehouseName = configuration["WarehouseName"]?.ToString();
-            var quantityPriceMode = System.Convert.ToInt32(configuration["QuantityPriceValue"]);
+            var quantityPriceValue = System.Convert.ToInt32(configuration["QuantityPriceValue"]);
             var showState = configuration["ShowState"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["ShowState"]);
 
             var response = await Manager.Connection.GetUnitConverter(
@@ -52,7 +52,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 isReverseCharge: isReverseCharge,
                 defaultWarehouseId: warehouseIdOfSettings,
                 warehouseName: warehouseName,
-                quantityPriceValue: quantityPriceMode,
+                quantityPriceValue: quantityPriceValue,
                 commandTimeout: 600
             );
             // Set4 row 0 says whether the article is on the current price list; an empty Set4

@@ -36,13 +36,13 @@ namespace CustomerPanel.Data.Repositories.XL
             if (!string.IsNullOrWhiteSpace(filter))
             {
                 int countArticle;
-                bool breakFilter;
+                bool isFiltered;
 
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out countArticle, out breakFilter);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out countArticle, out isFiltered);
 
                 // The search asked to stop and found nothing, so an empty first page is returned
                 // without querying the database.
-                if (breakFilter && ids.Count == 0) return new GetArticleListResponse(false, new EmptyResult());
+                if (isFiltered && ids.Count == 0) return new GetArticleListResponse(false, new EmptyResult());
             }
 
             var config = await GetConfiguration();
