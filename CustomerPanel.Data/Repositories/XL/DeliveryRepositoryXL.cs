@@ -33,11 +33,11 @@ namespace CustomerPanel.Data.Repositories.XL
 			var erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId);
 
 			var configuration = await GetConfiguration();
-			var showNumber = configuration["ShowCode"] == null ? null : (bool?)Convert.ToBoolean(configuration["ShowCode"]);
+			var showCode = configuration["ShowCode"] == null ? null : (bool?)Convert.ToBoolean(configuration["ShowCode"]);
 			var showImages = configuration["ShowImages"] == null ? null : (bool?)Convert.ToBoolean(configuration["ShowImages"]);
 
 			// A null ShowImages or ShowCode setting is passed on as null, not as false.
-			var result = await Manager.Connection.GetPackageDetails(languageId, customerId, packageId, skip, take, erpLanguageId, null, showImages, showNumber, 600);
+			var result = await Manager.Connection.GetPackageDetails(languageId, customerId, packageId, skip, take, erpLanguageId, null, showImages, showCode, 600);
 
 			var resultsCount = result.Set5.Count;
 			// One row beyond take signals a further page; that extra row is dropped so the page

@@ -121,19 +121,19 @@ namespace CustomerPanel.Data.Repositories.XL
                 string to = results.Set3[0].SourceNumberSI;
                 string senderEMail = results.Set3[0].DescriptionSI;
 
-                StringBuilder names = new StringBuilder();
+                StringBuilder description = new StringBuilder();
                 // The description starts with the sender address on its own line, then one line
                 // per cart row such as "[A1] Bolt 10 pcs".
-                names.Append(senderEMail).Append(Environment.NewLine);
+                description.Append(senderEMail).Append(Environment.NewLine);
                 foreach (var row in results.Set1)
                 {
                     // The auxiliary unit is preferred; the basic unit is used only when no
                     // auxiliary unit is set.
                     var unit = row.AuxiliaryUnit != null ? row.AuxiliaryUnit : row.BasicUnit;
-                    names.Append("[").Append(row.Code).Append("] ").Append(row.Name).Append(" ").Append(row.Quantity).Append(" ").Append(unit).Append(Environment.NewLine);
+                    description.Append("[").Append(row.Code).Append("] ").Append(row.Name).Append(" ").Append(row.Quantity).Append(" ").Append(unit).Append(Environment.NewLine);
                 }
 
-                dynamic resultIds = await Manager.Connection.AddInquiry(customerId, contactId, cartId, to, names.ToString(), syscurrency, courseNumber, withoutKgo, seriaWgKartyKnt, 600);
+                dynamic resultIds = await Manager.Connection.AddInquiry(customerId, contactId, cartId, to, description.ToString(), syscurrency, courseNumber, withoutKgo, seriaWgKartyKnt, 600);
                 Results<dynamic, dynamic, dynamic, dynamic> mailParameters = await Manager.Connection.GetParametersToEmail(
                     languageId,
                     customerId,
@@ -165,30 +165,30 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         // Recipient order is fixed: customer, contact, supervisor, sales
                         // representative.
-                        string[] to2 = new string[4];
-                        to2[0] = customerEmail;
-                        to2[1] = contactEmail;
-                        to2[2] = supervisionEmail;
-                        to2[3] = canvasserEmail;
+                        string[] recipients = new string[4];
+                        recipients[0] = customerEmail;
+                        recipients[1] = contactEmail;
+                        recipients[2] = supervisionEmail;
+                        recipients[3] = canvasserEmail;
                         var context = HttpContext.Current;
                         var culture = Thread.CurrentThread.CurrentCulture;
                         // Mail is sent on a separate background thread; HttpContext and culture
                         // are copied in first so the mailer sees the request and formats in the
                         // caller's culture.
-                        var t = new Thread(() =>
+                        var mailThread = new Thread(() =>
                         {
                             HttpContext.Current = context;
                             Thread.CurrentThread.CurrentCulture = culture;
-                            new MailRepositoryBase().SendMail(to2,
+                            new MailRepositoryBase().SendMail(recipients,
                                 configurationEmail,
                                 mailParameters,
                                 MailType.Inquiry);
                         }) { IsBackground = true };
-                        t.Start();
+                        mailThread.Start();
                         // Join blocks until the mail is sent, so the success response is returned
                         // only after SendMail finishes, and an exception inside the thread does
                         // not reach the catch below.
-                        t.Join();
+                        mailThread.Join();
                         return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.Success, new object[] { resultIds.Number, resultIds.Id });
                     }
                     else
@@ -216,8 +216,8 @@ namespace CustomerPanel.Data.Repositories.XL
         /// </summary>
         protected override async Task<IReadOnlyDictionary<string, object>> GetConfiguration()
         {
-            var sessionOrder = IdentityService.GetIdentity();
-            return await _configurationProvider.GetConfiguration(new CustomerIdentifier(sessionOrder.CustomerId, null));
+            var identity = IdentityService.GetIdentity();
+            return await _configurationProvider.GetConfiguration(new CustomerIdentifier(identity.CustomerId, null));
         }
     }
 }

@@ -107,31 +107,31 @@ namespace CustomerPanel.Data.Repositories.XL
                     return new RepositoryGenericResponse(GenericResponseStatus.ExceededStockLevelError, null);
                 }
 
-                var temp = await AddOrderOrGetApiParameters(languageId, customerId, contactId, cartId, config);
+                var orderOrApiParameters = await AddOrderOrGetApiParameters(languageId, customerId, contactId, cartId, config);
 
-                Results<dynamic> temp2 = temp;
+                Results<dynamic> orderResult = orderOrApiParameters;
 
                 // A non-empty Set2 from AddOrderOrGetApiParameters means the order still has to be
-                // created through the API. In that case temp2 holds the API result, and its
+                // created through the API. In that case orderResult holds the API result, and its
                 // Set1[0]["Id"] is the order id used for the email.
-                if (temp.Set2.Count > 0)
+                if (orderOrApiParameters.Set2.Count > 0)
                 {
-                    temp2 = await AddApiOrder(languageId, customerId, contactId, cartId, temp);
+                    orderResult = await AddApiOrder(languageId, customerId, contactId, cartId, orderOrApiParameters);
                 }
 
-                Results<dynamic, dynamic, dynamic, dynamic> mailParameters = await Manager.Connection.GetParametersToEmail(languageId, customerId, contactId, Dictionary.OrderType, Convert.ToInt32(temp2.Set1[0]["Id"]), ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId));
+                Results<dynamic, dynamic, dynamic, dynamic> mailParameters = await Manager.Connection.GetParametersToEmail(languageId, customerId, contactId, Dictionary.OrderType, Convert.ToInt32(orderResult.Set1[0]["Id"]), ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId));
 
                 // If no email parameters come back for the new order, the order still counts as a
                 // success. The same holds when email configuration is missing.
                 if (mailParameters.Set1.Count == 0)
                 {
-                    return new RepositoryGenericResponse(GenericResponseStatus.Success, temp2);
+                    return new RepositoryGenericResponse(GenericResponseStatus.Success, orderResult);
                 }
 
                 var emailConfiguration = _configurationProvider.GetEmailConfiguration();
                 if (emailConfiguration == null)
                 {
-                    return new RepositoryGenericResponse(GenericResponseStatus.Success, temp2);
+                    return new RepositoryGenericResponse(GenericResponseStatus.Success, orderResult);
                 }
 
                 var to = emailConfiguration.SendToCustomer ? mailParameters.Set1[0]["CustomerEMail"] : string.Empty;
@@ -144,7 +144,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 // does not count as empty here.
                 if (to == string.Empty && cc == string.Empty && bcc1 == string.Empty && bcc2 == string.Empty)
                 {
-                    return new RepositoryGenericResponse(GenericResponseStatus.Success, temp2);
+                    return new RepositoryGenericResponse(GenericResponseStatus.Success, orderResult);
                 }
 
                 // The recipients are passed by position as to, cc, bcc (supervision), bcc
@@ -171,7 +171,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 };
                 thread.Start();
                 thread.Join();
-                result = new RepositoryGenericResponse(GenericResponseStatus.Success, temp2);
+                result = new RepositoryGenericResponse(GenericResponseStatus.Success, orderResult);
             }
             catch (Exception ex)
             {

@@ -91,42 +91,42 @@ namespace CustomerPanel.Data.Repositories.XL
 
             // Every item record gains an empty "FromBinary" field before its values are converted
             // and formatted.
-            foreach (var cechyTowaru in data.Set5)
+            foreach (var item in data.Set5)
             {
-                ((IDictionary<string, object>)cechyTowaru).Add("FromBinary", string.Empty);
+                ((IDictionary<string, object>)item).Add("FromBinary", string.Empty);
 
 
                 /// ~ Zmiana kodowania znaków.
                 if (languageId == 7 || languageId == 6)
                 {
-                    cechyTowaru["Feature"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(cechyTowaru["Feature"]);
-                    cechyTowaru["AuxiliaryUnit"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(cechyTowaru["AuxiliaryUnit"]);
-                    cechyTowaru["UnitConversion"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(cechyTowaru["UnitConversion"]);
-                    cechyTowaru["Name"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(cechyTowaru["Name"]);
-                    cechyTowaru["Description"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(cechyTowaru["Description"]);
+                    item["Feature"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["Feature"]);
+                    item["AuxiliaryUnit"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["AuxiliaryUnit"]);
+                    item["UnitConversion"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["UnitConversion"]);
+                    item["Name"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["Name"]);
+                    item["Description"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["Description"]);
                 }
                 /// ~ Zaokrąglanie liczb.
-                var itemPrecision = Convert.ToByte(cechyTowaru["Precision"]);
+                var itemPrecision = Convert.ToByte(item["Precision"]);
                 // Only a precision of exactly 2 gives two decimals; any other value, including 0
                 // or 3, is shown with four.
                 var format = itemPrecision == 2 ? "{0:n2}" : "{0:n4}";
                 // The value's text form is parsed in the current culture, so a '.' from the
                 // database is swapped for the culture's decimal separator first; without this, a
                 // culture using ',' would read "12.50" as 1250 or fail.
-                cechyTowaru["Price"] = string.Format(format,
-                    Convert.ToDecimal(cechyTowaru["Price"].ToString().Replace(".",
+                item["Price"] = string.Format(format,
+                    Convert.ToDecimal(item["Price"].ToString().Replace(".",
                         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator
                     ))
                 );
                 // Net and gross values are always shown with two decimals, regardless of the item
                 // precision.
-                cechyTowaru["NetValue"] = string.Format("{0:n2}",
-                    Convert.ToDecimal(cechyTowaru["NetValue"].ToString().Replace(".",
+                item["NetValue"] = string.Format("{0:n2}",
+                    Convert.ToDecimal(item["NetValue"].ToString().Replace(".",
                         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator
                     ))
                 );
-                cechyTowaru["GrossValue"] = string.Format("{0:n2}",
-                    Convert.ToDecimal(cechyTowaru["GrossValue"].ToString().Replace(".",
+                item["GrossValue"] = string.Format("{0:n2}",
+                    Convert.ToDecimal(item["GrossValue"].ToString().Replace(".",
                         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator
                     ))
                 );

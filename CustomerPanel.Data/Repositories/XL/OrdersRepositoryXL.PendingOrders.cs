@@ -36,8 +36,8 @@ namespace CustomerPanel.Data.Repositories.XL
                 filter.DateFrom = dateFrom;
                 filter.DateTo = dateTo;
 
-                XDocument xele = new XDocument();
-                using (XmlWriter writer = xele.CreateWriter())
+                XDocument filterXml = new XDocument();
+                using (XmlWriter writer = filterXml.CreateWriter())
                 {
                     // Serialized with DataContractSerializer of PendingFilter; the reader below
                     // uses the same type, so changing PendingFilter's contract changes the stored
@@ -46,7 +46,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     serializer.WriteObject(writer, filter);
                 }
 
-                await Manager.Connection.AddFilterProfile(null, customerId, contactId, (byte)Page.PendingList, String.Empty, xele);
+                await Manager.Connection.AddFilterProfile(null, customerId, contactId, (byte)Page.PendingList, String.Empty, filterXml);
             }
 
             if (getFilter)
@@ -78,20 +78,20 @@ namespace CustomerPanel.Data.Repositories.XL
 
             if (!String.IsNullOrWhiteSpace(searchText))
             {
-                int erpDocId;
-                int erpResultId;
-                Boolean erpStatus;
-                Boolean erpArtStatus;
+                int articleTotal;
+                int documentTotal;
+                Boolean documentsFiltered;
+                Boolean articlesFiltered;
 
-                artIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Products, out erpDocId, out erpArtStatus);
-                // The document search takes erpDocId produced by the article search, so the
+                artIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Products, out articleTotal, out articlesFiltered);
+                // The document search takes articleTotal produced by the article search, so the
                 // article search must run first.
-                docIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Orders, erpDocId, out erpResultId, out erpStatus);
+                docIds = FilterHelper.SearchLucene(searchText, IndexServiceInterface.Category.Orders, articleTotal, out documentTotal, out documentsFiltered);
 
                 // Returns early only when both searches succeeded and both found nothing; if
                 // either search reported failure, the query still runs with whatever ids were
                 // found.
-                if (erpArtStatus && artIds.Count == 0 && erpStatus && docIds.Count == 0)
+                if (articlesFiltered && artIds.Count == 0 && documentsFiltered && docIds.Count == 0)
                 {
                     if (getFilter)
                         return new { Results = new EmptyResult(), HasMoreRows = false, Filter = filter };
@@ -99,7 +99,7 @@ namespace CustomerPanel.Data.Repositories.XL
                         return new { Results = new EmptyResult(), HasMoreRows = false };
                 }
 
-                if (erpArtStatus && artIds.Count == 0)
+                if (articlesFiltered && artIds.Count == 0)
                 {
                     // A sentinel id of -1 stands in for "no article matches" when the index search
                     // succeeded, so the query filters everything out instead of treating an empty
@@ -107,7 +107,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     artIds.Add(new IndexServiceInterface.ResultIds(-1, -1));
                 }
 
-                if (erpStatus && docIds.Count == 0)
+                if (documentsFiltered && docIds.Count == 0)
                 {
                     docIds.Add(new IndexServiceInterface.ResultIds(-1, -1));
                 }
@@ -386,9 +386,9 @@ namespace CustomerPanel.Data.Repositories.XL
         /// </summary>
         protected async override Task<IReadOnlyDictionary<String, Object>> GetConfiguration()
         {
-            CpIdentity privateIdentity = IdentityService.GetIdentity();
+            CpIdentity identity = IdentityService.GetIdentity();
 
-            return await _configurationProvider.GetConfiguration(new CustomerIdentifier(privateIdentity.CustomerId, null));
+            return await _configurationProvider.GetConfiguration(new CustomerIdentifier(identity.CustomerId, null));
         }
 
         #endregion

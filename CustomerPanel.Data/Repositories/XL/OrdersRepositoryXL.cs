@@ -114,14 +114,14 @@ namespace CustomerPanel.Data.Repositories.XL
 				.GetOrderList(ids, languageId, customerId, contactId, stateId, dateFrom, dateTo, skip, take,
 					ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
 					default(int?), isDocumentIdentifier, 600);
-			var result = response.Set1.Count;
-			var nextPageExists = result > take;
+			var count = response.Set1.Count;
+			var nextPageExists = count > take;
 			if (nextPageExists)
 			{
 				// The query is expected to return up to take + 1 rows; the extra row only signals
 				// that another page exists and is dropped here, so with take = 20 and 21 rows
 				// returned, 20 are sent and NextPageExists is true.
-				response.Set1.RemoveAt(result - 1);
+				response.Set1.RemoveAt(count - 1);
 			}
 
 			var set2 = new List<dynamic>(response.Set2);
@@ -135,12 +135,12 @@ namespace CustomerPanel.Data.Repositories.XL
 				row["Quotes"] = new List<FastExpando>();
 				// Quotes are matched to an order by DocumentId equal to the order's Id; an order
 				// with no matching rows keeps an empty Quotes list rather than null.
-				foreach (var ex in set2.FindAll(x => x["DocumentId"] == row["Id"]))
+				foreach (var quoteRow in set2.FindAll(x => x["DocumentId"] == row["Id"]))
 				{
 					var quote = new FastExpando();
 
-					quote.Add("Id", ex["Id"]);
-					quote.Add("Number", ex["Number"]);
+					quote.Add("Id", quoteRow["Id"]);
+					quote.Add("Number", quoteRow["Number"]);
 					row["Quotes"].Add(quote);
 				}
 			}

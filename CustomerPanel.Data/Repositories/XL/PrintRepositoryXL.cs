@@ -83,7 +83,7 @@ namespace CustomerPanel.Data.Repositories.XL
             int source = 0;
             int format = 0;
             int print = 0;
-            var Settings = AppSettings.PrintSettings;
+            var printSettings = AppSettings.PrintSettings;
             // A type not listed here leaves Procedura and FiltrSQL unset, yet printing is still
             // attempted with only the object type and number.
             switch (documentTypeId)
@@ -133,13 +133,13 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         case 1:
 
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-pl")
+                                if (printEntry.Name == "FS-pl")
                                 {
                                     // Fields are matched by name. A field that is missing keeps
                                     // its 0, and a repeated field name keeps its last value.
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -152,11 +152,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 2:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-en")
+                                if (printEntry.Name == "FS-en")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -168,11 +168,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 4:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-de")
+                                if (printEntry.Name == "FS-de")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -184,11 +184,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 5:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-fr")
+                                if (printEntry.Name == "FS-fr")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -227,11 +227,11 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         case 1:
 
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-pl")
+                                if (printEntry.Name == "ZS-pl")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -243,11 +243,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 2:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-en")
+                                if (printEntry.Name == "ZS-en")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -259,11 +259,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 4:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-de")
+                                if (printEntry.Name == "ZS-de")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -275,11 +275,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 5:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-fr")
+                                if (printEntry.Name == "ZS-fr")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -311,11 +311,11 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         case 1:
 
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-pl")
+                                if (printEntry.Name == "RLS-pl")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -326,11 +326,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 2:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-en")
+                                if (printEntry.Name == "RLS-en")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -341,11 +341,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 4:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-de")
+                                if (printEntry.Name == "RLS-de")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -356,11 +356,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 5:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-fr")
+                                if (printEntry.Name == "RLS-fr")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;

@@ -76,15 +76,15 @@ namespace CustomerPanel.Data.Repositories.XL
 			if (!string.IsNullOrWhiteSpace(filter))
 			{
 				int totalResultsInt;
-				bool isEmptyResult;
+				bool isFiltered;
 				resultIds = FilterHelper.SearchLucene(
 					filter,
 					IndexServiceInterface.Category.Products,
 					out totalResultsInt,
-					out isEmptyResult);
+					out isFiltered);
 				// A search that reports an empty result and returns no ids ends here; passing an
 				// empty id list on would mean no text filter and return unfiltered rows.
-				if (isEmptyResult && resultIds.Count == 0)
+				if (isFiltered && resultIds.Count == 0)
 					return new { Results = new EmptyResult(), isFilterEmpty = false };
 			}
 
@@ -127,15 +127,15 @@ namespace CustomerPanel.Data.Repositories.XL
 			if (!string.IsNullOrWhiteSpace(searchText))
 			{
 				int totalResultsInt;
-				bool isEmptyResult;
+				bool isFiltered;
 				resultIds = FilterHelper.SearchLucene(
 					searchText,
 					IndexServiceInterface.Category.Discounts,
 					out totalResultsInt,
-					out isEmptyResult);
+					out isFiltered);
 				// Without this early return an empty id list would reach the query as if no search
 				// text had been given.
-				if (isEmptyResult && resultIds.Count == 0)
+				if (isFiltered && resultIds.Count == 0)
 					return new
 					{
 						Results = new EmptyResult(),

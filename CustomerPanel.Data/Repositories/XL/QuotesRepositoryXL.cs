@@ -36,17 +36,17 @@ namespace CustomerPanel.Data.Repositories.XL
 			// not numeric or boolean throws a FormatException here.
 			int? companyUnitId = configuration["CompanyUnitId"] == null ? (int?)null : System.Convert.ToInt32(configuration["CompanyUnitId"]);
 
-			bool? useWarehouse = configuration["StockFunctionXl"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["StockFunctionXl"]);
-			bool? warehouseFilter = configuration["StockFromWarehouse"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["StockFromWarehouse"]);
+			bool? stockFunctionXl = configuration["StockFunctionXl"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["StockFunctionXl"]);
+			bool? stockFromWarehouse = configuration["StockFromWarehouse"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["StockFromWarehouse"]);
 			// Unlike the optional settings above, a missing WarehouseId becomes 0, because
 			// Convert.ToInt32 turns null into 0; the two colour values below do the same.
 			int warehouseId = System.Convert.ToInt32(configuration["WarehouseId"]);
 			bool? showCode = configuration["ShowCode"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["ShowCode"]);
 			bool? showState = configuration["ShowState"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["ShowState"]);
 			bool? showImages = configuration["ShowImages"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["ShowImages"]);
-			int? pricePrecision = configuration["PriceMode"] == null ? (int?)null : System.Convert.ToInt32(configuration["PriceMode"]);
+			int? priceMode = configuration["PriceMode"] == null ? (int?)null : System.Convert.ToInt32(configuration["PriceMode"]);
 			bool? getDeliveryCost = configuration["GetDeliveryCost"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["GetDeliveryCost"]);
-			bool? showConsignmentLevel = configuration["StateMode"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["StateMode"]);
+			bool? stateMode = configuration["StateMode"] == null ? (bool?)null : System.Convert.ToBoolean(configuration["StateMode"]);
 			long stateAvailableColor = System.Convert.ToInt64(configuration["StateAvailableColorRaw"]);
 			long stateNoneColor = System.Convert.ToInt64(configuration["StateNoneColorRaw"]);
 
@@ -62,14 +62,14 @@ namespace CustomerPanel.Data.Repositories.XL
 				warehouseId,
 				null,
 				companyUnitId,
-				useWarehouse,
+				stockFunctionXl,
 				null,
-				warehouseFilter,
+				stockFromWarehouse,
 				showImages,
 				showCode,
 				showState,
-				showConsignmentLevel,
-				pricePrecision,
+				stateMode,
+				priceMode,
 				stateAvailableColor,
 				stateNoneColor,
 				600);
