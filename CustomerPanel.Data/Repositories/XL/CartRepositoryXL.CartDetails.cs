@@ -148,7 +148,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 // For language ids 6 and 7, names and units are converted from ANSI to Unicode;
                 // AuxiliaryUnit only while it is still present.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"].ToString());
                     item["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["BasicUnit"].ToString());

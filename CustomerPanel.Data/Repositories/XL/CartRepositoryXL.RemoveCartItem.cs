@@ -231,7 +231,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 // For these two language ids, Name, BasicUnit and AuxiliaryUnit are stored in ANSI
                 // and are converted for display.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     //Name is in ANSI
                     result["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(result["Name"].ToString());

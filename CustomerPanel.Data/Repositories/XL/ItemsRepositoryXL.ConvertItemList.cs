@@ -1,4 +1,5 @@
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Model;
 using CustomerPanel.Data.Repositories.Base;
 using Insight.Database;
@@ -25,7 +26,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 if (!showImages)
                     ((IDictionary<string, object>)item).Remove("ImageId");
                 // Names for languages 6 and 7 are re-decoded from ANSI to Unicode.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"].ToString());
                 }

@@ -5,6 +5,7 @@ using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Repositories.Base;
 using System.Globalization;
 using CustomerPanel.Data.Infrastructure.DiscountPermission.Abstract;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
 
 namespace CustomerPanel.Data.Repositories.XL
 {
@@ -86,7 +87,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 }
 
                 // Konwersja z ANSI do UTF-8
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     item["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["BasicUnit"].ToString());
 

@@ -140,7 +140,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // For languageId 6 and 7, BasicUnit is passed through ConvertAnsiToUnicode.
             // AuxiliaryUnit is converted only while it still exists, because the step above
             // removes it when DefaultUnitNo is 0.
-            if (languageId == 6 || languageId == 7)
+            if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
             {
                 stockLevelAndCurrency.Set1[0]["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(stockLevelAndCurrency.Set1[0]["BasicUnit"].ToString());
                 if (defaultUnitNo > 0)

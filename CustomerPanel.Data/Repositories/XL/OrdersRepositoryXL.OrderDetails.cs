@@ -1,5 +1,6 @@
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Repositories.Base;
 
 using Insight.Database;
@@ -56,7 +57,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             // For language ids 6 and 7 the text fields are converted from ANSI to Unicode before
             // returning, and the same ids are checked again for the item records in Set5.
-            if (languageId == 7 || languageId == 6)
+            if (languageId == (byte)ApplicationLanguage.Slovak || languageId == (byte)ApplicationLanguage.Czech)
             {
                 foreach (var page in data.Set1)
                 {
@@ -97,7 +98,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
 
                 /// ~ Zmiana kodowania znaków.
-                if (languageId == 7 || languageId == 6)
+                if (languageId == (byte)ApplicationLanguage.Slovak || languageId == (byte)ApplicationLanguage.Czech)
                 {
                     item["Feature"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["Feature"]);
                     item["AuxiliaryUnit"] = CustomerPanel.Data.Helpers.AnsiToUnicode.ConvertAnsiToUnicode(item["AuxiliaryUnit"]);

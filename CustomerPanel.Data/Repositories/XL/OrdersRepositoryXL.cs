@@ -128,7 +128,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
 			foreach (dynamic row in response.Set1)
 			{
-				if (languageId == 6 || languageId == 7)
+				if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
 				{
 					row["DeliveryMethod"] = AnsiToUnicode.ConvertAnsiToUnicode(row["DeliveryMethod"]);
 				}
