@@ -6,6 +6,7 @@ using Insight.Database;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
+using CustomerPanel.Data.Infrastructure.Documents.Const.XL;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using ComarchApiXLLogin = cdn_api.XLLoginInfo_20182;
@@ -68,7 +69,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 Zrodlo = 0,
                 Format = 0,
                 Wydruk = 0,
-                Kontekst = documentTypeId == 11008 ? 2 : 1,
+                Kontekst = documentTypeId == (int)XlDocumentType.Inquiry ? 2 : 1,
 				Urzadzenie = 2
             };
 
@@ -297,11 +298,11 @@ namespace CustomerPanel.Data.Repositories.XL
                     printInfo.Wydruk = print;
 
                     break;
-                case 11008:
+                case (int)XlDocumentType.Inquiry:
                     printInfo.Procedura = 9021;
                     printInfo.FiltrSQL = $"(ZaN_GIDTyp=960 AND ZaN_GIDNumer={documentId})";
                     break;
-                case 3584:
+                case (int)XlDocumentType.Complaint:
                     printInfo.Procedura = 3200;
                     // Type 3585 shares this RLN filter form: no parentheses, and it keys on RLN_Id
                     // instead of a GID number.
@@ -384,7 +385,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     // Only the id is filtered here, with no type column.
                     printInfo.FiltrSQL = $"SZN_ID={documentId}";
                     break;
-                case 8960:
+                case (int)XlDocumentType.Quote:
                     printInfo.Procedura = 9022;
                     printInfo.FiltrSQL = $"(ZaN_GIDTyp=960 AND ZaN_GIDNumer={documentId})";
                     break;
