@@ -1,4 +1,5 @@
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Objects.Const.Xl;
 using CustomerPanel.Data.Repositories.Interfaces;
 using Insight.Database;
 using System;
@@ -62,10 +63,10 @@ namespace CustomerPanel.Data.Repositories.XL
                     Wersja = ApiVersion,
                     Tryb = 2,
                     Typ = 6,
-                    KntTyp = 32,
+                    KntTyp = (int)ObjectType.Customer,
                     KntFirma = (int)headerRow["CustomerAddressGIDFirm"],
                     KntNumer = (int)headerRow["GeneralCustomerId"],
-                    KnDTyp = 32,
+                    KnDTyp = (int)ObjectType.Customer,
                     KnDNumer = customerId,
                     KnPTyp = (int)headerRow["CustomerPayerType"],
                     KnPNumer = (int)headerRow["CustomerPayerId"],
@@ -146,7 +147,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     x_zam3.TypJm = (int)item["UnitType"];
                     x_zam3.PrzeliczM = (int)item["Denominator"];
                     x_zam3.PrzeliczL = (int)item["Numerator"];
-                    x_zam3.TwrTyp = 16;
+                    x_zam3.TwrTyp = (int)ObjectType.Article;
                     x_zam3.CChNumer = (int)item["FeatureClassId"];
                     x_zam3.CChTyp = x_zam3.CChNumer > 0 ? 192 : 0;
                     x_zam3.Cecha = item["Feature"];

@@ -76,13 +76,13 @@ namespace CustomerPanel.Data.Repositories.XL
             foreach (var zdjecie in data.Set2)
             {
                 var id = (int)zdjecie["Id"];
-                // Each image hash is tied to the current identity and this order, with 960 passed
-                // as the size for the attachment request.
+                // Each image hash is tied to the current identity and this order, with the XL order
+                // object type (960) passed as the object type of the attachment request.
                 var metadata = _getAttachmentHashGenerator.GenerateHash(new Infrastructure.Attachments.Concrete.GetAttachmentHashGenerateXlRequest(
                     id,
                     Security.IdentityService.GetIdentity(),
                     orderId,
-                    960,
+                    (int)Infrastructure.Objects.Const.Xl.ObjectType.Order,
                     languageId));
 
                 // A hash is added only when generation succeeds, so a record in Set2 may lack the
