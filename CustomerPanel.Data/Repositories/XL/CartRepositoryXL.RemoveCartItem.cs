@@ -27,7 +27,7 @@ namespace CustomerPanel.Data.Repositories.XL
             //Search Engine
             List<ResultIds> ids = new List<ResultIds>();
 
-            var applicationLanguageId = (byte)languageId;
+            var applicationLanguageId = languageId;
             var erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)applicationLanguageId);
 
             // With a blank or whitespace filter, ids stays empty and the search step is skipped.
