@@ -124,9 +124,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // default to the database call.
             if (configuration["ShowCode"] == null)
             {
-                Boolean? parameterNullCast_ = null;
-
-                showCode = parameterNullCast_;
+                showCode = null;
             }
             else
             {
@@ -137,9 +135,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
             if (configuration["ShowImages"] == null)
             {
-                Boolean? parameterNullCast_ = null;
-
-                showImages = parameterNullCast_;
+                showImages = null;
             }
             else
             {
@@ -199,9 +195,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Int32? supportProcess;
             if (configuration["WFL_SupportProcesses"] == null)
             {
-                int? parameterNullCast_ = null;
-
-                supportProcess = parameterNullCast_;
+                supportProcess = null;
             }
             else
             {
@@ -216,9 +210,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Int32? withoutKgo;
             if (configuration["WithoutKgo"] == null)
             {
-                int? parameterNullCast_ = null;
-
-                withoutKgo = parameterNullCast_;
+                withoutKgo = null;
             }
             else
             {
@@ -229,9 +221,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Boolean? wgKartyKnt;
             if (configuration["SeriaWgKartyKnt"] == null)
             {
-                Boolean? parameterNullCast_ = null;
-
-                wgKartyKnt = parameterNullCast_;
+                wgKartyKnt = null;
             }
             else
             {
@@ -241,9 +231,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Boolean? stockFromWarehouse;
             if (configuration["StockFromWarehouse"] == null)
             {
-                Boolean? parameterNullCast_ = null;
-
-                stockFromWarehouse = parameterNullCast_;
+                stockFromWarehouse = null;
             }
             else
             {
@@ -254,9 +242,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Int32? aboveAvailableStockLevel;
             if (configuration["AboveAvailableStockLevel"] == null)
             {
-                int? parameterNullCast_ = null;
-
-                aboveAvailableStockLevel = parameterNullCast_;
+                aboveAvailableStockLevel = null;
             }
             else
             {
@@ -270,9 +256,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Int32? companyUnitId;
             if (configuration["CompanyUnitId"] == null)
             {
-                int? parameterNullCast_ = null;
-
-                companyUnitId = parameterNullCast_;
+                companyUnitId = null;
             }
             else
             {
@@ -282,9 +266,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Int32? courseNumber;
             if (configuration["CourseNumber"] == null)
             {
-                int? parameterNullCast_ = null;
-
-                courseNumber = parameterNullCast_;
+                courseNumber = null;
             }
             else
             {
@@ -294,9 +276,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Boolean? onlyEntirelyCompletion;
             if (configuration["OnlyEntirelyCompletion"] == null)
             {
-                Boolean? parameterNullCast_ = null;
-
-                onlyEntirelyCompletion = parameterNullCast_;
+                onlyEntirelyCompletion = null;
             }
             else
             {
@@ -306,9 +286,7 @@ namespace CustomerPanel.Data.Repositories.XL
             Int32? warehouseId;
             if (configuration["WarehouseId"] == null)
             {
-                int? parameterNullCast_ = null;
-
-                warehouseId = parameterNullCast_;
+                warehouseId = null;
             }
             else
             {
