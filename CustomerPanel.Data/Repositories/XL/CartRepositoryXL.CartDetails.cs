@@ -19,10 +19,10 @@ namespace CustomerPanel.Data.Repositories.XL
             if (!string.IsNullOrWhiteSpace(filter))
             {
                 // The out values are not used here; only the id list goes to the query.
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out Int32 totalHitsFilter, out Boolean tooManyResults);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out Int32 totalHitsFilter, out Boolean isFiltered);
 
                 //jeżeli nic nie znalazło to wstawiamy żeby wyszukało -1
-                if (tooManyResults && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                     ids.Add(new ResultIds(-1, -1));
             }
 
@@ -148,7 +148,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 // For language ids 6 and 7, names and units are converted from ANSI to Unicode;
                 // AuxiliaryUnit only while it is still present.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"].ToString());
                     item["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["BasicUnit"].ToString());

@@ -27,20 +27,20 @@ namespace CustomerPanel.Data.Repositories.XL
             //Search Engine
             List<ResultIds> ids = new List<ResultIds>();
 
-            var applicationLanguageId = (byte)languageId;
+            var applicationLanguageId = languageId;
             var erpLanguageId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)applicationLanguageId);
 
             // With a blank or whitespace filter, ids stays empty and the search step is skipped.
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                int offset;
-                bool containErrorWord;
+                int total;
+                bool isFiltered;
 
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out offset, out containErrorWord);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out total, out isFiltered);
 
                 // Stops early, before any configuration read or database call, when the search
                 // returned nothing and flagged a bad word. In this case the item is not removed.
-                if (containErrorWord && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                 {
                     return new { result = new EmptyResult(), ResultMoreThan99 = false };
                 }
@@ -231,7 +231,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 // For these two language ids, Name, BasicUnit and AuxiliaryUnit are stored in ANSI
                 // and are converted for display.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     //Name is in ANSI
                     result["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(result["Name"].ToString());

@@ -6,6 +6,7 @@ using Insight.Database;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
+using CustomerPanel.Data.Infrastructure.Documents.Const.XL;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using ComarchApiXLLogin = cdn_api.XLLoginInfo_20182;
@@ -68,7 +69,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 Zrodlo = 0,
                 Format = 0,
                 Wydruk = 0,
-                Kontekst = documentTypeId == 11008 ? 2 : 1,
+                Kontekst = documentTypeId == (int)XlDocumentType.Inquiry ? 2 : 1,
 				Urzadzenie = 2
             };
 
@@ -83,7 +84,7 @@ namespace CustomerPanel.Data.Repositories.XL
             int source = 0;
             int format = 0;
             int print = 0;
-            var Settings = AppSettings.PrintSettings;
+            var printSettings = AppSettings.PrintSettings;
             // A type not listed here leaves Procedura and FiltrSQL unset, yet printing is still
             // attempted with only the object type and number.
             switch (documentTypeId)
@@ -133,13 +134,13 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         case 1:
 
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-pl")
+                                if (printEntry.Name == "FS-pl")
                                 {
                                     // Fields are matched by name. A field that is missing keeps
                                     // its 0, and a repeated field name keeps its last value.
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -152,11 +153,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 2:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-en")
+                                if (printEntry.Name == "FS-en")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -168,11 +169,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 4:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-de")
+                                if (printEntry.Name == "FS-de")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -184,11 +185,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 5:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "FS-fr")
+                                if (printEntry.Name == "FS-fr")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -227,11 +228,11 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         case 1:
 
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-pl")
+                                if (printEntry.Name == "ZS-pl")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -243,11 +244,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 2:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-en")
+                                if (printEntry.Name == "ZS-en")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -259,11 +260,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 4:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-de")
+                                if (printEntry.Name == "ZS-de")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -275,11 +276,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 5:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "ZS-fr")
+                                if (printEntry.Name == "ZS-fr")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -297,11 +298,11 @@ namespace CustomerPanel.Data.Repositories.XL
                     printInfo.Wydruk = print;
 
                     break;
-                case 11008:
+                case (int)XlDocumentType.Inquiry:
                     printInfo.Procedura = 9021;
                     printInfo.FiltrSQL = $"(ZaN_GIDTyp=960 AND ZaN_GIDNumer={documentId})";
                     break;
-                case 3584:
+                case (int)XlDocumentType.Complaint:
                     printInfo.Procedura = 3200;
                     // Type 3585 shares this RLN filter form: no parentheses, and it keys on RLN_Id
                     // instead of a GID number.
@@ -311,11 +312,11 @@ namespace CustomerPanel.Data.Repositories.XL
                     {
                         case 1:
 
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-pl")
+                                if (printEntry.Name == "RLS-pl")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -326,11 +327,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 2:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-en")
+                                if (printEntry.Name == "RLS-en")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -341,11 +342,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 4:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-de")
+                                if (printEntry.Name == "RLS-de")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -356,11 +357,11 @@ namespace CustomerPanel.Data.Repositories.XL
                             }
                             break;
                         case 5:
-                            foreach (var print2 in Settings.Prints)
+                            foreach (var printEntry in printSettings.Prints)
                             {
-                                if (print2.Name == "RLS-fr")
+                                if (printEntry.Name == "RLS-fr")
                                 {
-                                    foreach (var field in print2)
+                                    foreach (var field in printEntry)
                                     {
                                         if (field.Name == "SourceId") source = field.Value;
                                         if (field.Name == "FormatId") format = field.Value;
@@ -384,7 +385,7 @@ namespace CustomerPanel.Data.Repositories.XL
                     // Only the id is filtered here, with no type column.
                     printInfo.FiltrSQL = $"SZN_ID={documentId}";
                     break;
-                case 8960:
+                case (int)XlDocumentType.Quote:
                     printInfo.Procedura = 9022;
                     printInfo.FiltrSQL = $"(ZaN_GIDTyp=960 AND ZaN_GIDNumer={documentId})";
                     break;
