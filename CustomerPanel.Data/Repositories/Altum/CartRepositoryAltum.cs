@@ -96,10 +96,10 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out int totalHitsFilter, out bool tooManyResults);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out int totalHits, out bool isFiltered);
 
                 // A search that finds nothing looks for id -1, so no line matches.
-                if (tooManyResults && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                     ids.Add(new ResultIds(-1, -1));
             }
 
@@ -123,9 +123,9 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out int offset, out bool containErrorWord);
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out int totalHits, out bool isFiltered);
 
-                if (containErrorWord && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                     return new { result = new EmptyResult(), ResultMoreThan99 = false };
             }
 

@@ -33,12 +33,12 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             if ( !string.IsNullOrWhiteSpace( filter ) )
             {
-                int i;
-                ids = FilterHelper.SearchLucene( filter, default( Category ), out i, out var hasCodes );
+                int total;
+                ids = FilterHelper.SearchLucene( filter, default( Category ), out total, out var isFiltered );
                 // A search that names codes but matches nothing ends here with an empty list
                 // instead of falling through to the unfiltered query, which would return every
                 // article.
-                if ( hasCodes && ids.Count == 0 )
+                if ( isFiltered && ids.Count == 0 )
                 {
                     return new Converter( false, new EmptyResult() );
                 }

@@ -16,16 +16,16 @@ namespace CustomerPanel.Data.Repositories.Altum {
             int customerId, int contactId, string document, int stateId,
             DateTime dateFrom,
             DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate) {
-            var orderListId = new List<ResultIds> ();
-            bool STOP_QUERY = false;
+            var orderIds = new List<ResultIds> ();
+            bool isFiltered = false;
 
             if (!String.IsNullOrWhiteSpace (document)) {
                 int searchHits;
                 // When a search text is given, matching order ids come from the full-text index;
                 // the out flag is passed on to the query as its stop argument.
-                orderListId = FilterHelper.SearchLucene (document, Category.Orders, out searchHits, out STOP_QUERY);
+                orderIds = FilterHelper.SearchLucene (document, Category.Orders, out searchHits, out isFiltered);
             }
-            var result = await Manager.Connection.GetOrderList (orderListId,
+            var result = await Manager.Connection.GetOrderList (orderIds,
                 languageId,
                 customerId,
                 contactId,
@@ -36,7 +36,7 @@ namespace CustomerPanel.Data.Repositories.Altum {
                 take,
                 ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
                 IdentityService.GetIdentity().CustomerGroupId,
-                STOP_QUERY,600);
+                isFiltered,600);
 
             // hide next-page arrow 
             var resultCount = result.Set1.Count;

@@ -126,37 +126,37 @@ namespace CustomerPanel.Data.Repositories.Altum
             DateTime dateFrom, DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter,
             bool controlDate = true)
         {
-            var exactMatches = new List<ResultIds>();
-            var fullTextMatches = new List<ResultIds>();
+            var orderIds = new List<ResultIds>();
+            var productIds = new List<ResultIds>();
 
             if (!string.IsNullOrWhiteSpace(searchText))
             {
-                int containerCount;
-                bool isEmpty;
-                exactMatches = FilterHelper.SearchLucene(searchText, Category.Orders, out containerCount, out isEmpty);
+                int orderTotal;
+                bool ordersFiltered;
+                orderIds = FilterHelper.SearchLucene(searchText, Category.Orders, out orderTotal, out ordersFiltered);
 
-                int containerCount2;
-                bool isEmpty2;
-                fullTextMatches = FilterHelper.SearchLucene(searchText, Category.Products, containerCount, out containerCount2,
-                    out isEmpty2);
+                int productTotal;
+                bool productsFiltered;
+                productIds = FilterHelper.SearchLucene(searchText, Category.Products, orderTotal, out productTotal,
+                    out productsFiltered);
 
-                if (isEmpty && exactMatches.Count == 0 && isEmpty2 && fullTextMatches.Count == 0)
+                if (ordersFiltered && orderIds.Count == 0 && productsFiltered && productIds.Count == 0)
                 {
                     return new {ItemResult = new EmptyResult(), ShowImages = false};
                 }
 
-                if (isEmpty && exactMatches.Count == 0)
+                if (ordersFiltered && orderIds.Count == 0)
                 {
-                    exactMatches.Add(new ResultIds(-1, -1));
+                    orderIds.Add(new ResultIds(-1, -1));
                 }
 
-                if (isEmpty2 && fullTextMatches.Count == 0)
+                if (productsFiltered && productIds.Count == 0)
                 {
-                    fullTextMatches.Add(new ResultIds(-1, -1));
+                    productIds.Add(new ResultIds(-1, -1));
                 }
             }
 
-            var items = await Manager.Connection.GetPendingList(exactMatches, fullTextMatches, languageId
+            var items = await Manager.Connection.GetPendingList(orderIds, productIds, languageId
                 , customerId, dateFrom.Date, dateTo.Date, skip, take, IdentityService.GetIdentity().CustomerGroupId);
 
             var itemCount = items.Set1.Count;

@@ -34,21 +34,21 @@ namespace CustomerPanel.Data.Repositories.Altum
             short stateId, short paymentTypeId, DateTime dateFrom, DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate)
         {
             var documentList = new List<ResultIds>();
-            var finalSearch = false;
+            var isFiltered = false;
 
             if (!string.IsNullOrWhiteSpace(document))
             {
                 int totalCount;
-                // When the search text is set, matching ids come from the index and finalSearch
+                // When the search text is set, matching ids come from the index and isFiltered
                 // tells the list query how to use them; an empty list with no text means no
                 // document filter.
-                documentList = FilterHelper.SearchLucene(document, Category.Payments, out totalCount, out finalSearch);
+                documentList = FilterHelper.SearchLucene(document, Category.Payments, out totalCount, out isFiltered);
             }
 
             // Only the calendar date of each bound is passed, so the time of day is ignored.
             var output = await Manager.Connection.GetPaymentList(documentList, languageId, customerId,
                 currency.Text, stateId, paymentTypeId, dateFrom.Date, dateTo.Date, skip, take, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId),
-                IdentityService.GetIdentity().CustomerGroupId, finalSearch, 600);
+                IdentityService.GetIdentity().CustomerGroupId, isFiltered, 600);
 
             var count = output.Set1.Count;
             // The list call is expected to return up to take + 1 rows; one extra row means another

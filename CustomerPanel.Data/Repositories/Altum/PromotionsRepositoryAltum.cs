@@ -34,12 +34,12 @@ namespace CustomerPanel.Data.Repositories.Altum
             List<ResultIds> ids = new List<ResultIds>();
             if (!string.IsNullOrWhiteSpace(searchText))
             {
-                int serviceRunCount; bool serviceRunning;
-                ids = FilterHelper.SearchLucene(searchText, Category.Discounts, out serviceRunCount, out serviceRunning);
+                int total; bool isFiltered;
+                ids = FilterHelper.SearchLucene(searchText, Category.Discounts, out total, out isFiltered);
                 // A running search service that finds nothing means there are no matches, so the
                 // database is skipped. If the service is not running, ids stays empty and the
                 // query runs without a text filter.
-                if (serviceRunning && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                     return new
                     {
                         List = new EmptyResult(),
@@ -84,12 +84,12 @@ namespace CustomerPanel.Data.Repositories.Altum
             List<ResultIds> ids = new List<ResultIds>();
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                int serviceRunCount; bool serviceRunning;
-                ids = FilterHelper.SearchLucene(filter, Category.Products, out serviceRunCount, out serviceRunning);
+                int total; bool isFiltered;
+                ids = FilterHelper.SearchLucene(filter, Category.Products, out total, out isFiltered);
 
                 // As in the list method, an empty hit set is trusted only while the search service
                 // is running.
-                if (serviceRunning && ids.Count == 0)
+                if (isFiltered && ids.Count == 0)
                     return new
                     {
                         Promotion = new EmptyResult(),

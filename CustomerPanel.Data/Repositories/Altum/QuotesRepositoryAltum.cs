@@ -20,18 +20,18 @@ namespace CustomerPanel.Data.Repositories.Altum
         public override async Task<object> GetQuoteList(byte languageId, int customerId, int contactId, string document, int stateId, bool valid, DateTime dateFrom, DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate)
         {
             var filteredDocumentsId = new List<ResultIds>();
-            bool fillStateIds = false;
+            bool isFiltered = false;
             if (!string.IsNullOrWhiteSpace(document))
             {
                 int hitTotal;
-                // Quotes are searched in the SalesOrder index category; fillStateIds comes back
+                // Quotes are searched in the SalesOrder index category; isFiltered comes back
                 // from the search and is passed on to the query.
-                filteredDocumentsId = FilterHelper.SearchLucene(document, IndexServiceInterface.Category.Quotes, out hitTotal, out fillStateIds);
+                filteredDocumentsId = FilterHelper.SearchLucene(document, IndexServiceInterface.Category.Quotes, out hitTotal, out isFiltered);
             }
 
             // Dates are cut to midnight so the range compares whole days; 600 is passed as the
             // command timeout argument.
-            var results = await Manager.Connection.GetQuoteList(filteredDocumentsId, languageId, customerId, stateId, valid, dateFrom.Date, dateTo.Date, skip, take, IdentityService.GetIdentity().CustomerGroupId, fillStateIds, 600);
+            var results = await Manager.Connection.GetQuoteList(filteredDocumentsId, languageId, customerId, stateId, valid, dateFrom.Date, dateTo.Date, skip, take, IdentityService.GetIdentity().CustomerGroupId, isFiltered, 600);
 
             var total = results.Set1.Count;
             var hasMore = total > take;
