@@ -13,7 +13,7 @@ using Insight.Database;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Converter = CustomerPanel.Data.Infrastructure.Article.GettingList.Concrete.GetArticleListResponse;
+using ArticleListResponse = CustomerPanel.Data.Infrastructure.Article.GettingList.Concrete.GetArticleListResponse;
 
 namespace CustomerPanel.Data.Repositories.Altum
 {
@@ -40,7 +40,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 // article.
                 if ( isFiltered && ids.Count == 0 )
                 {
-                    return new Converter( false, new EmptyResult() );
+                    return new ArticleListResponse( false, new EmptyResult() );
                 }
             }
 
@@ -85,9 +85,9 @@ namespace CustomerPanel.Data.Repositories.Altum
             var showState = Convert.ToBoolean(configuration["ShowState"]);
             var showImages = Convert.ToBoolean(configuration["ShowImages"]);
 
-            var conveted = ConvertItemList( results, showCode, showImages );
+            var converted = ConvertItemList( results, showCode, showImages );
 
-            return new Converter( hasMore, conveted );
+            return new ArticleListResponse( hasMore, converted );
         }
 
         public override async Task<IGetUnitConverterResponse> GetUnitConverter( byte languageId, int customerId, int contactId, byte cartId, int articleId, short unitNo, List<Feature> features, int? warehouseId,
