@@ -57,8 +57,8 @@ namespace CustomerPanel.Data.Repositories.Altum
                 // mail and the response.
                 if (orderResult.Set2.Count > 0)
                 {
-                    Results<dynamic> resultsCustomer = await this.AddApiOrder(languageId, customerId, contactId, cartId, orderResult);
-                    result = resultsCustomer;
+                    Results<dynamic> apiResult = await this.AddApiOrder(languageId, customerId, contactId, cartId, orderResult);
+                    result = apiResult;
                 }
 
                 //maile/S

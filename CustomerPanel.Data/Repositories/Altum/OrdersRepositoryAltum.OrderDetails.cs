@@ -38,66 +38,66 @@ namespace CustomerPanel.Data.Repositories.Altum
                     payment["DeliveryMethod"] = AnsiToUnicode.ConvertAnsiToUnicode(payment["DeliveryMethod"]);
                     payment["Description"] = AnsiToUnicode.ConvertAnsiToUnicode(payment["Description"]);
                 }
-                foreach (dynamic records in results.Set5)
+                foreach (dynamic line in results.Set5)
                 {
-                    records["Feature"] = AnsiToUnicode.ConvertAnsiToUnicode(records["Feature"]);
-                    records["AuxiliaryUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(records["AuxiliaryUnit"]);
-                    records["UnitConversion"] = AnsiToUnicode.ConvertAnsiToUnicode(records["UnitConversion"]);
-                    records["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(records["Name"]);
-                    records["Description"] = AnsiToUnicode.ConvertAnsiToUnicode(records["Description"]);
+                    line["Feature"] = AnsiToUnicode.ConvertAnsiToUnicode(line["Feature"]);
+                    line["AuxiliaryUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(line["AuxiliaryUnit"]);
+                    line["UnitConversion"] = AnsiToUnicode.ConvertAnsiToUnicode(line["UnitConversion"]);
+                    line["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(line["Name"]);
+                    line["Description"] = AnsiToUnicode.ConvertAnsiToUnicode(line["Description"]);
                 }
             }
             
-            foreach (dynamic recordSet in results.Set2)
+            foreach (dynamic attachment in results.Set2)
             {
-                var catalogId = (int)recordSet["Id"];
-                var attachmentHash = _getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateAltumRequest(catalogId, IdentityService.GetIdentity(), orderId, 32, languageId));
+                var attachmentId = (int)attachment["Id"];
+                var attachmentHash = _getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(), orderId, 32, languageId));
                 // A row whose hash fails keeps no CustomerData key at all, so consumers must
                 // handle its absence.
                 if (attachmentHash.Success)
                 {
                     // Dynamic rows are used as dictionaries to add keys; Add throws if the row
                     // already has a CustomerData column.
-                    IDictionary<string, dynamic> values = recordSet;
+                    IDictionary<string, dynamic> values = attachment;
                     values.Add("CustomerData", attachmentHash.Hash);
                 }
             }
-            foreach(dynamic records in results.Set5)
+            foreach(dynamic line in results.Set5)
             {
                 // Removing the key, rather than blanking it, drops Code from the serialized row
                 // entirely.
                 if(!showCode)
                 {
-                    IDictionary<string, dynamic> values = records;
+                    IDictionary<string, dynamic> values = line;
                     values.Remove("Code");
                 }
                 // Only precisions 1 to 4 are reformatted; any other value leaves Price as the raw
                 // database value, not a string.
-                switch ((short)Convert.ToInt16(records["Precision"]))
+                switch ((short)Convert.ToInt16(line["Precision"]))
                 {
                     case 1:
                         // The invariant "." is swapped for the current culture's separator so
                         // Convert.ToDecimal parses under that culture; for example with a ","
                         // separator, 12.5 becomes "12,5" and precision 2 renders "12,50". A
                         // culture that uses "." as its group separator would misread values.
-                        records["Price"] = string.Format("{0:n1}", Convert.ToDecimal(records["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+                        line["Price"] = string.Format("{0:n1}", Convert.ToDecimal(line["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
                         break;
                     case 2:
-                        records["Price"] = string.Format("{0:n2}", Convert.ToDecimal(records["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+                        line["Price"] = string.Format("{0:n2}", Convert.ToDecimal(line["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
                         break;
                     case 3:
-                        records["Price"] = string.Format("{0:n3}", Convert.ToDecimal(records["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+                        line["Price"] = string.Format("{0:n3}", Convert.ToDecimal(line["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
                         break;
                     case 4:
-                        records["Price"] = string.Format("{0:n4}", Convert.ToDecimal(records["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+                        line["Price"] = string.Format("{0:n4}", Convert.ToDecimal(line["Price"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
                         break;
                 }
                 // Net and gross values are always shown with two decimals, whatever the row's
                 // Precision.
-                records["NetValue"] = string.Format("{0:n2}", Convert.ToDecimal(records["NetValue"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
-                records["GrossValue"] = string.Format("{0:n2}", Convert.ToDecimal(records["GrossValue"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
-                if (records["FromBinary"] != null)
-                    records["FromBinary"] = Convert.ToString(records["FromBinary"]);
+                line["NetValue"] = string.Format("{0:n2}", Convert.ToDecimal(line["NetValue"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+                line["GrossValue"] = string.Format("{0:n2}", Convert.ToDecimal(line["GrossValue"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+                if (line["FromBinary"] != null)
+                    line["FromBinary"] = Convert.ToString(line["FromBinary"]);
             }
             // Cart count and application id come from appSettings; a missing key converts to 0, a
             // non-numeric or out-of-byte-range value throws.

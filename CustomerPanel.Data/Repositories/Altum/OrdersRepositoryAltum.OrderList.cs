@@ -50,15 +50,15 @@ namespace CustomerPanel.Data.Repositories.Altum {
             // get quotes for order
             foreach (dynamic row in result.Set1) {
                 row["quotes"] = new List<FastExpando> ();
-                var middle = new List<dynamic>(result.Set2);
+                var quoteRows = new List<dynamic>(result.Set2);
                 // Set2 holds quote rows for every order on the page; each order keeps only those
                 // whose documentId equals its id, as a list of Id and Number.
-                foreach (var x in middle.FindAll(x => x["documentId"] == row["id"]))
+                foreach (var quoteRow in quoteRows.FindAll(x => x["documentId"] == row["id"]))
                 {
-                    var d = new FastExpando();
-                    ((IDictionary<string, object>)d).Add("Id", x["Id"]);
-                    ((IDictionary<string, object>)d).Add("Number", x["Number"]);
-                    row["quotes"].Add(d);
+                    var quote = new FastExpando();
+                    ((IDictionary<string, object>)quote).Add("Id", quoteRow["Id"]);
+                    ((IDictionary<string, object>)quote).Add("Number", quoteRow["Number"]);
+                    row["quotes"].Add(quote);
                 }
             }
 

@@ -72,9 +72,9 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             if (result.IsConfirmed)
             {
-                dynamic orderConfirm = await Manager.Connection.CheckCreditLimitWarning(customerId, IdentityService.GetIdentity().CustomerGroupId);
+                dynamic creditLimitWarning = await Manager.Connection.CheckCreditLimitWarning(customerId, IdentityService.GetIdentity().CustomerGroupId);
 
-                isWarning = orderConfirm.IsWarning;
+                isWarning = creditLimitWarning.IsWarning;
             }
 
             return new

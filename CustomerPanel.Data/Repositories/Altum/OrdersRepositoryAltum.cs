@@ -152,7 +152,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 				// AutoReset fires every second even while a previous tick is still working; this
 				// flag, tested and set under the queue's lock, makes an overlapping tick return at
 				// once instead of running orders twice.
-				AddOrderRequest[] arr;
+				AddOrderRequest[] snapshot;
 				lock (ordersToAdd)
 				{
 					if (_isBusy)
@@ -162,11 +162,11 @@ namespace CustomerPanel.Data.Repositories.Altum
 					_isBusy = true;
 					// Iterates over a snapshot because AddApiOrder adds and removes entries on other
 					// threads while this loop runs; enumerating the live list could throw.
-					arr = new AddOrderRequest[ordersToAdd.Count];
-					ordersToAdd.CopyTo(arr);
+					snapshot = new AddOrderRequest[ordersToAdd.Count];
+					ordersToAdd.CopyTo(snapshot);
 				}
 
-				foreach (var request in arr)
+				foreach (var request in snapshot)
 				{
 					if (request.Result == null)
 					{
