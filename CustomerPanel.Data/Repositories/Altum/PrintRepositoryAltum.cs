@@ -55,16 +55,16 @@ namespace CustomerPanel.Data.Repositories.Altum
         /// <summary>
         /// The field name is used as it stands; renaming it must change every use in this getter.
         /// </summary>
-        private IPurchaseInvoiceValueCorrectionService _urchaseInvoiceValueCorrectionService;
+        private IPurchaseInvoiceValueCorrectionService _purchaseInvoiceValueCorrectionService;
         private IPurchaseInvoiceValueCorrectionService PurchaseInvoiceValueCorrectionService
         {
             get
             {
-                if (_urchaseInvoiceValueCorrectionService == null)
+                if (_purchaseInvoiceValueCorrectionService == null)
                 {
-                    _urchaseInvoiceValueCorrectionService = Comarch.B2.Common.Locator.GetService<IPurchaseInvoiceValueCorrectionService>();
+                    _purchaseInvoiceValueCorrectionService = Comarch.B2.Common.Locator.GetService<IPurchaseInvoiceValueCorrectionService>();
                 }
-                return _urchaseInvoiceValueCorrectionService;
+                return _purchaseInvoiceValueCorrectionService;
             }
         }
 
@@ -286,64 +286,64 @@ namespace CustomerPanel.Data.Repositories.Altum
                 var data = await Manager.Connection.GetPrintParameters(Security.IdentityService.GetIdentity().CustomerId, documentTypeId, documentId);
                 documentId = (int)data.Set1[0]["DocumentId"];
 
-                Comarch.B2.Common.Reporting.IPrintableEntity obj = null;
-                // The numeric codes are document type ids. A code that is not listed leaves obj
+                Comarch.B2.Common.Reporting.IPrintableEntity entity = null;
+                // The numeric codes are document type ids. A code that is not listed leaves entity
                 // null, and that null goes on to Printout.Multiple; to support a new type, add a
                 // case that loads it through its ERP service.
                 switch (documentTypeId)
                 {
                     case 7:
-                        obj = PurchaseInvoiceService.GetDetails(documentId);
+                        entity = PurchaseInvoiceService.GetDetails(documentId);
                         break;
                     case 8:
-                        obj = SalesInvoiceService.GetDetails(documentId);
+                        entity = SalesInvoiceService.GetDetails(documentId);
                         break;
                     case 9:
-                        obj = PurchaseInvoiceValueCorrectionService.GetDetails(documentId);
+                        entity = PurchaseInvoiceValueCorrectionService.GetDetails(documentId);
                         break;
                     case 10:
-                        obj = SalesInvoiceValueCorrectionService.GetDetails(documentId);
+                        entity = SalesInvoiceValueCorrectionService.GetDetails(documentId);
                         break;
                     case 11:
-                        obj = SalesInvoiceQuantityCorrectionService.GetDetails(documentId);
+                        entity = SalesInvoiceQuantityCorrectionService.GetDetails(documentId);
                         break;
                     case 12:
-                        obj = PurchaseInvoiceQuantityCorrectionService.GetDetails(documentId);
+                        entity = PurchaseInvoiceQuantityCorrectionService.GetDetails(documentId);
                         break;
                     case 13:
-                        obj = SalesOrderService.GetDetails(documentId);
+                        entity = SalesOrderService.GetDetails(documentId);
                         break;
                     case 25:
-                        obj = ReceiptService.GetDetails(documentId);
+                        entity = ReceiptService.GetDetails(documentId);
                         break;
                     case 26:
-                        obj = ReceiptValueCorrectionService.GetDetails(documentId);
+                        entity = ReceiptValueCorrectionService.GetDetails(documentId);
                         break;
                     case 27:
-                        obj = ReceiptQuantityCorrectionService.GetDetails(documentId);
+                        entity = ReceiptQuantityCorrectionService.GetDetails(documentId);
                         break;
                     case 28:
-                        obj = ExternalReleaseService.GetDetails(documentId);
+                        entity = ExternalReleaseService.GetDetails(documentId);
                         break;
                     case 29:
-                        obj = ExternalReleaseValueCorrectionService.GetDetails(documentId);
+                        entity = ExternalReleaseValueCorrectionService.GetDetails(documentId);
                         break;
                     case 30:
-                        obj = ExternalReleaseQuantityCorrectionService.GetDetails(documentId);
+                        entity = ExternalReleaseQuantityCorrectionService.GetDetails(documentId);
                         break;
                     case 47:
-                        obj = SalesQuotationsService.GetDetails(documentId);
+                        entity = SalesQuotationsService.GetDetails(documentId);
                         break;
                     case 54:
-                        obj = RequestsForSalesService.GetDetails(documentId);
+                        entity = RequestsForSalesService.GetDetails(documentId);
                         break;
                     case 80:
-                        obj = SalesComplaintsService.GetDetails(documentId);
+                        entity = SalesComplaintsService.GetDetails(documentId);
                         break;
                 }
 
                 // A single entity is wrapped as a multi-entity printout, which ExportToPdf takes.
-                printout = Comarch.B2.Core.Interfaces.Reports.Printout.Multiple(obj);
+                printout = Comarch.B2.Core.Interfaces.Reports.Printout.Multiple(entity);
                 // Writes the file synchronously through fileNameCallback; the path is returned
                 // only after this call ends.
                 PrintingService.ExportToPdf(printout, fileNameCallback);
