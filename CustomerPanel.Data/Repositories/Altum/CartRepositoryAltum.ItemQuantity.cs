@@ -58,7 +58,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 Convert.ToDecimal(
                     row["TotalValue"].ToString().Replace(".",
                         CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
-            bool getDeliveyCost = Convert.ToBoolean(row["GetDeliveryCost"]);
+            bool getDeliveryCost = Convert.ToBoolean(row["GetDeliveryCost"]);
             var precision = Convert.ToInt32(configurationRow["Precision"]);
             // The order line is saved with the unformatted decimals, before the row values are
             // replaced by display strings.
@@ -111,31 +111,31 @@ namespace CustomerPanel.Data.Repositories.Altum
             ((IDictionary<string, object>)row).Remove("HeaderId");
             // Must run after UpdateOrder so the totals include the changed line; it needs headerId
             // read before that key is removed from the row.
-            var newResponse = await Manager.Connection.GetCartSummary(
+            var summary = await Manager.Connection.GetCartSummary(
                 headerId: headerId, 
                 customerId: customerId, 
                 contactId: contactId, 
                 getCustomerLimite: true, 
-                getDeliveryCost: getDeliveyCost, 
+                getDeliveryCost: getDeliveryCost, 
                 customerGroupId: IdentityService.GetIdentity().CustomerGroupId,
                 commandTimeout: 600);
             // Every section gets the same cart-wide amounts taken from the summary's first row.
             foreach (var section in response.Set2)
             {
                 section["NetAmount"] =
-                    $"{Convert.ToDecimal(newResponse.Set1[0]["NetAmount"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)):n2}";
+                    $"{Convert.ToDecimal(summary.Set1[0]["NetAmount"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)):n2}";
                 section["GrossAmount"] =
-                    $"{Convert.ToDecimal(newResponse.Set1[0]["GrossAmount"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)):n2}";
+                    $"{Convert.ToDecimal(summary.Set1[0]["GrossAmount"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)):n2}";
                 // VatValue is formatted directly without the separator swap, so it keeps its
                 // value's own culture handling.
                 section["VatValue"] =
-                    $"{newResponse.Set1[0]["VatValue"]:n2}";
+                    $"{summary.Set1[0]["VatValue"]:n2}";
             }
             // Weight and volume are copied as raw values, unformatted.
             foreach (var current in response.Set4)
             {
-                current["WeightGross"] = newResponse.Set3[0]["WeightGross"];
-                current["Volume"] = newResponse.Set3[0]["Volume"];
+                current["WeightGross"] = summary.Set3[0]["WeightGross"];
+                current["Volume"] = summary.Set3[0]["Volume"];
             }
             return response;
         }

@@ -26,26 +26,26 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             // 600 is handed to the stored query alongside the key; only the first row of the first
             // result set is used.
-            var statement = await Manager.Connection.GetGlobalConfiguration(loginConfirmationKey, 600);
+            var results = await Manager.Connection.GetGlobalConfiguration(loginConfirmationKey, 600);
 
-            if (statement.Set1.Count == 0)
+            if (results.Set1.Count == 0)
                 return new ReadOnlyDictionary<string, object>(new Dictionary<string, object>());
 
             // The row is copied into a new dictionary before wrapping, so the caller's view does
             // not share the row object.
-            return new ReadOnlyDictionary<string, object>(new Dictionary<string, object>(statement.Set1[0]));
+            return new ReadOnlyDictionary<string, object>(new Dictionary<string, object>(results.Set1[0]));
         }
 
 
         public override async Task<IReadOnlyDictionary<string, object>> GetCustomerGroupConfiguration(int customerGroupId)
         {
-            var statement = await Manager.Connection.GetCustomerGroupConfiguration(customerGroupId, 600);
+            var results = await Manager.Connection.GetCustomerGroupConfiguration(customerGroupId, 600);
 
-            if (statement.Set1.Count == 0)
+            if (results.Set1.Count == 0)
                 return new ReadOnlyDictionary<string, object>(new Dictionary<string, object>());
 
             // Unlike the global settings, the row is wrapped directly without a copy.
-            return new ReadOnlyDictionary<string, object>(statement.Set1[0]);
+            return new ReadOnlyDictionary<string, object>(results.Set1[0]);
         }
 
         public override async Task<EmailConfiguration> GetEmailConfiguration()

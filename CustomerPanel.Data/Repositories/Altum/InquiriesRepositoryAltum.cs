@@ -124,8 +124,8 @@ namespace CustomerPanel.Data.Repositories.Altum
 						600
 						);
 
-			var value = (IDictionary<string, object>)output.Set4[0];
-			value.Add("ApplicationId", Convert.ToByte(System.Configuration.ConfigurationManager.AppSettings["ApplicationId"]));
+			var parameters = (IDictionary<string, object>)output.Set4[0];
+			parameters.Add("ApplicationId", Convert.ToByte(System.Configuration.ConfigurationManager.AppSettings["ApplicationId"]));
 
 			return output;
 		}
@@ -228,18 +228,18 @@ namespace CustomerPanel.Data.Repositories.Altum
 
 					foreach (object item in elements)
 					{
-						Type test = item.GetType();
-						int articleId = Convert.ToInt32(test.GetProperty("articleId").GetValue(item, null).ToString());
-						decimal quantity = Convert.ToDecimal(test.GetProperty("quantity").GetValue(item, null).ToString());
-						int unitId = Convert.ToInt32(test.GetProperty("unitId").GetValue(item, null).ToString());
+						Type itemType = item.GetType();
+						int articleId = Convert.ToInt32(itemType.GetProperty("articleId").GetValue(item, null).ToString());
+						decimal quantity = Convert.ToDecimal(itemType.GetProperty("quantity").GetValue(item, null).ToString());
+						int unitId = Convert.ToInt32(itemType.GetProperty("unitId").GetValue(item, null).ToString());
 						if (quantity != decimal.Zero)
 						{
 							var element = RequestsForSalesService.CreateEmptyElement(requestForSales, articleId, await Manager.Connection.GetPriceTypeIdForArticle(articleId, customerId, 600));
-							if (test.GetProperty("bundleId") != null)
+							if (itemType.GetProperty("bundleId") != null)
 							{
-								element.BundleId = Convert.ToInt32(test.GetProperty("bundleId").GetValue(item, null).ToString());
-								element.BundleQuantity = Convert.ToDecimal(test.GetProperty("bundleQuantity").GetValue(item, null).ToString());
-								element.BundleCode = Convert.ToString(test.GetProperty("bundleCode").GetValue(item, null).ToString());
+								element.BundleId = Convert.ToInt32(itemType.GetProperty("bundleId").GetValue(item, null).ToString());
+								element.BundleQuantity = Convert.ToDecimal(itemType.GetProperty("bundleQuantity").GetValue(item, null).ToString());
+								element.BundleCode = Convert.ToString(itemType.GetProperty("bundleCode").GetValue(item, null).ToString());
 							}
 						
 							if (unitId != 0)
@@ -290,13 +290,13 @@ namespace CustomerPanel.Data.Repositories.Altum
 		/// </summary>
 		internal async Task<RepositoryGenericResponse> AddInquiryFromCart(byte languageId, int customerId, int contactId, byte cartId)
 		{
-			var inquiryHolder = await Manager.Connection.GetCartElements(customerId, contactId, cartId, IdentityService.GetIdentity().CustomerGroupId, 600);
+			var cartElements = await Manager.Connection.GetCartElements(customerId, contactId, cartId, IdentityService.GetIdentity().CustomerGroupId, 600);
 
 			List<dynamic> elements = new List<dynamic>();
 
 			Insight.Database.Results<dynamic> attributes = await Manager.Connection.GetAttributesToFill(RepositoriesHelper.DictionaryLangId(languageId), customerId, contactId, cartId, Dictionary.InquiryType, 0, IdentityService.GetIdentity().CustomerGroupId, 600);
 
-			foreach (dynamic element in inquiryHolder.Set2)
+			foreach (dynamic element in cartElements.Set2)
 			{
 				decimal quantity = decimal.Parse(element["Quantity"].ToString().Replace(" ", "").Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
 				if (element["BundleId"] != null)
@@ -314,7 +314,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
 			try
 			{
-				var output = await this.AddInquiry(customerId, contactId, (string)inquiryHolder.Set1[0]["SourceNumber"], (string)inquiryHolder.Set1[0]["Description"], elements, attributes.Set1);
+				var output = await this.AddInquiry(customerId, contactId, (string)cartElements.Set1[0]["SourceNumber"], (string)cartElements.Set1[0]["Description"], elements, attributes.Set1);
 
 				await Manager.Connection.CloseDocument(customerId, contactId, cartId, 54, Convert.ToInt32(output[1]), true, IdentityService.GetIdentity().CustomerGroupId);
 				

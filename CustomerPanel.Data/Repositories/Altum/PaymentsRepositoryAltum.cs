@@ -101,12 +101,12 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             foreach (var entry in data.Set2)
             {
-                int dId = (int)entry["Id"];
+                int attachmentId = (int)entry["Id"];
 
                 // An attachment link is added only when hash generation succeeds; failed entries
                 // keep no CustomerData key.
                 var attachmentResponse = _getAttachmentHashGenerator.GenerateHash(
-                    new GetAttachmentHashGenerateAltumRequest(dId, IdentityService.GetIdentity(), documentId, documentType, languageId));
+                    new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(), documentId, documentType, languageId));
 
                 if (attachmentResponse.Success)
                 {
