@@ -29,31 +29,30 @@ namespace CustomerPanel.Data.Repositories.Altum
 
                 if (showState)
                 {
-                    var theDictionary = (IDictionary<string, object>)item;
-                    var unitPrecision = Convert.ToInt16(theDictionary["UnitPrecision"]);
+                    var unitPrecision = Convert.ToInt16(itemDict["UnitPrecision"]);
                     // StockLevel is read through its string form with '.' swapped for the current
                     // culture's decimal separator, so the parse works under cultures that use a
                     // comma.
-                    var stockLevel = Convert.ToDouble(theDictionary["StockLevel"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
+                    var stockLevel = Convert.ToDouble(itemDict["StockLevel"].ToString().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
                     switch (unitPrecision)
                     {
                         case 0:
                             // Converts stock from the base unit: level * Denominator / Numerator.
                             // For example, 10 with Denominator 1 and Numerator 5 gives 2.
                             // Precision 0 floors, so 2.8 shows as 2.
-                            theDictionary["StockLevel"] = string.Format("{0}", Math.Floor(stockLevel * Convert.ToDouble(theDictionary["Denominator"]) / Convert.ToDouble(theDictionary["Numerator"])));
+                            itemDict["StockLevel"] = string.Format("{0}", Math.Floor(stockLevel * Convert.ToDouble(itemDict["Denominator"]) / Convert.ToDouble(itemDict["Numerator"])));
                             break;
                         case 1:
-                            theDictionary["StockLevel"] = string.Format("{0:n1}", (stockLevel * Convert.ToDouble(theDictionary["Denominator"]) / Convert.ToDouble(theDictionary["Numerator"])));
+                            itemDict["StockLevel"] = string.Format("{0:n1}", (stockLevel * Convert.ToDouble(itemDict["Denominator"]) / Convert.ToDouble(itemDict["Numerator"])));
                             break;
                         case 2:
-                            theDictionary["StockLevel"] = string.Format("{0:n2}", (stockLevel * Convert.ToDouble(theDictionary["Denominator"]) / Convert.ToDouble(theDictionary["Numerator"])));
+                            itemDict["StockLevel"] = string.Format("{0:n2}", (stockLevel * Convert.ToDouble(itemDict["Denominator"]) / Convert.ToDouble(itemDict["Numerator"])));
                             break;
                         case 3:
-                            theDictionary["StockLevel"] = string.Format("{0:n3}", (stockLevel * Convert.ToDouble(theDictionary["Denominator"]) / Convert.ToDouble(theDictionary["Numerator"])));
+                            itemDict["StockLevel"] = string.Format("{0:n3}", (stockLevel * Convert.ToDouble(itemDict["Denominator"]) / Convert.ToDouble(itemDict["Numerator"])));
                             break;
                         case 4:
-                            theDictionary["StockLevel"] = string.Format("{0:n4}", (stockLevel * Convert.ToDouble(theDictionary["Denominator"]) / Convert.ToDouble(theDictionary["Numerator"])));
+                            itemDict["StockLevel"] = string.Format("{0:n4}", (stockLevel * Convert.ToDouble(itemDict["Denominator"]) / Convert.ToDouble(itemDict["Numerator"])));
                             break;
                         // A precision outside 0-4 leaves StockLevel as the raw value, unconverted.
                         default:
