@@ -202,7 +202,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 }
 
                 // For language ids 6 and 7, names and units are converted from ANSI to Unicode.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"]);
                     item["BasicUnit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["BasicUnit"]);

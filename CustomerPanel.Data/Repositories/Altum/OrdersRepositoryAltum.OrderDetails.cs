@@ -25,7 +25,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
             // Languages 6 and 7 only: text columns in Set1, Set4 and Set5 are re-encoded from ANSI
             // before any other processing reads them.
-            if (languageId == 6 || languageId == 7)
+            if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
             {
                 foreach (dynamic catalog in results.Set1)
                 {

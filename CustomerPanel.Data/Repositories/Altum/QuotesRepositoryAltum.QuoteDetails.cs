@@ -42,7 +42,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             // Language ids 6 and 7 get their text fields converted from ANSI to Unicode; this is
             // done for Set1, Set4 and each Set5 line, and any field added to one must be handled
             // in the same branch.
-            if (languageId == 6 || languageId == 7)
+            if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
             {
                 foreach (var item in result.Set1)
                 {
@@ -127,7 +127,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                     ((System.Collections.Generic.IDictionary<String, Object>)item).Remove("Type");
                 }
 
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     item["Name"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Name"]);
                     item["Unit"] = AnsiToUnicode.ConvertAnsiToUnicode(item["Unit"]);
