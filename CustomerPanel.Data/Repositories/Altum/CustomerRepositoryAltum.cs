@@ -5,6 +5,7 @@ using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
+using CustomerPanel.Data.Infrastructure.Objects.Const.Altum;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using Insight.Database;
@@ -39,7 +40,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                 // The cast assumes every top banner row has a non-null integer Id, otherwise it
                 // throws.
                 var id = (int)topBanner["Id"];
-                var getAttachmentHashGenerateResponse = _getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateAltumRequest(id, IdentityService.GetIdentity(), customerId, 1, languageId));
+                var getAttachmentHashGenerateResponse = _getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateAltumRequest(id, IdentityService.GetIdentity(), customerId, (int)ObjectType.Customer, languageId));
                 // A banner whose hash fails is still returned, just without CustomerData.
                 if (getAttachmentHashGenerateResponse.Success)
                 {

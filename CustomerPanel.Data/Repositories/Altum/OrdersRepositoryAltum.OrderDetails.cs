@@ -3,6 +3,7 @@ using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Attachments.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
+using CustomerPanel.Data.Infrastructure.Objects.Const.Altum;
 using CustomerPanel.Data.Repositories.Base;
 using CustomerPanel.Data.Security;
 using Insight.Database;
@@ -51,7 +52,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             foreach (dynamic attachment in results.Set2)
             {
                 var attachmentId = (int)attachment["Id"];
-                var attachmentHash = _getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(), orderId, 32, languageId));
+                var attachmentHash = _getAttachmentHashGenerator.GenerateHash(new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(), orderId, (int)ObjectType.Order, languageId));
                 // A row whose hash fails keeps no CustomerData key at all, so consumers must
                 // handle its absence.
                 if (attachmentHash.Success)
