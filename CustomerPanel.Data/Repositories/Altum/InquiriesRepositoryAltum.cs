@@ -23,6 +23,7 @@ using CustomerPanel.Security;
 using Comarch.B2.Core.Interfaces.Documents.SeriesHolder;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
+using CustomerPanel.Data.Infrastructure.Documents.Const.Altum;
 using CustomerPanel.Data.Infrastructure.Generic.Const;
 using CustomerPanel.Data.Infrastructure.Languages.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
@@ -316,7 +317,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 			{
 				var output = await this.AddInquiry(customerId, contactId, (string)cartElements.Set1[0]["SourceNumber"], (string)cartElements.Set1[0]["Description"], elements, attributes.Set1);
 
-				await Manager.Connection.CloseDocument(customerId, contactId, cartId, 54, Convert.ToInt32(output[1]), true, IdentityService.GetIdentity().CustomerGroupId);
+				await Manager.Connection.CloseDocument(customerId, contactId, cartId, (int)AltumDocumentType.Inquiry, Convert.ToInt32(output[1]), true, IdentityService.GetIdentity().CustomerGroupId);
 				
 				return new RepositoryGenericResponse(GenericResponseStatus.Success, output);
 			}

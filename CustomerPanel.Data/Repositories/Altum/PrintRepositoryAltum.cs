@@ -7,6 +7,7 @@ using Comarch.B2.Core.Interfaces.Reports;
 using Comarch.B2.Sales.Interfaces.Presentation;
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
+using CustomerPanel.Data.Infrastructure.Documents.Const.Altum;
 using CustomerPanel.Data.Repositories.Base;
 using Insight.Database;
 
@@ -310,7 +311,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                     case 12:
                         entity = PurchaseInvoiceQuantityCorrectionService.GetDetails(documentId);
                         break;
-                    case 13:
+                    case (int)AltumDocumentType.Order:
                         entity = SalesOrderService.GetDetails(documentId);
                         break;
                     case 25:
@@ -331,10 +332,10 @@ namespace CustomerPanel.Data.Repositories.Altum
                     case 30:
                         entity = ExternalReleaseQuantityCorrectionService.GetDetails(documentId);
                         break;
-                    case 47:
+                    case (int)AltumDocumentType.Quote:
                         entity = SalesQuotationsService.GetDetails(documentId);
                         break;
-                    case 54:
+                    case (int)AltumDocumentType.Inquiry:
                         entity = RequestsForSalesService.GetDetails(documentId);
                         break;
                     case 80:
