@@ -16,16 +16,16 @@ namespace CustomerPanel.Data.Repositories.Altum {
             int customerId, int contactId, string document, int stateId,
             DateTime dateFrom,
             DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate) {
-            var orderListId = new List<ResultIds> ();
-            bool STOP_QUERY = false;
+            var orderIds = new List<ResultIds> ();
+            bool isFiltered = false;
 
             if (!String.IsNullOrWhiteSpace (document)) {
                 int searchHits;
                 // When a search text is given, matching order ids come from the full-text index;
                 // the out flag is passed on to the query as its stop argument.
-                orderListId = FilterHelper.SearchLucene (document, Category.Orders, out searchHits, out STOP_QUERY);
+                orderIds = FilterHelper.SearchLucene (document, Category.Orders, out searchHits, out isFiltered);
             }
-            var result = await Manager.Connection.GetOrderList (orderListId,
+            var result = await Manager.Connection.GetOrderList (orderIds,
                 languageId,
                 customerId,
                 contactId,
@@ -36,7 +36,7 @@ namespace CustomerPanel.Data.Repositories.Altum {
                 take,
                 ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)languageId),
                 IdentityService.GetIdentity().CustomerGroupId,
-                STOP_QUERY,600);
+                isFiltered,600);
 
             // hide next-page arrow 
             var resultCount = result.Set1.Count;
@@ -50,15 +50,15 @@ namespace CustomerPanel.Data.Repositories.Altum {
             // get quotes for order
             foreach (dynamic row in result.Set1) {
                 row["quotes"] = new List<FastExpando> ();
-                var middle = new List<dynamic>(result.Set2);
+                var quoteRows = new List<dynamic>(result.Set2);
                 // Set2 holds quote rows for every order on the page; each order keeps only those
                 // whose documentId equals its id, as a list of Id and Number.
-                foreach (var x in middle.FindAll(x => x["documentId"] == row["id"]))
+                foreach (var quoteRow in quoteRows.FindAll(x => x["documentId"] == row["id"]))
                 {
-                    var d = new FastExpando();
-                    ((IDictionary<string, object>)d).Add("Id", x["Id"]);
-                    ((IDictionary<string, object>)d).Add("Number", x["Number"]);
-                    row["quotes"].Add(d);
+                    var quote = new FastExpando();
+                    ((IDictionary<string, object>)quote).Add("Id", quoteRow["Id"]);
+                    ((IDictionary<string, object>)quote).Add("Number", quoteRow["Number"]);
+                    row["quotes"].Add(quote);
                 }
             }
 
