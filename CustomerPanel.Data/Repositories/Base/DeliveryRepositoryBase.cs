@@ -28,37 +28,37 @@ namespace CustomerPanel.Data.Repositories.Base
             int skip, int take, bool getFilter, bool updateFilter, bool controlDate)
         {
             var ids = new List<ResultIds>();
-            bool nf = false;
+            bool isFiltered = false;
             if (!string.IsNullOrWhiteSpace(document))
             {
-                // Without search text, ids stays empty and nf stays false, and both are still
+                // Without search text, ids stays empty and isFiltered stays false, and both are still
                 // passed to the query.
-                ids = FilterHelper.SearchLucene(document, Category.Delivery, out var total, out nf);
+                ids = FilterHelper.SearchLucene(document, Category.Delivery, out var total, out isFiltered);
             }
-            Results<dynamic> fun = await Manager.Connection.GetPackageList(ids, languageId, customerId, stateId, dateFrom, dateTo, skip, take, isFiltered: nf);
+            Results<dynamic> packages = await Manager.Connection.GetPackageList(ids, languageId, customerId, stateId, dateFrom, dateTo, skip, take, isFiltered: isFiltered);
 
-            var obj = fun.Set1;
-            int count = obj.Count;
+            var rows = packages.Set1;
+            int count = rows.Count;
             // A row count above take means the query returned one extra row, which signals a next
             // page; that probe row is then dropped so at most take rows are returned. For example,
             // take 20 and 21 rows gives hasNextPage true and 20 rows.
-            var y = count > take;
-            if (y)
+            var hasNextPage = count > take;
+            if (hasNextPage)
             {
-                obj.RemoveAt(count - 1);
+                rows.RemoveAt(count - 1);
             }
-            foreach (var item in obj)
+            foreach (var item in rows)
             {
                 // Rows with an empty Waybill get neither IsLink nor WaybillLink.
                 if (!item["Waybill"].Equals(string.Empty))
                 {
-                    var pref1 = "http://";
-                    var pref2 = "https://";
-                    var pref3 = "www.";
+                    var httpPrefix = "http://";
+                    var httpsPrefix = "https://";
+                    var wwwPrefix = "www.";
                     var uri = item["Waybill"].ToLowerInvariant();
-                    var http = uri.StartsWith(pref1);
-                    var https = uri.StartsWith(pref2);
-                    var www = uri.StartsWith(pref3);
+                    var http = uri.StartsWith(httpPrefix);
+                    var https = uri.StartsWith(httpsPrefix);
+                    var www = uri.StartsWith(wwwPrefix);
                     if (http || https || www)
                     {
                         ((IDictionary<string, object>)item).Add("IsLink", true);
@@ -70,7 +70,7 @@ namespace CustomerPanel.Data.Repositories.Base
                     }
                 }
             }
-            return new { result = fun, hasNextPage = y };
+            return new { result = packages, hasNextPage = hasNextPage };
         }
 
         public virtual async Task<IEnumerable<dynamic>> GetStates(byte languageId)
