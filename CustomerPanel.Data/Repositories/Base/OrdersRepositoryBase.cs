@@ -50,51 +50,51 @@ namespace CustomerPanel.Data.Repositories.Base
         /// </summary>
         public virtual async Task<dynamic> GetOrderList(byte languageId, int customerId, int contactId, string document, int stateId, DateTime dateFrom, DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate)
         {
-            var getIds = new List<ResultIds>();
+            var searchIds = new List<ResultIds>();
 
             // With blank text the id list stays empty and is passed as such to the query.
             if (!string.IsNullOrWhiteSpace(document))
             {
                 int totalFinded;
-                bool commandTimeout;
-                getIds = FilterHelper.SearchLucene(document, Category.Orders, out totalFinded, out commandTimeout);
+                bool isFiltered;
+                searchIds = FilterHelper.SearchLucene(document, Category.Orders, out totalFinded, out isFiltered);
 
-                // A search that timed out with no hits returns an empty result with no further
+                // A search that ran and found no hits returns an empty result with no further
                 // pages rather than querying the database.
-                if (commandTimeout && getIds.Count == 0) 
+                if (isFiltered && searchIds.Count == 0) 
                     return new { EmptyResult = new EmptyResult(), CanGetMore = false };
             }
 
-            var items = await Manager.Connection.GetOrderList(getIds, languageId, customerId, contactId, stateId, dateFrom, dateTo, skip, take);
+            var orders = await Manager.Connection.GetOrderList(searchIds, languageId, customerId, contactId, stateId, dateFrom, dateTo, skip, take);
 
             // The query is expected to return one row beyond take; e.g. take 20 and 21 rows means
             // more pages exist, and the 21st row is dropped.
-            var i = items.Set1.Count;
-            var canGetMore = i > take;
-            if (canGetMore) items.Set1.RemoveAt(i - 1);
+            var count = orders.Set1.Count;
+            var canGetMore = count > take;
+            if (canGetMore) orders.Set1.RemoveAt(count - 1);
             // Set3 holds quote rows for all orders in the page; it is copied before being cleared
             // below.
-            var quote = new List<dynamic>(items.Set3);
+            var quotes = new List<dynamic>(orders.Set3);
 
-            foreach (dynamic row in items.Set1)
+            foreach (dynamic row in orders.Set1)
             {
                 row["Quotes"] = new List<FastExpando>();
                 // Quotes are matched to orders by DocumentId equal to the order Id; an order with
                 // none keeps an empty list.
-                foreach (var item in quote.FindAll(x => x["DocumentId"] == row["Id"]))
+                foreach (var quoteRow in quotes.FindAll(x => x["DocumentId"] == row["Id"]))
                 {
-                    var q = new FastExpando();
-                    ((IDictionary<string, object>)q).Add("Id", item["Id"]);
-                    ((IDictionary<string, object>)q).Add("Number", item["Number"]);
-                    row["Quotes"].Add(q);
+                    var quoteEntry = new FastExpando();
+                    ((IDictionary<string, object>)quoteEntry).Add("Id", quoteRow["Id"]);
+                    ((IDictionary<string, object>)quoteEntry).Add("Number", quoteRow["Number"]);
+                    row["Quotes"].Add(quoteEntry);
                 }
             }
 
             // Quote rows are now nested under their orders, so the flat set is emptied from the
             // returned result.
-            items.Set3.Clear();
+            orders.Set3.Clear();
 
-            return new { Result = items, CanGetMore = canGetMore };
+            return new { Result = orders, CanGetMore = canGetMore };
         }
 
         public virtual async Task<bool> RemoveOrder(int customerId, int orderId)

@@ -43,27 +43,27 @@ namespace CustomerPanel.Data.Repositories.Base
         /// </summary>
         public virtual async Task<dynamic> GetPaymentList(byte languageId, int customerId, int contactId, string document, IdText currency, short stateId, short paymentTypeId, DateTime dateFrom, DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate)
         {
-            var getIds = new List<ResultIds>();
-            // Stays false when no search runs; otherwise the search's timeout flag is passed on to
-            // the query as commandTimeOut.
-            var commandTimeout = false;
+            var searchIds = new List<ResultIds>();
+            // Stays false when no search runs; otherwise the flag from the search is passed on to
+            // the query as isFiltered.
+            var isFiltered = false;
             if (!string.IsNullOrWhiteSpace(document))
             {
                 int totalFinded;
-                getIds = FilterHelper.SearchLucene(document, Category.Payments, out totalFinded, out commandTimeout);
+                searchIds = FilterHelper.SearchLucene(document, Category.Payments, out totalFinded, out isFiltered);
             }
 
             // currency must not be null, since its Text is read; the language id is mapped to the
             // ERP language id.
-            var items = await Manager.Connection.GetPaymentList(getIds, languageId, customerId, currency.Text, stateId, paymentTypeId, dateFrom, dateTo, skip, take, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), isFiltered: commandTimeout);
+            var payments = await Manager.Connection.GetPaymentList(searchIds, languageId, customerId, currency.Text, stateId, paymentTypeId, dateFrom, dateTo, skip, take, ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((Infrastructure.Languages.Const.ApplicationLanguage)languageId), isFiltered: isFiltered);
 
             // One row beyond take signals more pages; e.g. take 10 with 11 rows sets CanGetMore
             // and removes the extra row.
-            var i = items.Set1.Count;
-            var canGetMore = i > take;
-            if (canGetMore) items.Set1.RemoveAt(i - 1);
+            var count = payments.Set1.Count;
+            var canGetMore = count > take;
+            if (canGetMore) payments.Set1.RemoveAt(count - 1);
 
-            return new { Result = items, CanGetMore = canGetMore };
+            return new { Result = payments, CanGetMore = canGetMore };
         }
     }
 }
