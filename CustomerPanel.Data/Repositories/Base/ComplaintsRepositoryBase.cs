@@ -50,20 +50,20 @@ namespace CustomerPanel.Data.Repositories.Base
 
             // The last argument, 600, is passed to every query call in this class in the same
             // position.
-            Results<dynamic, dynamic, dynamic> r = await Manager.Connection.GetComplaintList(results, languageId, customerId, contactId, statusId, dateFrom, dateTo, skip, take, searchSuccess, 600);
+            Results<dynamic, dynamic, dynamic> complaints = await Manager.Connection.GetComplaintList(results, languageId, customerId, contactId, statusId, dateFrom, dateTo, skip, take, searchSuccess, 600);
 
             // Set1 is expected to hold up to take + 1 rows; the extra row only signals that
             // another page exists. With take = 20 and 21 rows returned, hasMore is true and the
             // 21st row is dropped so the page keeps exactly 20.
-            var activePlusOne = r.Set1.Count;
+            var activePlusOne = complaints.Set1.Count;
             var hasMore = activePlusOne > take;
 
             if (hasMore)
-                r.Set1.RemoveAt(activePlusOne - 1);
+                complaints.Set1.RemoveAt(activePlusOne - 1);
 
-            var statementsSourseDocuments = r.Set2.ToList();
+            var sourceDocuments = complaints.Set2.ToList();
 
-            foreach (var complaint in r.Set1)
+            foreach (var complaint in complaints.Set1)
             {
                 // Set1 rows are indexed by column name, so SourceDocuments is added as a new key
                 // on each complaint row.
@@ -71,25 +71,25 @@ namespace CustomerPanel.Data.Repositories.Base
 
                 // Each complaint gets only the Set2 rows whose DocumentId equals its Id. A
                 // complaint with no match keeps an empty SourceDocuments list, never null.
-                foreach (var statement in statementsSourseDocuments.FindAll(x => x["DocumentId"] == complaint["Id"]))
+                foreach (var sourceDocument in sourceDocuments.FindAll(x => x["DocumentId"] == complaint["Id"]))
                 {
-                    FastExpando exten = new FastExpando();
+                    FastExpando entry = new FastExpando();
 
-                    ((IDictionary<string, object>)exten).Add("Id", statement["Id"]);
-                    ((IDictionary<string, object>)exten).Add("Type", statement["Type"]);
-                    ((IDictionary<string, object>)exten).Add("Number", statement["Number"]);
+                    ((IDictionary<string, object>)entry).Add("Id", sourceDocument["Id"]);
+                    ((IDictionary<string, object>)entry).Add("Type", sourceDocument["Type"]);
+                    ((IDictionary<string, object>)entry).Add("Number", sourceDocument["Number"]);
 
-                    complaint["SourceDocuments"].Add(exten);
+                    complaint["SourceDocuments"].Add(entry);
                 };
 
             }
             // Set2 is cleared once its rows are copied into the complaints, so the returned result
             // carries source documents only under each complaint.
-            r.Set2.Clear();
+            complaints.Set2.Clear();
 
             return new
             {
-                Complaints = r,
+                Complaints = complaints,
                 HasMore = hasMore
             };
         }

@@ -34,15 +34,15 @@ namespace CustomerPanel.Data.Repositories.Base
         public virtual async Task<dynamic> GetInquiryList(byte languageId, int customerId, int contactId, string document, int stateId, DateTime dateFrom, DateTime dateTo, int skip, int take, bool getFilter, bool updateFilter, bool controlDate)
         {
             var searchIds = new List<ResultIds>();
-            var isSearchEmpyt = false;
-            // A blank search text skips the search, so searchIds stays empty and isSearchEmpyt
+            var isFiltered = false;
+            // A blank search text skips the search, so searchIds stays empty and isFiltered
             // stays false.
             if (!String.IsNullOrWhiteSpace(document))
             {
                 int total;
-				searchIds = FilterHelper.SearchLucene(document, Category.Inquries, out total, out isSearchEmpyt);
+				searchIds = FilterHelper.SearchLucene(document, Category.Inquries, out total, out isFiltered);
             }
-            Results<dynamic> list = await Manager.Connection.GetInquiryList(searchIds, languageId, customerId, stateId, dateFrom, dateTo, skip, take, default(int?), isSearchEmpyt, 600);
+            Results<dynamic> list = await Manager.Connection.GetInquiryList(searchIds, languageId, customerId, stateId, dateFrom, dateTo, skip, take, default(int?), isFiltered, 600);
             var count = list.Set1.Count;
             // More than take rows means another page exists; the last row is dropped so at most
             // take rows are returned.

@@ -54,25 +54,25 @@ namespace CustomerPanel.Data.Repositories.Base
 			var result = await Manager.Connection.GetQuoteList(filterIds, languageId, customerId, stateId, valid, dateFrom, dateTo, skip, take,
 				 null, isFiltered, 600);
 
-			var rows = result.Set1.Count;
+			var rowCount = result.Set1.Count;
 			// With take 20 and 21 rows returned, the extra row is dropped and IsMore is true.
-			var hasMore = rows > take;
+			var hasMore = rowCount > take;
 			if (hasMore)
-				result.Set1.RemoveAt(rows - 1);
+				result.Set1.RemoveAt(rowCount - 1);
 
 			// Set2 is copied before matching because it is cleared once every quote has its orders
 			// attached.
-			var quotesRows = new List<dynamic>(result.Set2);
+			var orderRows = new List<dynamic>(result.Set2);
 
 			foreach (dynamic row in result.Set1)
 			{
 				// Every quote gets an Orders list, empty when no order row shares its DocumentId.
 				row["Orders"] = new List<FastExpando>();
-				foreach (dynamic q in quotesRows.FindAll(x => x["DocumentId"] == row["Id"]))
+				foreach (dynamic orderRow in orderRows.FindAll(x => x["DocumentId"] == row["Id"]))
 				{
 					var order = new FastExpando();
-					order.Add("Id", q["Id"]);
-					order.Add("Number", q["Number"]);
+					order.Add("Id", orderRow["Id"]);
+					order.Add("Number", orderRow["Number"]);
 					row["Orders"].Add(order);
 				}
 			}
