@@ -35,7 +35,7 @@ namespace CustomerPanel.Data.Repositories.Base
         private static void GetLanguageObjectFromDataRow(IList<LanguageObject> languageObjects, dynamic item)
         {
             // The casts throw if CpL_Id or CpL_IsDefault is null; only CpL_ErpId may be null.
-            int i = (int)item["CpL_Id"];
+            int id = (int)item["CpL_Id"];
             int? erpId = (int?)item["CpL_ErpId"];
             string name = item["CpL_Name"].ToString();
             string code = item["CpL_Code"].ToString();
@@ -46,7 +46,7 @@ namespace CustomerPanel.Data.Repositories.Base
 
             // Rows whose CpL_Id is not defined in ApplicationLanguage are skipped, so the list can
             // be shorter than the result set, and it is empty if none match.
-            if (Enum.TryParse(i.ToString(), out ApplicationLanguage langId))
+            if (Enum.TryParse(id.ToString(), out ApplicationLanguage langId))
             {
                 var languageObject = new LanguageObject(langId, name, erpId, code, isDefault);
                 languageObjects.Add(languageObject);

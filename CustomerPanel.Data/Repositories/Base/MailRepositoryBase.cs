@@ -56,12 +56,12 @@ namespace CustomerPanel.Data.Repositories.Base
 
             // The template must contain "@topic@". The text before it becomes the subject and the
             // text after it the body, because PrepareMail reads elements 0 and 1.
-            var mailMessage = _messageBody.ToString().Split(new[] { "@topic@" }, StringSplitOptions.None);
+            var subjectAndBody = _messageBody.ToString().Split(new[] { "@topic@" }, StringSplitOptions.None);
 
             try
             {
                 MailMessage message;
-                var smtpClient = PrepareMail(mailMessage, to, out message);
+                var smtpClient = PrepareMail(subjectAndBody, to, out message);
                 message.IsBodyHtml = true;
 
                 await SendMailEx.SendMailExAsync(smtpClient, message);
@@ -105,12 +105,12 @@ namespace CustomerPanel.Data.Repositories.Base
             _messageBody = Regex.Replace(_messageBody, "@contact@", HttpUtility.HtmlEncode(IdentityService.GetIdentity().Name.Split(new[] { '|' })[1]), RegexOptions.IgnoreCase);
             _messageBody = Regex.Replace(_messageBody, "@date@", DateTime.Today.ToShortDateString(), RegexOptions.IgnoreCase);
 
-            var mailMessage = _messageBody.ToString().Split(new[] { "@topic@" }, StringSplitOptions.None);
+            var subjectAndBody = _messageBody.ToString().Split(new[] { "@topic@" }, StringSplitOptions.None);
 
             try
             {
                 MailMessage message;
-                var smtpClient = PrepareMail(mailMessage, to, out message);
+                var smtpClient = PrepareMail(subjectAndBody, to, out message);
 
                 await SendMailEx.SendMailExAsync(smtpClient, message);
             }
@@ -127,14 +127,14 @@ namespace CustomerPanel.Data.Repositories.Base
         /// <summary>
         /// Metoda do przygotowania maila do wysyłki wiadomości.
         /// </summary>
-        private SmtpClient PrepareMail(string[] mailMessage, string[] to, out MailMessage message)
+        private SmtpClient PrepareMail(string[] subjectAndBody, string[] to, out MailMessage message)
         {
             message = new MailMessage();
             var senderAddress = _senderAddressSMTP;
 
             message.From = new MailAddress(senderAddress, _senderNameSMTP);
-            message.Body = mailMessage[1];
-            message.Subject = mailMessage[0];
+            message.Body = subjectAndBody[1];
+            message.Subject = subjectAndBody[0];
             message.BodyEncoding = Encoding.UTF8;
             message.SubjectEncoding = Encoding.UTF8;
             message.IsBodyHtml = true;
@@ -283,11 +283,11 @@ namespace CustomerPanel.Data.Repositories.Base
 
                 if (i < count - 1)
                 {
-                    StringBuilder messageBody2 = new StringBuilder(_messageBody);
+                    StringBuilder bodyWithNewRow = new StringBuilder(_messageBody);
                     // The copy goes just before the first "</tbody>", so rows keep item order and
                     // only the newest copy holds placeholders when the next replace runs.
-                    messageBody2.Insert(messageBody2.ToString().IndexOf(repeaterEnd, StringComparison.CurrentCulture), itemTable);
-                    _messageBody = messageBody2.ToString();
+                    bodyWithNewRow.Insert(bodyWithNewRow.ToString().IndexOf(repeaterEnd, StringComparison.CurrentCulture), itemTable);
+                    _messageBody = bodyWithNewRow.ToString();
                 }
             }
 

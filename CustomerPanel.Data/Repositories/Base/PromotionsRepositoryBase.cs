@@ -29,23 +29,23 @@ namespace CustomerPanel.Data.Repositories.Base
         /// </summary>
         public bool IsCyclic(int cyclic, DateTime dateFrom, DateTime dateTo)
         {
-            bool isC = false;
+            bool isOutsideWindow = false;
             // For a cyclic promotion only the time of day matters: with 08:00 to 16:00, a call at
             // 17:30 on any date gives true. A window that crosses midnight, such as 22:00 to
             // 02:00, is active from its start to midnight and from midnight to its end.
             if (cyclic > 0)
             {
-                isC = !(DateTime.Now.TimeOfDay >= dateFrom.TimeOfDay && DateTime.Now.TimeOfDay <= dateTo.TimeOfDay);
+                isOutsideWindow = !(DateTime.Now.TimeOfDay >= dateFrom.TimeOfDay && DateTime.Now.TimeOfDay <= dateTo.TimeOfDay);
                 if (dateFrom.TimeOfDay > dateTo.TimeOfDay)
-                    isC = !(DateTime.Now.TimeOfDay >= dateFrom.TimeOfDay || DateTime.Now.TimeOfDay <= dateTo.TimeOfDay);
+                    isOutsideWindow = !(DateTime.Now.TimeOfDay >= dateFrom.TimeOfDay || DateTime.Now.TimeOfDay <= dateTo.TimeOfDay);
             }
             // A start date still in the future overrides the cyclic check, so a promotion that has
             // not yet begun always gives true.
             if(dateFrom>DateTime.Now)
             {
-                isC = true;
+                isOutsideWindow = true;
             }
-            return isC;
+            return isOutsideWindow;
         }
         #endregion
 
