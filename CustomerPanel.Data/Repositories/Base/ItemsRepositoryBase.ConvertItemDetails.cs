@@ -35,15 +35,15 @@ namespace CustomerPanel.Data.Repositories.Base
 
                 if (!showImages)
                 {
-                    IDictionary<string, dynamic> value2 = item;
-                    value2.Remove("ImageId");
+                    IDictionary<string, dynamic> itemColumns = item;
+                    itemColumns.Remove("ImageId");
                 }
 
                 // Precision is read from configuration for every row, and the key must exist or
                 // the indexer throws. Values outside 1 to 4 leave prices as returned.
-                int getPrecision = Convert.ToInt16(configuration["Precision"]);
+                int precision = Convert.ToInt16(configuration["Precision"]);
 
-                switch (getPrecision)
+                switch (precision)
                 {
                     case 1:
                         // "n1" formats with group separators, so 1234.56 becomes "1,234.6" in an
@@ -102,8 +102,8 @@ namespace CustomerPanel.Data.Repositories.Base
                     value.Remove("StockLevel");
 
                     {
-                        IDictionary<string, dynamic> value2 = item;
-                        value2.Remove("Type");
+                        IDictionary<string, dynamic> itemColumns = item;
+                        itemColumns.Remove("Type");
                     }
                 }
 
@@ -116,13 +116,13 @@ namespace CustomerPanel.Data.Repositories.Base
                     value.Remove("AuxiliaryUnit");
 
                     {
-                        IDictionary<string, dynamic> value2 = item;
-                        value2.Remove("Denominator");
+                        IDictionary<string, dynamic> itemColumns = item;
+                        itemColumns.Remove("Denominator");
                     }
 
                     {
-                        IDictionary<string, dynamic> value2 = item;
-                        value2.Remove("Numerator");
+                        IDictionary<string, dynamic> itemColumns = item;
+                        itemColumns.Remove("Numerator");
                     }
                 }
 
