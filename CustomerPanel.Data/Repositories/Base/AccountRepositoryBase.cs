@@ -1,6 +1,7 @@
 using CustomerPanel.Data.Helpers;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.HashGenerator.Abstract;
+using CustomerPanel.Data.Infrastructure.Logging.Const;
 using CustomerPanel.Data.Infrastructure.PasswordRemind.Abstract;
 using CustomerPanel.Data.Infrastructure.PasswordRemind.Const;
 using CustomerPanel.Data.Infrastructure.PasswordRemind.Concrete;
@@ -123,7 +124,7 @@ namespace CustomerPanel.Data.Repositories.Base
 
             if (result)
             {
-                await Manager.Connection.LogUser(customerId, contactId, identityName, ipAddress, 2);
+                await Manager.Connection.LogUser(customerId, contactId, identityName, ipAddress, (short)LogType.ChangePassword);
             }
             else
             {

@@ -3,6 +3,7 @@ using CustomerPanel.Data.Repositories.Interfaces;
 using System;
 using System.Runtime.InteropServices;
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Documents.Const.XL;
 
 namespace CustomerPanel.Data.Repositories.Base
 {
@@ -28,7 +29,7 @@ namespace CustomerPanel.Data.Repositories.Base
             try
             {
                 rabatGlobalny.PolaczenieFirmy = connection;
-                rabatGlobalny.ElemTyp = 960;
+                rabatGlobalny.ElemTyp = (int)XlDocumentType.Order;
                 rabatGlobalny.ElemNumer = 0;
                 rabatGlobalny.ElemLp = 0;
                 rabatGlobalny.GIDNumerKnt = customerId;
@@ -76,7 +77,7 @@ namespace CustomerPanel.Data.Repositories.Base
             try
             {
                 rabat.PolaczenieFirmy = connection;
-                rabat.ElemTyp = 960;
+                rabat.ElemTyp = (int)XlDocumentType.Order;
                 rabat.ElemNumer = 0;
                 rabat.ElemLp = 0;
                 rabat.GIDNumerKnt = customerId;

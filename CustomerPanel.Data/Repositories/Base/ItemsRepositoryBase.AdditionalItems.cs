@@ -9,6 +9,7 @@ using CustomerPanel.Data.Repositories.Base;
 
 
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
 
 namespace CustomerPanel.Data.Repositories.Base
 {
@@ -48,7 +49,7 @@ namespace CustomerPanel.Data.Repositories.Base
                 ((IDictionary<string, object>)record).Remove("Numerator");
 
                 // Convert to unicode
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     if (source == 1)
                     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Attachments.Concrete;
 using CustomerPanel.Data.Repositories.Base;
@@ -129,7 +130,7 @@ namespace CustomerPanel.Data.Repositories.Base
                 // For language ids 6 and 7 the text fields are converted from ANSI to Unicode.
                 // Name is converted only when source is 1, and AuxiliaryUnit only when it was kept
                 // above.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     if (source == 1)
                     {
@@ -165,7 +166,7 @@ namespace CustomerPanel.Data.Repositories.Base
                         IdentityService.GetIdentity(), articleId.Value, (int)Infrastructure.Objects.Const.Xl.ObjectType.Article, languageId))
                     : getAttachmentHashGenerator.GenerateHash(
                     new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(),
-                        articleId.Value, 35, languageId));
+                        articleId.Value, (int)Infrastructure.Objects.Const.Altum.ObjectType.Article, languageId));
 
                 if (hashResponse.Success)
                 {
