@@ -169,7 +169,7 @@ namespace CustomerPanel.Data.Repositories.Base
             // result set repeats a product/unit pair.
             IReadOnlyDictionary<ProductIdWithUnit, int?> products =
                 new Dictionary<ProductIdWithUnit, int?>(results.Set1.ToDictionary(
-                    row => (ProductIdWithUnit) new ProductIdWithUnit(row["ProductId"], row["UnitName"]), row => Convert.IsDBNull(row["No"]) ? (int?) null : (int?) row["No"]));
+                    row => new ProductIdWithUnit(row["ProductId"], row["UnitName"]), row => Convert.IsDBNull(row["No"]) ? (int?) null : (int?) row["No"]));
             // The second result set maps a product id from "Value" to its availability flag from
             // "Result"; the read-only wrapper keeps callers from changing it.
             IReadOnlyDictionary<int, bool> checkAvailability = new ReadOnlyDictionary<int, bool>(
