@@ -92,10 +92,9 @@ namespace CustomerPanel.Data.Repositories.Interfaces
         Task<IEnumerable<object>> GetUnits(byte languageId, IList<int> articleIds);
 
         /// <summary>
-        /// Takes one article id despite the plural parameter name; the list overload covers
-        /// several.
+        /// Takes one article id; the list overload covers several.
         /// </summary>
-        Task<IEnumerable<object>> GetUnits(byte languageId, int articleIds);
+        Task<IEnumerable<object>> GetUnits(byte languageId, int articleId);
 
         Task<IEnumerable<object>> GetClassesParameters(byte languageId, bool onlyAvailable);
 
