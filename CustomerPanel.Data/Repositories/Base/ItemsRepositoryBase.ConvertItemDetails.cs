@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using CustomerPanel.Data.Helpers;
+using CustomerPanel.Data.Infrastructure.Languages.Const;
 using CustomerPanel.Data.Infrastructure.Attachments.Abstract;
 using CustomerPanel.Data.Infrastructure.Attachments.Concrete;
 using CustomerPanel.Data.Repositories.Base;
@@ -35,15 +36,15 @@ namespace CustomerPanel.Data.Repositories.Base
 
                 if (!showImages)
                 {
-                    IDictionary<string, dynamic> value2 = item;
-                    value2.Remove("ImageId");
+                    IDictionary<string, dynamic> itemColumns = item;
+                    itemColumns.Remove("ImageId");
                 }
 
                 // Precision is read from configuration for every row, and the key must exist or
                 // the indexer throws. Values outside 1 to 4 leave prices as returned.
-                int getPrecision = Convert.ToInt16(configuration["Precision"]);
+                int precision = Convert.ToInt16(configuration["Precision"]);
 
-                switch (getPrecision)
+                switch (precision)
                 {
                     case 1:
                         // "n1" formats with group separators, so 1234.56 becomes "1,234.6" in an
@@ -102,8 +103,8 @@ namespace CustomerPanel.Data.Repositories.Base
                     value.Remove("StockLevel");
 
                     {
-                        IDictionary<string, dynamic> value2 = item;
-                        value2.Remove("Type");
+                        IDictionary<string, dynamic> itemColumns = item;
+                        itemColumns.Remove("Type");
                     }
                 }
 
@@ -116,20 +117,20 @@ namespace CustomerPanel.Data.Repositories.Base
                     value.Remove("AuxiliaryUnit");
 
                     {
-                        IDictionary<string, dynamic> value2 = item;
-                        value2.Remove("Denominator");
+                        IDictionary<string, dynamic> itemColumns = item;
+                        itemColumns.Remove("Denominator");
                     }
 
                     {
-                        IDictionary<string, dynamic> value2 = item;
-                        value2.Remove("Numerator");
+                        IDictionary<string, dynamic> itemColumns = item;
+                        itemColumns.Remove("Numerator");
                     }
                 }
 
                 // For language ids 6 and 7 the text fields are converted from ANSI to Unicode.
                 // Name is converted only when source is 1, and AuxiliaryUnit only when it was kept
                 // above.
-                if (languageId == 6 || languageId == 7)
+                if (languageId == (byte)ApplicationLanguage.Czech || languageId == (byte)ApplicationLanguage.Slovak)
                 {
                     if (source == 1)
                     {
@@ -165,7 +166,7 @@ namespace CustomerPanel.Data.Repositories.Base
                         IdentityService.GetIdentity(), articleId.Value, (int)Infrastructure.Objects.Const.Xl.ObjectType.Article, languageId))
                     : getAttachmentHashGenerator.GenerateHash(
                     new GetAttachmentHashGenerateAltumRequest(attachmentId, IdentityService.GetIdentity(),
-                        articleId.Value, 35, languageId));
+                        articleId.Value, (int)Infrastructure.Objects.Const.Altum.ObjectType.Article, languageId));
 
                 if (hashResponse.Success)
                 {
