@@ -164,12 +164,12 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
         /// </summary>
         private static char DetectSeparator(string line)
         {
-            var char1 = (line.Where(z => !char.IsLetterOrDigit(z) && z != QuoteChar)
+            var mostFrequent = (line.Where(z => !char.IsLetterOrDigit(z) && z != QuoteChar)
                 .GroupBy(z => z)
                 .OrderByDescending(z => z.Count()))
                 .FirstOrDefault();
 
-            return char1?.Key ?? ';';
+            return mostFrequent?.Key ?? ';';
         }
 
         private static CsvParserResponseEnum CheckHeaders(string[] headers)
@@ -207,7 +207,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             ParserState state = ParserState.Start;
 
             var sb = new StringBuilder(1024);
-            IList<string> lst = new List<string>();
+            IList<string> fields = new List<string>();
 
             int val;
             while ((val = reader.Read()) != -1)
@@ -222,7 +222,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                         sb.Clear();
                         // A fresh list is needed per row because the previous one was already
                         // handed to the caller.
-                        lst = new List<string>(16); // predicting a max of 16 entries per row..
+                        fields = new List<string>(16); // predicting a max of 16 entries per row..
 
                         if (c == Comment)
                         {
@@ -231,7 +231,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                         else if (c == separator)
                         {
                             // Empty string
-                            lst.Add(string.Empty);
+                            fields.Add(string.Empty);
                             // A separator at the start of a row means the first field is empty,
                             // which later gives CodeEmpty.
                             state = ParserState.Row;
@@ -246,7 +246,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                             {
                                 // A newline in Start state returns an empty list, which the caller
                                 // reports as LineEmpty.
-                                yield return lst;
+                                yield return fields;
                             }
                             else
                             {
@@ -259,7 +259,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                     case ParserState.Row:
                         if (c == separator)
                         {
-                            lst.Add(sb.ToString());
+                            fields.Add(sb.ToString());
                             sb.Clear();
                         }
                         else if (c == '"')
@@ -270,8 +270,8 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                         {
                             if (c == '\n')
                             {
-                                lst.Add(sb.ToString());
-                                yield return lst;
+                                fields.Add(sb.ToString());
+                                yield return fields;
                                 state = ParserState.Start;
                             }
                             else
@@ -319,8 +319,8 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             // quote drops that row.
             if (state == ParserState.Row)
             {
-                lst.Add(sb.ToString());
-                yield return lst;
+                fields.Add(sb.ToString());
+                yield return fields;
             }
         }
         #endregion
