@@ -179,17 +179,17 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                 return CsvParserResponseEnum.LessThan3Headers;
             }
 
-            if (headers[0] != "CODE")
+            if (headers[0] != CsvHeaders.Code)
             {
                 return CsvParserResponseEnum.CodeShouldBeFirst;
             }
 
-            if (headers[1] != "QUANTITY")
+            if (headers[1] != CsvHeaders.Quantity)
             {
                 return CsvParserResponseEnum.QuantityShouldBeSecond;
             }
 
-            if (headers[2] != "UNIT")
+            if (headers[2] != CsvHeaders.Unit)
             {
                 return CsvParserResponseEnum.UnitShouldBeThird;
             }
