@@ -41,11 +41,11 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
 
             // A missing CartCount setting converts to 0, which makes every cartId fail the check
             // below.
-            int countCart = System.Convert.ToInt32(ConfigurationManager.AppSettings["CartCount"]);
-            if (cartId > countCart)
+            int cartCount = System.Convert.ToInt32(ConfigurationManager.AppSettings["CartCount"]);
+            if (cartId > cartCount)
             {
                 throw new System.InvalidOperationException(
-                    $"Import cart from fileStream CartId greater than CartCount. CartId={cartId}, CartCount={countCart}");
+                    $"Import cart from fileStream CartId greater than CartCount. CartId={cartId}, CartCount={cartCount}");
             }
 
             // Both bounds are checked before the stream is read, so an out-of-range cart never
@@ -53,7 +53,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             if (cartId < 1)
             {
                 throw new System.InvalidOperationException(
-                    $"Import cart from fileStream CartId lower than 1. CartId={cartId}, CartCount={countCart}");
+                    $"Import cart from fileStream CartId lower than 1. CartId={cartId}, CartCount={cartCount}");
             }
 
             var parserResponse = _csvParser.Parse(fileStream);
@@ -84,13 +84,13 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                 .Where(action => action.ImportActionCurrentState == ImportActionCurrentState.ProductsFound)
                 .SelectMany(action => action.PrepareProductIdWithUnit()).ToList();
 
-            List<int> productId = importActions
+            List<int> productIds = importActions
                 .Where(x => x.ImportActionCurrentState == ImportActionCurrentState.ProductsFound)
                 .SelectMany(x => x.PrepareProductsId()).ToList();
 
 
             var repositoryResponse =
-                await _itemsRepository.GetUnitsIdAndCheckProductAvailability(productsIdWithUnit, languageId, productId, customerId, contactId);
+                await _itemsRepository.GetUnitsIdAndCheckProductAvailability(productsIdWithUnit, languageId, productIds, customerId, contactId);
 
             foreach (var importAction in importActions.Where(x =>
                 x.ImportActionCurrentState == ImportActionCurrentState.ProductsFound))
