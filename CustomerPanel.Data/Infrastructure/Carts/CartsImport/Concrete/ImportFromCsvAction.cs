@@ -120,14 +120,14 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
         /// Adds every ready product to the cart, one awaited call at a time, each with the full
         /// quantity from the line.
         /// </summary>
-        public async Task Execute(Repositories.Interfaces.ICartRepository cartRepository, Insight.Database.Results<object> headerId, int cartId, int customerId, int contactId, int languageId)
+        public async Task Execute(Repositories.Interfaces.ICartRepository cartRepository, Insight.Database.Results<object> headerResultSet, int cartId, int customerId, int contactId, int languageId)
         {
             // With several matches the same quantity is added for each ready product, so one line
             // can put more than one product into the cart.
             foreach (var product in _productsToImport.Where(x => x.ProductToImportState == Const.ProductToImportState.ReadyToImport))
             {
                 // dodajemy produkt do koszyka!
-                await product.AddToCart(cartRepository, headerId, cartId, customerId, contactId, ParsedLineOutput.Quantity, languageId);
+                await product.AddToCart(cartRepository, headerResultSet, cartId, customerId, contactId, ParsedLineOutput.Quantity, languageId);
 
             }
 
@@ -232,9 +232,9 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
 
                     // From here exactly one product exists, because the empty list already
                     // returned above.
-                    var productCheck = _productsToImport.First();
+                    var singleProduct = _productsToImport.First();
 
-                    switch (productCheck.ProductToImportState)
+                    switch (singleProduct.ProductToImportState)
                     {
                         // For a single product that failed, the result goes into the product's
                         // final state and the quantity and unit warnings are dropped.
@@ -244,21 +244,21 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
                                 new System.Collections.Generic.List<Response.Const.LineWarningEnum>(),
                                 Response.Const.LineErrorEnum.Empty,
                                 new System.Collections.Generic.List<Response.Concrete.ProductInLineFinalState>
-                                {new Response.Concrete.ProductInLineFinalState(productCheck.ProductId, Response.Const.ProductFinalEnum.UnitNotFound)});
+                                {new Response.Concrete.ProductInLineFinalState(singleProduct.ProductId, Response.Const.ProductFinalEnum.UnitNotFound)});
                         case Const.ProductToImportState.ProductUnableToImport:
                             return new Response.Concrete.LineWarningsEndErrors(ParsedLineOutput.LineNumber,
                                 ParsedLineOutput.Code, ParsedLineOutput.Unit,
                                 new System.Collections.Generic.List<Response.Const.LineWarningEnum>(),
                                 Response.Const.LineErrorEnum.Empty,
                                 new System.Collections.Generic.List<Response.Concrete.ProductInLineFinalState>
-                                {new Response.Concrete.ProductInLineFinalState(productCheck.ProductId, Response.Const.ProductFinalEnum.UnableToImportProduct)});
+                                {new Response.Concrete.ProductInLineFinalState(singleProduct.ProductId, Response.Const.ProductFinalEnum.UnableToImportProduct)});
                         case Const.ProductToImportState.ImportError:
                             return new Response.Concrete.LineWarningsEndErrors(ParsedLineOutput.LineNumber,
                                 ParsedLineOutput.Code, ParsedLineOutput.Unit,
                                 new System.Collections.Generic.List<Response.Const.LineWarningEnum>(),
                                 Response.Const.LineErrorEnum.Empty,
                                 new System.Collections.Generic.List<Response.Concrete.ProductInLineFinalState>
-                                {new Response.Concrete.ProductInLineFinalState(productCheck.ProductId, Response.Const.ProductFinalEnum.ImportError)});
+                                {new Response.Concrete.ProductInLineFinalState(singleProduct.ProductId, Response.Const.ProductFinalEnum.ImportError)});
                         case Const.ProductToImportState.ImportDone:
                             // A clean import with no warnings needs no report line.
                             if (warnings.Count == 0)

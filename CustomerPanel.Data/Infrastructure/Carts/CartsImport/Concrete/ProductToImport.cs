@@ -45,7 +45,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
 
         public ProductToImportState ProductToImportState { get; private set; }
 
-        public void ProcessProductAvailableInformation(IReadOnlyDictionary<int, bool> proudctAvailabilityDict)
+        public void ProcessProductAvailableInformation(IReadOnlyDictionary<int, bool> productAvailability)
         {
             if (ProductToImportState != ProductToImportState.ProductWithUnitFound)
             {
@@ -53,7 +53,7 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Concrete
             }
             // Throws KeyNotFoundException if the dictionary has no entry for ProductId, so the
             // caller must supply availability for every product that reached this state.
-            ProductToImportState = proudctAvailabilityDict[ProductId] ? ProductToImportState.ReadyToImport : ProductToImportState.ProductUnableToImport;
+            ProductToImportState = productAvailability[ProductId] ? ProductToImportState.ReadyToImport : ProductToImportState.ProductUnableToImport;
         }
 
         public void ProcessUnitInformation(IReadOnlyDictionary<ProductIdWithUnit, int?> unitInformation)
