@@ -8,9 +8,9 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Const
         /// Peek returns -1 at end of stream, so end of input never matches a character. This check
         /// stays valid even for a char whose code would equal -1 after widening.
         /// </summary>
-        internal static bool PeekCompare(this StreamReader tr, char c)
+        internal static bool PeekCompare(this StreamReader reader, char c)
         {
-            var peek = tr.Peek();
+            var peek = reader.Peek();
             if (peek == -1)
             {
                 return false;
@@ -22,9 +22,9 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Const
         /// <summary>
         /// True when no more characters can be read.
         /// </summary>
-        internal static bool PeekEof(this StreamReader tr)
+        internal static bool PeekEof(this StreamReader reader)
         {
-            return tr.Peek() == -1;
+            return reader.Peek() == -1;
         }
     }
 }

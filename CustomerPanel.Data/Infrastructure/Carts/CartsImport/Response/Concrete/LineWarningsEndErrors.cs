@@ -10,14 +10,14 @@ namespace CustomerPanel.Data.Infrastructure.Carts.CartsImport.Response.Concrete
     public class LineWarningsEndErrors
     {
         public LineWarningsEndErrors(int lineNumber, string code, string unit, IList<LineWarningEnum> warnings,
-            LineErrorEnum error, IList<ProductInLineFinalState> productLineError)
+            LineErrorEnum error, IList<ProductInLineFinalState> productLineFinalStates)
         {
             LineNumber = lineNumber;
             Code = code;
             Unit = unit;
             LineWarnings = warnings;
             LineError = error;
-            ProductLineFinalStates = productLineError;
+            ProductLineFinalStates = productLineFinalStates;
         }
 
         public int LineNumber { get; private set; }
