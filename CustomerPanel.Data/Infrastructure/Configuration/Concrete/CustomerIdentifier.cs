@@ -18,11 +18,11 @@ namespace CustomerPanel.Data.Infrastructure.Configuration.Concrete
 
 		public override bool Equals(object obj)
 		{
-			var tmp = obj as CustomerIdentifier;
-			if (tmp != null)
+			var other = obj as CustomerIdentifier;
+			if (other != null)
 			{
-				return CustomerId == tmp.CustomerId 
-				       && CustomerGroupId == tmp.CustomerGroupId;
+				return CustomerId == other.CustomerId 
+				       && CustomerGroupId == other.CustomerGroupId;
 			}
 			return false;
 		}
