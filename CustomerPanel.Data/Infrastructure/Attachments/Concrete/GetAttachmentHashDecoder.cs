@@ -24,12 +24,12 @@ namespace CustomerPanel.Data.Infrastructure.Attachments.Concrete
 
             int attachmentId = int.Parse(hashSplit[0]);
             int languageid = int.Parse(hashSplit[1]);
-            int userId = int.Parse(hashSplit[2]);
+            int customerId = int.Parse(hashSplit[2]);
             int objectId = int.Parse(hashSplit[3]);
             int objectTypeId = int.Parse(hashSplit[4]);
 
 
-            return new GetAttachmentHashDecodeResult(attachmentId, languageid, userId, objectId, objectTypeId);
+            return new GetAttachmentHashDecodeResult(attachmentId, languageid, customerId, objectId, objectTypeId);
         }
 
         private IGetAttachmentHashDecodeResponse DecodeAltumHash(string hash)
