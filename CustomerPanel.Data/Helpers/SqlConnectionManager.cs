@@ -47,22 +47,22 @@ namespace CustomerPanel.Data.Helpers
 
             DisableReset = (Action<SqlConnection>)dynamicMethod.CreateDelegate(typeof(Action<SqlConnection>));
 
-            const string dynamicMethodNamePv = "";
-            Type returnTypePv = typeof(bool);
+            const string dynamicMethodNameGetter = "";
+            Type returnTypeGetter = typeof(bool);
 
-            DynamicMethod dynamicMethodPv = new DynamicMethod(dynamicMethodNamePv, returnTypePv, parameterTypes, typeSqlConnection.Module, true);
-            ILGenerator ilGeneratorPv = dynamicMethodPv.GetILGenerator();
+            DynamicMethod dynamicMethodGetter = new DynamicMethod(dynamicMethodNameGetter, returnTypeGetter, parameterTypes, typeSqlConnection.Module, true);
+            ILGenerator ilGeneratorGetter = dynamicMethodGetter.GetILGenerator();
 
-            ilGeneratorPv.Emit(OpCodes.Ldarg_0);
-            ilGeneratorPv.Emit(OpCodes.Ldfld, fiInnerConnection);
-            ilGeneratorPv.Emit(OpCodes.Ldfld, fiFResetConnection);
-            ilGeneratorPv.Emit(OpCodes.Ret);
+            ilGeneratorGetter.Emit(OpCodes.Ldarg_0);
+            ilGeneratorGetter.Emit(OpCodes.Ldfld, fiInnerConnection);
+            ilGeneratorGetter.Emit(OpCodes.Ldfld, fiFResetConnection);
+            ilGeneratorGetter.Emit(OpCodes.Ret);
 
-            GetInnerPv = (Func<SqlConnection, bool>)dynamicMethodPv.CreateDelegate(typeof(Func<SqlConnection, bool>));
+            GetResetConnection = (Func<SqlConnection, bool>)dynamicMethodGetter.CreateDelegate(typeof(Func<SqlConnection, bool>));
         }
 
         private static readonly Action<SqlConnection> DisableReset;
-        private static readonly Func<SqlConnection, bool> GetInnerPv;
+        private static readonly Func<SqlConnection, bool> GetResetConnection;
 
         public ISqlRepository Connection
         {
@@ -77,7 +77,7 @@ namespace CustomerPanel.Data.Helpers
                     //kod biblioteki SqlClient odpowiedzialny za ustawienie odpowiedniej wartości ARITHABORT dla otwieranych połączeń korzysta z
                     //pewnego mechanizmu cache'ującego, który uniemożliwił mi bezpośrednie umieszczenie
                     //nowego połączenia w puli połączeń po ręcznym zmienieniu ARITHABORT na ON
-                    if (GetInnerPv(conn))
+                    if (GetResetConnection(conn))
                     {
                         DisableReset(conn);
                         conn.QuerySql<Task>("SET ARITHABORT ON;");
