@@ -16,14 +16,14 @@ namespace CustomerPanel.Security
 
         public static Tuple<string, string, string> GetCustomerAndUserNames(string userFullName)
         {
-            var customerUserName = userFullName.Split('|');
-            if (customerUserName.Length == 2)
+            var nameParts = userFullName.Split('|');
+            if (nameParts.Length == 2)
             {
-                return new Tuple<string, string, string>(customerUserName[0], customerUserName[1], null);
+                return new Tuple<string, string, string>(nameParts[0], nameParts[1], null);
             }
-            if (customerUserName.Length == 3)
+            if (nameParts.Length == 3)
             {
-                return new Tuple<string, string, string>(customerUserName[0], customerUserName[1], customerUserName[2]);
+                return new Tuple<string, string, string>(nameParts[0], nameParts[1], nameParts[2]);
             }
 
             return null;
