@@ -65,13 +65,13 @@ namespace CustomerPanel.Controllers
                 data.Quantity = data.Quantity * Convert.ToInt32(discount.Set1[0]["Numerator"]) / Convert.ToInt32(discount.Set1[0]["Denominator"]);
             }
 
-            dynamic items;
+            dynamic itemId;
             // Only this branch passes the purchase price, precision and price calculation flags
             // from the discount row. A quote line never takes this path, even when discount
             // calculation is on.
             if (calculateDiscount && !data.FromQuote.HasValue)
             {
-                items = await _repository.AddCartItems(CustomerPanel.Infrastructure.Language.Current,
+                itemId = await _repository.AddCartItems(CustomerPanel.Infrastructure.Language.Current,
                     Convert.ToInt32(header.Set1[0]["HeaderId"]),
                     identity.CustomerId,
                     data.ArticleId,
@@ -102,7 +102,7 @@ namespace CustomerPanel.Controllers
                 // This overload also takes data.ItemId, so the stored line can be tied to an
                 // existing item. The pricing fields are passed as zeros or nulls instead of
                 // discount values.
-                items = await _repository.AddCartItems(CustomerPanel.Infrastructure.Language.Current,
+                itemId = await _repository.AddCartItems(CustomerPanel.Infrastructure.Language.Current,
                     Convert.ToInt32(header.Set1[0]["HeaderId"]),
                     data.ItemId,
                     identity.CustomerId,
@@ -121,7 +121,7 @@ namespace CustomerPanel.Controllers
                     string.Empty);
             }
             // The response body is the result of AddCartItems, passed through unchanged.
-            return Ok(items);
+            return Ok(itemId);
         }
 
     }
