@@ -105,18 +105,18 @@ namespace CustomerPanel.Infrastructure
                 }
 
                 var resizedImage = new Drawing.Bitmap(resizedImageWidth, resizedImageHeight);
-                var stream = Drawing.Graphics.FromImage(resizedImage);
-                stream.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                var graphics = Drawing.Graphics.FromImage(resizedImage);
+                graphics.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 // The white fill gives transparent areas a white background instead of black or
                 // transparent pixels.
-                stream.FillRectangle(
+                graphics.FillRectangle(
                                      Drawing.Brushes.White,
                                      0,
                                      0,
                                      resizedImageWidth,
                                      resizedImageHeight);
-                stream.DrawImage(loadedImage, 0, 0, resizedImageWidth, resizedImageHeight);
-                stream.Dispose();
+                graphics.DrawImage(loadedImage, 0, 0, resizedImageWidth, resizedImageHeight);
+                graphics.Dispose();
                 // The source bitmap is disposed only after drawing, since DrawImage reads from it.
                 loadedImage.Dispose();
                 return resizedImage;
@@ -125,11 +125,11 @@ namespace CustomerPanel.Infrastructure
             {
                 Drawing.Image loadedImage = Drawing.Image.FromFile(HttpContext.Current.Server.MapPath("~/Content/Images/nophoto.jpg"));
                 var image = new Drawing.Bitmap(width, height);
-                var stream = Drawing.Graphics.FromImage(image);
-                stream.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                stream.FillRectangle(Drawing.Brushes.White, 0, 0, width, height);
-                stream.DrawImage(loadedImage, 0, 0, width, height);
-                stream.Dispose();
+                var graphics = Drawing.Graphics.FromImage(image);
+                graphics.InterpolationMode = Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                graphics.FillRectangle(Drawing.Brushes.White, 0, 0, width, height);
+                graphics.DrawImage(loadedImage, 0, 0, width, height);
+                graphics.Dispose();
                 loadedImage.Dispose();
                 return image;
             }
