@@ -35,7 +35,7 @@ namespace CustomerPanel.Infrastructure
             _errorsRepository.LogError(
                                        controllerName,
                                        userCode,
-                                       exception.GetaAllMessages(),
+                                       exception.GetInnermostMessage(),
                                        exception.StackTrace,
                                        request.RequestUri.ToString(),
                                        DateTime.Now,

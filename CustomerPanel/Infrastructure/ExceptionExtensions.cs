@@ -30,9 +30,9 @@ namespace CustomerPanel.Infrastructure
         }
 
         /// <summary>
-        /// Despite the name, returns only the message of the innermost exception.
+        /// Returns only the message of the innermost exception.
         /// </summary>
-        public static string GetaAllMessages(this Exception exception)
+        public static string GetInnermostMessage(this Exception exception)
         {
             return exception.FromHierarchy(ex => ex.InnerException).Select(ex => ex.Message).LastOrDefault(); 
         }

@@ -28,7 +28,7 @@ namespace CustomerPanel.Infrastructure
             // Without an identity, empty user and controller codes are used so the indexing below
             // does not fail.
             var nameSplit = cpIdentity == null ? new[] { string.Empty, string.Empty } : cpIdentity.Name.Split('|');
-            var exception = filterContext.Exception.GetaAllMessages();
+            var exceptionMessage = filterContext.Exception.GetInnermostMessage();
             var request = filterContext.HttpContext.Request;
             var controllerName = nameSplit[1];
             var userCode = nameSplit[0];
@@ -42,7 +42,7 @@ namespace CustomerPanel.Infrastructure
                     _errorsRepository.LogError(
                                                controllerName,
                                                userCode,
-                                               exception,
+                                               exceptionMessage,
                                                filterContext.Exception.StackTrace,
                                                request.Url.AbsolutePath,
                                                DateTime.Now,
