@@ -39,12 +39,12 @@ namespace CustomerPanel.Infrastructure
         /// </summary>
         public static string GetResource(byte resourcesType, string key)
         {
-            var rDict = GetResources(resourcesType);
-            if (rDict == null)
+            var resources = GetResources(resourcesType);
+            if (resources == null)
             {
                 return string.Empty;
             }
-            return rDict.Get(key);
+            return resources.Get(key);
         }
     }
 }

@@ -16,19 +16,19 @@ namespace CustomerPanel.Infrastructure
         private const string KEY_NAME = "__RequestVerificationToken";
         public override void OnActionExecuting(HttpActionContext actionContext)
         {
-            var xHeaders = actionContext.Request.Headers;
+            var headers = actionContext.Request.Headers;
 
-            if (!xHeaders.TryGetValues(KEY_NAME, out var headerValue))
+            if (!headers.TryGetValues(KEY_NAME, out var headerValues))
             {
                 actionContext.Response = new HttpResponseMessage(HttpStatusCode.BadRequest);
             }
             else
             {
                 // Only the first header value is checked; any extra values are ignored.
-                var headerToken = headerValue.First();
+                var headerToken = headerValues.First();
                 // Takes the first cookie header that has the token; FirstOrDefault yields null
                 // when no cookie header is present.
-                var cookieState = xHeaders
+                var cookieState = headers
                         .GetCookies()
                         .Select(c => c[KEY_NAME])
                         .FirstOrDefault();
