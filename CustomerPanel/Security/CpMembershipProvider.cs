@@ -107,12 +107,12 @@ namespace CustomerPanel.Security
             {
                 dynamic account = results.Set1[0];
 
-                var usernames = username.Split('|');
+                var usernameParts = username.Split('|');
                 var customerGroupId = -1;
 
-                if (usernames.Length > 2)
+                if (usernameParts.Length > 2)
                 {
-                    customerGroupId = Convert.ToInt32(usernames[2]);
+                    customerGroupId = Convert.ToInt32(usernameParts[2]);
                 }
 
                 membershipUser = new CpMembershipUser(account["CustomerId"], 

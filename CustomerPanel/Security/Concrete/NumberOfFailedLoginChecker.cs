@@ -22,7 +22,7 @@ namespace CustomerPanel.Security.Concrete
         {
             //--counterExists
             var numberOfFailedLogins = await _accountRepository.GetCounterOfFailedLogins(customerId, contactId, companyGroupId);
-            if (_numberOfFailedLoginsNotExists(numberOfFailedLogins))
+            if (NumberOfFailedLoginsNotExists(numberOfFailedLogins))
             {
                 return new CheckPasswordExistsAndCounterIsOverflowResponse();
             }
@@ -32,7 +32,7 @@ namespace CustomerPanel.Security.Concrete
             return new CheckPasswordExistsAndCounterIsOverflowResponse(passwordErrorCounterIsOverflow);
         }
 
-        private static bool _numberOfFailedLoginsNotExists(int? numberOfFailedLogins)
+        private static bool NumberOfFailedLoginsNotExists(int? numberOfFailedLogins)
         {
             return !numberOfFailedLogins.HasValue;
         }
