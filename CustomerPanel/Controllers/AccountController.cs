@@ -166,14 +166,14 @@ namespace CustomerPanel.Controllers
                 if (AppSettings.GetApplicationType == ApplicationType.Altum)
                 {
                     Task task = null;
-                    var t = Thread.CurrentThread.CurrentCulture;
+                    var culture = Thread.CurrentThread.CurrentCulture;
                     if (!AltumApi.IsInitialized)
                     {
                         // The task is set here, not in the lambda, so the wait below never misses it.
                         task = Task.Run(() =>
                         {
                             var repository = DependencyResolver.Current.GetService<IAccountRepository>();
-                            return repository.InitializeAltumApi(t, model.CustomerName, model.UserName,
+                            return repository.InitializeAltumApi(culture, model.CustomerName, model.UserName,
                                 Convert.ToInt32(model.CompanyGroupId));
                         });
                     }

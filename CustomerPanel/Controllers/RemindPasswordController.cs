@@ -35,10 +35,10 @@ namespace CustomerPanel.Controllers
                 ? _groupId
                 : Convert.ToInt32(requestContext.HttpContext.Request.QueryString["groupId"]);
 
-            var returnUrl = Task.Run(() => _repository.GetDefaultLanguage(customerGroupId)).Result;
+            var defaultLanguage = Task.Run(() => _repository.GetDefaultLanguage(customerGroupId)).Result;
 
             if (requestContext.HttpContext.Request.Cookies["_culture"] != null)
-                requestContext.HttpContext.Request.Cookies["_culture"].Value = returnUrl;
+                requestContext.HttpContext.Request.Cookies["_culture"].Value = defaultLanguage;
         }
 
         [AllowAnonymous]
