@@ -53,7 +53,7 @@ namespace CustomerPanel.Controllers
         {
             var identity = IdentityService.GetIdentity();
 
-            var filterType = new Filter
+            var filter = new Filter
             {
                 FilterName = data.SearchText,
                 Warehouse = data.Warehouse,
@@ -69,8 +69,8 @@ namespace CustomerPanel.Controllers
 
             using (XmlWriter writer = filterXml.CreateWriter())
             {
-                DataContractSerializer serializer = new DataContractSerializer(filterType.GetType());
-                serializer.WriteObject(writer, filterType);
+                DataContractSerializer serializer = new DataContractSerializer(filter.GetType());
+                serializer.WriteObject(writer, filter);
             }
             var filterId = data.FilterId > 0 ? (int?) data.FilterId : null;
             var response = await _repository.AddFilterProfile(filterId, identity.CustomerId, identity.ContactId, (byte)1, data.ProfileName, filterXml);
