@@ -127,15 +127,15 @@ namespace CustomerPanel
             _documentId = 0;
 
 
-            string _pageIdStr = Request.Params["pageId"];
-            string _documentIdStr = Request.Params["documentId"];
+            string pageIdString = Request.Params["pageId"];
+            string documentIdString = Request.Params["documentId"];
 
-            if (string.IsNullOrEmpty(_pageIdStr) || string.IsNullOrEmpty(_documentIdStr))
+            if (string.IsNullOrEmpty(pageIdString) || string.IsNullOrEmpty(documentIdString))
             {
                 return false;
             }
 
-            return byte.TryParse(_pageIdStr, out _pageId) && int.TryParse(_documentIdStr, out _documentId);
+            return byte.TryParse(pageIdString, out _pageId) && int.TryParse(documentIdString, out _documentId);
 
         }
 
