@@ -284,7 +284,7 @@ namespace CustomerPanel.Controllers
 
         private string GetResource(string key)
         {
-            var allResources = ResourcesManager.GetResources(1);
+            var allResources = ResourcesManager.GetResources(AppAreas.Login);
             return allResources == null ? string.Empty : allResources.Get(key);
         }
 

@@ -61,7 +61,7 @@ namespace CustomerPanel.Controllers
 
         private string GetResource(string key)
         {
-            var resource = ResourcesManager.GetResources(1);
+            var resource = ResourcesManager.GetResources(AppAreas.Login);
             return resource == null ? String.Empty : resource.Get(key);
         }
 

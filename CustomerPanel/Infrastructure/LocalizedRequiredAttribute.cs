@@ -12,8 +12,8 @@ namespace CustomerPanel.Infrastructure
 
         public override string FormatErrorMessage(string name)
         {
-            var errorMessageFormat = ResourcesManager.GetResource(1, "FieldRequired");
-            var resource = ResourcesManager.GetResource(1, ResourceKey);
+            var errorMessageFormat = ResourcesManager.GetResource(AppAreas.Login, "FieldRequired");
+            var resource = ResourcesManager.GetResource(AppAreas.Login, ResourceKey);
             // If either resource is missing, the standard English message is used so validation
             // still reports something.
             if (errorMessageFormat == null || resource == null)
