@@ -3,6 +3,7 @@ using CustomerPanel.Data.Infrastructure.Authentication.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
+using CustomerPanel.Data.Infrastructure.Logging.Const;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
 using CustomerPanel.Infrastructure;
@@ -240,7 +241,7 @@ namespace CustomerPanel.Controllers
             _configurationRemover.RemoveCustomerConfigurationInHolder(customerIdentifier);
 
             FormsAuthentication.SignOut();
-            _repository.LogUser(Request.UserHostAddress, 1);
+            _repository.LogUser(Request.UserHostAddress, (short) LogType.Logout);
             return new HttpStatusCodeResult(HttpStatusCode.OK);
         }
 
@@ -258,7 +259,7 @@ namespace CustomerPanel.Controllers
         [HttpGet]
         public async Task LogUser()
         {
-            await _repository.LogUser(Request.UserHostAddress, 0);
+            await _repository.LogUser(Request.UserHostAddress, (short) LogType.Login);
         }
 
         [AllowAnonymous, HttpGet]
