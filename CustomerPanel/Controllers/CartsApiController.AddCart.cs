@@ -54,7 +54,7 @@ namespace CustomerPanel.Controllers
                 // Page 5 copies the prices, discounts, promotions and KGO value stored on the
                 // source rows. Other pages pass only quantity and price number and let the cart
                 // price them.
-                if (data.PageId == 5)
+                if (data.PageId == (byte)Data.Helpers.Page.QuoteList)
                 {
                     var id = (int)row["Id"];
                     var quantity = (decimal)row["Quantity"];
@@ -126,7 +126,7 @@ namespace CustomerPanel.Controllers
             }
 
             // Once every article of a quote (page 5) is copied, its state changes when StateId is 2.
-            if (data.PageId == 5 && data.StateId == 2)
+            if (data.PageId == (byte)Data.Helpers.Page.QuoteList && data.StateId == 2)
             {
                 //wszystko się udało, więc zmieniam status ofercie
                 await _repository.UpdateQuoteState(identity.CustomerId, data.DocumentId, data.SourceNumber,

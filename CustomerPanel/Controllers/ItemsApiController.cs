@@ -73,7 +73,7 @@ namespace CustomerPanel.Controllers
                 serializer.WriteObject(writer, filter);
             }
             var filterId = data.FilterId > 0 ? (int?) data.FilterId : null;
-            var response = await _repository.AddFilterProfile(filterId, identity.CustomerId, identity.ContactId, (byte)1, data.ProfileName, filterXml);
+            var response = await _repository.AddFilterProfile(filterId, identity.CustomerId, identity.ContactId, (byte)Data.Helpers.Page.ItemList, data.ProfileName, filterXml);
             return Ok(response);
         }
 
@@ -94,7 +94,7 @@ namespace CustomerPanel.Controllers
         private async Task<FilterWithId> GetFilterProfileInternal(int? id, int? isDefaultGlobal)
         {
             var identity = IdentityService.GetIdentity();
-            var response = await _repository.GetFilterProfile(Language.Current, identity.CustomerId, identity.ContactId, (byte)1, id, isDefaultGlobal);
+            var response = await _repository.GetFilterProfile(Language.Current, identity.CustomerId, identity.ContactId, (byte)Data.Helpers.Page.ItemList, id, isDefaultGlobal);
             if (response.Set1 != null && response.Set1.Count > 0 && ((dynamic)response.Set1[0]).Id != null)
             {
                 dynamic filterProfile = (dynamic)response.Set1[0];
@@ -113,7 +113,7 @@ namespace CustomerPanel.Controllers
         public async Task<IHttpActionResult> GetFilterProfiles()
         {
             var identity = IdentityService.GetIdentity();
-            var response = await _repository.GetFilterProfiles(identity.CustomerId, identity.ContactId, (byte)1);
+            var response = await _repository.GetFilterProfiles(identity.CustomerId, identity.ContactId, (byte)Data.Helpers.Page.ItemList);
             return Ok(response);
         }
 
