@@ -72,13 +72,13 @@ namespace CustomerPanel.Controllers
             if (!(await _repository.GetCartsSummary(identity.CustomerId, identity.ContactId)).Any(c => Convert.ToInt32(((IDictionary<string, object>)c)["HeaderId"]) == data.HeaderId))
                 return StatusCode(HttpStatusCode.Forbidden);
 
-            if (data.Type == 7 && data.ApplicationId == 0 && !string.IsNullOrEmpty(data.Value))
+            if (data.Type == 7 && data.ApplicationId == (int)ApplicationType.XL && !string.IsNullOrEmpty(data.Value))
             {
                 DateTime startDate = new DateTime(1800, 12, 28);
                 TimeSpan oDifference = Convert.ToDateTime(data.Value) - startDate;
                 data.Value = oDifference.Days.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
-            else if (data.Type == 7 && data.ApplicationId == 1 && !string.IsNullOrEmpty(data.Value))
+            else if (data.Type == 7 && data.ApplicationId == (int)ApplicationType.Altum && !string.IsNullOrEmpty(data.Value))
             {
                 DateTime date = Convert.ToDateTime(data.Value);
                 data.Value = date.ToShortDateString();
