@@ -40,13 +40,13 @@ namespace CustomerPanel.Controllers
             // anyone signs in.
             var model = await ResourcesManager.GetResourcesAsync(new byte[]
             {
-                (byte) RequestModels.Language.PageOrganisations,
+                RequestModels.Language.PageOrganisations,
 
-                (byte) RequestModels.Language.PageContacts,
+                RequestModels.Language.PageContacts,
 
-                (byte) RequestModels.Language.PageLogin,
+                RequestModels.Language.PageLogin,
 
-                (byte) RequestModels.Language.PageSettings
+                RequestModels.Language.PageSettings
             });
             return Ok(model);
         }
