@@ -248,12 +248,11 @@ namespace CustomerPanel.Controllers
         private static CustomerIdentifier PrepareCustomerIdentifier()
         {
             var identity = IdentityService.GetIdentity();
-            var customerIdentifier = new CustomerIdentifier(
+            return new CustomerIdentifier(
                 identity.CustomerId,
                 AppSettings.GetApplicationType == ApplicationType.XL
                     ? null as int?
                     : identity.CustomerGroupId);
-            return customerIdentifier;
         }
 
         [HttpGet]
@@ -272,15 +271,13 @@ namespace CustomerPanel.Controllers
         {
             var task = Task.Run(() => _repository.FindCompanies(customerName));
             
-            var result = task.Result.Select(c => new
+            return task.Result.Select(c => new
             {
                 Id = c.COMPANYUNITID,
                 Name = c.NAME,
                 SubCompanyUnitId = c.SUBCOMPANYUNITID,
                 GroupId = c.GROUPID
             });
-
-            return result;
         }
 
         private string GetResource(string key)
@@ -317,12 +314,11 @@ namespace CustomerPanel.Controllers
                                           "value=\"",
                                           StringComparison.Ordinal) +
                                       7);
-            var csrfAntiForgeryToken = tokenValueSubstring.Substring(
+            return tokenValueSubstring.Substring(
                 0,
                 tokenValueSubstring.IndexOf(
                     "\"",
                     StringComparison.Ordinal));
-            return csrfAntiForgeryToken;
         }
 
         [AllowAnonymous]
