@@ -43,9 +43,7 @@ namespace CustomerPanel.Infrastructure
         /// </summary>
         public static List<Feature> CreateFeatureList(int featureClassId, string feature)
         {
-            var result = new List<Feature>();
-            result = new List<Feature> { new Feature { PTE_ClassId = featureClassId, PTE_Value = feature } };
-            return result;
+            return new List<Feature> { new Feature { PTE_ClassId = featureClassId, PTE_Value = feature } };
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace CustomerPanel.Infrastructure
         /// </summary>
         public static List<string> GetAllCultures()
         {
-            List<string> languages = new List<string>
+            return new List<string>
             {
                 "pl-PL",
                 "en-GB",
@@ -48,7 +48,6 @@ namespace CustomerPanel.Infrastructure
                 "sq-AL",
                 "ka-GE"
             };
-            return languages;
         }
 
         /// <summary>
