@@ -43,10 +43,10 @@ namespace CustomerPanel.Controllers
 
             for (int i = 0; i < data.Count; i++)
             {
-                dynamic discount = await _repository.CheckDiscount(identity.CustomerId, identity.ContactId, data[i].Id, data[i].ArticleId, data[i].CalculateDiscount, data[i].UnitDefault);
+                dynamic discountCheck = await _repository.CheckDiscount(identity.CustomerId, identity.ContactId, data[i].Id, data[i].ArticleId, data[i].CalculateDiscount, data[i].UnitDefault);
                 // Every later lookup reads the first row of Set1, so CheckDiscount must return at
                 // least one row for each article.
-                var calculateDiscount = Convert.ToBoolean(discount.Set1[0]["CalculateDiscount"]);
+                var calculateDiscount = Convert.ToBoolean(discountCheck.Set1[0]["CalculateDiscount"]);
 
                 dynamic header;
 
@@ -55,12 +55,12 @@ namespace CustomerPanel.Controllers
                 if (calculateDiscount)
                 {
                     header = await _repository.AddCartHeader(identity.CustomerId, identity.ContactId, data[i].Id, data[i].WarehouseId,
-                        Convert.ToInt32(discount.Set1[0]["DeliveryMethodId"]),
-                        Convert.ToInt16(discount.Set1[0]["PaymentFormId"]),
-                        Convert.ToInt32(discount.Set1[0]["PaymentDate"]),
-                        Convert.ToInt32(discount.Set1[0]["VatExport"]),
-                        discount.Set1[0]["CompanyUnitPath"].ToString(),
-                        Convert.ToByte(discount.Set1[0]["VatDirection"]));
+                        Convert.ToInt32(discountCheck.Set1[0]["DeliveryMethodId"]),
+                        Convert.ToInt16(discountCheck.Set1[0]["PaymentFormId"]),
+                        Convert.ToInt32(discountCheck.Set1[0]["PaymentDate"]),
+                        Convert.ToInt32(discountCheck.Set1[0]["VatExport"]),
+                        discountCheck.Set1[0]["CompanyUnitPath"].ToString(),
+                        Convert.ToByte(discountCheck.Set1[0]["VatDirection"]));
                 }
                 else
                 {
@@ -79,7 +79,7 @@ namespace CustomerPanel.Controllers
                         // e.g. 5 * 3 / 2 gives 7, not 7.5. A zero Denominator throws here and only
                         // this article fails. Quote lines skip the conversion because their
                         // quantity is used as given.
-                        data[i].Quantity = data[i].Quantity * Convert.ToInt32(discount.Set1[0]["Numerator"]) / Convert.ToInt32(discount.Set1[0]["Denominator"]);
+                        data[i].Quantity = data[i].Quantity * Convert.ToInt32(discountCheck.Set1[0]["Numerator"]) / Convert.ToInt32(discountCheck.Set1[0]["Denominator"]);
                     }
 
                     dynamic response;
@@ -94,25 +94,25 @@ namespace CustomerPanel.Controllers
                             identity.CustomerId,
                             data[i].ArticleId,
                             data[i].Quantity,
-                            Convert.ToInt16(discount.Set1[0]["BasePriceNo"]),
+                            Convert.ToInt16(discountCheck.Set1[0]["BasePriceNo"]),
                             header.Set1[0]["VatDirection"].ToString(),
                             Convert.ToByte(header.Set1[0]["VatExport"]),
-                            discount.Set1[0]["Currency"].ToString(),
+                            discountCheck.Set1[0]["Currency"].ToString(),
                             Helper.CreateFeatureList(data[i].Features),
                             data[i].FromQuote,
                             data[i].UnitDefault,
-                            Convert.ToInt32(discount.Set1[0]["DeliveryMethodId"]),
-                            Convert.ToInt16(discount.Set1[0]["PaymentFormId"]),
-                            Convert.ToInt32(discount.Set1[0]["PaymentDate"]),
-                            Convert.ToDouble(discount.Set1[0]["PurchasePrice"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)),
-                            discount.Set1[0]["CompanyUnitPath"].ToString(),
-                            Convert.ToInt32(discount.Set1[0]["WithoutKgo"]),
-                            Convert.ToInt32(discount.Set1[0]["WarehouseId"]),
-                            Convert.ToInt32(discount.Set1[0]["ReverseCharge"]),
-                            Convert.ToByte(discount.Set1[0]["VatDirection"]),
-                            Convert.ToInt32(discount.Set1[0]["Precision"]),
-                            Convert.ToInt32(discount.Set1[0]["QuantityPriceValue"]),
-                            Convert.ToInt32(discount.Set1[0]["PriceCalculatedDiscount"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["DeliveryMethodId"]),
+                            Convert.ToInt16(discountCheck.Set1[0]["PaymentFormId"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["PaymentDate"]),
+                            Convert.ToDouble(discountCheck.Set1[0]["PurchasePrice"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)),
+                            discountCheck.Set1[0]["CompanyUnitPath"].ToString(),
+                            Convert.ToInt32(discountCheck.Set1[0]["WithoutKgo"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["WarehouseId"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["ReverseCharge"]),
+                            Convert.ToByte(discountCheck.Set1[0]["VatDirection"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["Precision"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["QuantityPriceValue"]),
+                            Convert.ToInt32(discountCheck.Set1[0]["PriceCalculatedDiscount"]),
                             0,
                             0,
                             0);
@@ -125,11 +125,11 @@ namespace CustomerPanel.Controllers
                             identity.CustomerId,
                             data[i].ArticleId,
                             data[i].Quantity,
-                            Convert.ToInt16(discount.Set1[0]["BasePriceNo"]),
+                            Convert.ToInt16(discountCheck.Set1[0]["BasePriceNo"]),
                             null,
                             header.Set1[0]["VatDirection"].ToString(),
                             Convert.ToByte(header.Set1[0]["VatExport"]),
-                            discount.Set1[0]["Currency"].ToString(),
+                            discountCheck.Set1[0]["Currency"].ToString(),
                             0,
                             0,
                             0,
