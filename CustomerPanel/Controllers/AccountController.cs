@@ -3,6 +3,7 @@ using CustomerPanel.Data.Infrastructure.Authentication.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Abstract;
 using CustomerPanel.Data.Infrastructure.Configuration.Concrete;
 using CustomerPanel.Data.Infrastructure.Languages.Const;
+using CustomerPanel.Data.Infrastructure.Logging.Const;
 using CustomerPanel.Data.Repositories.Interfaces;
 using CustomerPanel.Data.Security;
 using CustomerPanel.Infrastructure;
@@ -166,14 +167,14 @@ namespace CustomerPanel.Controllers
                 if (AppSettings.GetApplicationType == ApplicationType.Altum)
                 {
                     Task task = null;
-                    var t = Thread.CurrentThread.CurrentCulture;
+                    var culture = Thread.CurrentThread.CurrentCulture;
                     if (!AltumApi.IsInitialized)
                     {
                         // The task is set here, not in the lambda, so the wait below never misses it.
                         task = Task.Run(() =>
                         {
                             var repository = DependencyResolver.Current.GetService<IAccountRepository>();
-                            return repository.InitializeAltumApi(t, model.CustomerName, model.UserName,
+                            return repository.InitializeAltumApi(culture, model.CustomerName, model.UserName,
                                 Convert.ToInt32(model.CompanyGroupId));
                         });
                     }
@@ -240,25 +241,24 @@ namespace CustomerPanel.Controllers
             _configurationRemover.RemoveCustomerConfigurationInHolder(customerIdentifier);
 
             FormsAuthentication.SignOut();
-            _repository.LogUser(Request.UserHostAddress, 1);
+            _repository.LogUser(Request.UserHostAddress, (short) LogType.Logout);
             return new HttpStatusCodeResult(HttpStatusCode.OK);
         }
 
         private static CustomerIdentifier PrepareCustomerIdentifier()
         {
             var identity = IdentityService.GetIdentity();
-            var customerIdentifier = new CustomerIdentifier(
+            return new CustomerIdentifier(
                 identity.CustomerId,
                 AppSettings.GetApplicationType == ApplicationType.XL
                     ? null as int?
                     : identity.CustomerGroupId);
-            return customerIdentifier;
         }
 
         [HttpGet]
         public async Task LogUser()
         {
-            await _repository.LogUser(Request.UserHostAddress, 0);
+            await _repository.LogUser(Request.UserHostAddress, (short) LogType.Login);
         }
 
         [AllowAnonymous, HttpGet]
@@ -271,20 +271,18 @@ namespace CustomerPanel.Controllers
         {
             var task = Task.Run(() => _repository.FindCompanies(customerName));
             
-            var result = task.Result.Select(c => new
+            return task.Result.Select(c => new
             {
                 Id = c.COMPANYUNITID,
                 Name = c.NAME,
                 SubCompanyUnitId = c.SUBCOMPANYUNITID,
                 GroupId = c.GROUPID
             });
-
-            return result;
         }
 
         private string GetResource(string key)
         {
-            var allResources = ResourcesManager.GetResources(1);
+            var allResources = ResourcesManager.GetResources(AppAreas.Login);
             return allResources == null ? string.Empty : allResources.Get(key);
         }
 
@@ -316,12 +314,11 @@ namespace CustomerPanel.Controllers
                                           "value=\"",
                                           StringComparison.Ordinal) +
                                       7);
-            var csrfAntiForgeryToken = tokenValueSubstring.Substring(
+            return tokenValueSubstring.Substring(
                 0,
                 tokenValueSubstring.IndexOf(
                     "\"",
                     StringComparison.Ordinal));
-            return csrfAntiForgeryToken;
         }
 
         [AllowAnonymous]

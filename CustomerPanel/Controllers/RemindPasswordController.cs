@@ -35,10 +35,10 @@ namespace CustomerPanel.Controllers
                 ? _groupId
                 : Convert.ToInt32(requestContext.HttpContext.Request.QueryString["groupId"]);
 
-            var returnUrl = Task.Run(() => _repository.GetDefaultLanguage(customerGroupId)).Result;
+            var defaultLanguage = Task.Run(() => _repository.GetDefaultLanguage(customerGroupId)).Result;
 
             if (requestContext.HttpContext.Request.Cookies["_culture"] != null)
-                requestContext.HttpContext.Request.Cookies["_culture"].Value = returnUrl;
+                requestContext.HttpContext.Request.Cookies["_culture"].Value = defaultLanguage;
         }
 
         [AllowAnonymous]
@@ -61,7 +61,7 @@ namespace CustomerPanel.Controllers
 
         private string GetResource(string key)
         {
-            var resource = ResourcesManager.GetResources(1);
+            var resource = ResourcesManager.GetResources(AppAreas.Login);
             return resource == null ? String.Empty : resource.Get(key);
         }
 
