@@ -30,8 +30,8 @@ namespace CustomerPanel.Data.Repositories.Altum
             {
                 // The stored colour is an ARGB integer; it is replaced in place by its HTML form,
                 // so the key keeps its name but now holds a string.
-                result.Set4[0]["StateAvailableColor"] = ColorTranslator.ToHtml(Color.FromArgb(Convert.ToInt32(result.Set4[0]["StateAvailableColor"])));
-                result.Set4[0]["StateNoneColor"] = ColorTranslator.ToHtml(Color.FromArgb(Convert.ToInt32(result.Set4[0]["StateNoneColor"])));
+                result.Set4[0]["StateAvailableColor"] = ColorTranslator.ToHtml((Color)Color.FromArgb(Convert.ToInt32(result.Set4[0]["StateAvailableColor"])));
+                result.Set4[0]["StateNoneColor"] = ColorTranslator.ToHtml((Color)Color.FromArgb(Convert.ToInt32(result.Set4[0]["StateNoneColor"])));
             }
             else
             {
@@ -65,7 +65,7 @@ namespace CustomerPanel.Data.Repositories.Altum
 
                 // Only precisions 1 to 4 are handled; any other value leaves Price exactly as the
                 // database returned it, unformatted.
-                switch (Convert.ToInt16(item["Precision"]))
+                switch ((short)Convert.ToInt16(item["Precision"]))
                 {
                     case 1:
                         // The invariant "." is swapped for the current culture's separator before
@@ -100,7 +100,7 @@ namespace CustomerPanel.Data.Repositories.Altum
                     // amounts can lose digits.
                     var stockLevel = Convert.ToDouble(item["StockLevel"].ToString().Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
 
-                    switch (Convert.ToInt16(item["UnitPrecision"]))
+                    switch ((short)Convert.ToInt16(item["UnitPrecision"]))
                     {
                         // Precision 0 rounds down: 7.9 becomes "7". Values outside 0 to 4 keep the
                         // raw stock value.
