@@ -46,7 +46,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             var languageErpId = ActiveLanguagesHolder.GetErpLanguageIdByLanguageId((ApplicationLanguage)Enum.ToObject(typeof(ApplicationLanguage), languageId));
             var defaultLanguageErpId = ActiveLanguagesHolder.GetErpIdFromDefaultLanguageId();
 
-            // The last argument, 10 * 60, is the cache lifetime in seconds (600, ten minutes);
+            // The last argument, 10 * 60, is the command timeout in seconds (600, ten minutes);
             // both language ids are passed so the default language can serve when the requested
             // one has no data.
             return await Manager.Connection.GetBinaryData(binaryDataId, onlyLastMod, fromBinary, languageErpId,

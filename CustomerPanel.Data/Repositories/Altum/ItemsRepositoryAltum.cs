@@ -35,7 +35,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             {
                 int total;
                 ids = FilterHelper.SearchLucene( filter, default( Category ), out total, out var isFiltered );
-                // A search that names codes but matches nothing ends here with an empty list
+                // A searched phrase that matches nothing ends here with an empty list
                 // instead of falling through to the unfiltered query, which would return every
                 // article.
                 if ( isFiltered && ids.Count == 0 )

@@ -22,7 +22,7 @@ namespace CustomerPanel.Data.Repositories.Altum {
             if (!String.IsNullOrWhiteSpace (document)) {
                 int searchHits;
                 // When a search text is given, matching order ids come from the full-text index;
-                // the out flag is passed on to the query as its stop argument.
+                // the out flag is passed on to the query as its isFiltered argument.
                 orderIds = FilterHelper.SearchLucene (document, Category.Orders, out searchHits, out isFiltered);
             }
             var result = await Manager.Connection.GetOrderList (orderIds,

@@ -36,9 +36,8 @@ namespace CustomerPanel.Data.Repositories.Altum
             {
                 int total; bool isFiltered;
                 ids = FilterHelper.SearchLucene(searchText, Category.Discounts, out total, out isFiltered);
-                // A running search service that finds nothing means there are no matches, so the
-                // database is skipped. If the service is not running, ids stays empty and the
-                // query runs without a text filter.
+                // A searched phrase that finds nothing means there are no matches, so the database
+                // is skipped. If the phrase was not searched, the query runs without a text filter.
                 if (isFiltered && ids.Count == 0)
                     return new
                     {

@@ -24,7 +24,7 @@ namespace CustomerPanel.Data.Repositories.Altum
             if (!string.IsNullOrWhiteSpace(document))
             {
                 int hitTotal;
-                // Quotes are searched in the SalesOrder index category; isFiltered comes back
+                // Quotes are searched in the Quotes index category; isFiltered comes back
                 // from the search and is passed on to the query.
                 filteredDocumentsId = FilterHelper.SearchLucene(document, IndexServiceInterface.Category.Quotes, out hitTotal, out isFiltered);
             }

@@ -39,7 +39,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 ids = FilterHelper.SearchLucene(filter, Category.Products, out total, out isFiltered);
 
                 // Stops early, before any configuration read or database call, when the search
-                // returned nothing and flagged a bad word. In this case the item is not removed.
+                // searched the phrase and found nothing. In this case the item is not removed.
                 if (isFiltered && ids.Count == 0)
                 {
                     return new { result = new EmptyResult(), ResultMoreThan99 = false };

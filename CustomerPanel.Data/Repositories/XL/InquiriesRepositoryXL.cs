@@ -113,7 +113,7 @@ namespace CustomerPanel.Data.Repositories.XL
                 // ERP; the forbidden ids go back to the caller.
                 if (!articlesRightsResponse.Success)
                 {
-                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.PermissionDenied, articlesRightsResponse.ListOfForbiddenIdsList);
+                    return new RepositoryGenericResponse(Infrastructure.Generic.Const.GenericResponseStatus.PermissionDenied, articlesRightsResponse.ForbiddenArticles);
                 }
 
                 // The recipient and sender address are taken from the first row of the third

@@ -40,7 +40,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 ids = FilterHelper.SearchLucene(filter, Category.Products, out countArticle, out isFiltered);
 
-                // The search asked to stop and found nothing, so an empty first page is returned
+                // The phrase was searched and found nothing, so an empty first page is returned
                 // without querying the database.
                 if (isFiltered && ids.Count == 0) return new GetArticleListResponse(false, new EmptyResult());
             }

@@ -92,7 +92,7 @@ namespace CustomerPanel.Data.Repositories.XL
 
                 if (!permissionToArticlesResult.Success)
                 {
-                    return new RepositoryGenericResponse(GenericResponseStatus.PermissionDenied, permissionToArticlesResult.ListOfForbiddenIdsList);
+                    return new RepositoryGenericResponse(GenericResponseStatus.PermissionDenied, permissionToArticlesResult.ForbiddenArticles);
                 }
 
                 // Set2 and Set3 are assumed to hold one row each. If a set is empty, indexing it

@@ -16,16 +16,16 @@ namespace CustomerPanel.Data.Infrastructure.Article.Responses
         {
         }
 
-        public CheckArticlesPermissionsResponse(List<ArticleWithCartPosition> listOfForbiddenIds)
+        public CheckArticlesPermissionsResponse(List<ArticleWithCartPosition> forbiddenArticles)
         {
-            ListOfForbiddenIdsList = listOfForbiddenIds;
+            ForbiddenArticles = forbiddenArticles;
         }
 
-        public List<ArticleWithCartPosition> ListOfForbiddenIdsList { get; }
+        public List<ArticleWithCartPosition> ForbiddenArticles { get; }
 
         public bool Success
         {
-            get { return ListOfForbiddenIdsList.Count == 0; }
+            get { return ForbiddenArticles.Count == 0; }
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace CustomerPanel.Data.Infrastructure.Article.Responses
             {
                 return Success
                     ? null
-                    : "Contact has not permission to articles: " + string.Join(", ", ListOfForbiddenIdsList.Select(a => a.ArticleId));
+                    : "Contact has not permission to articles: " + string.Join(", ", ForbiddenArticles.Select(a => a.ArticleId));
             }
         }
     }
