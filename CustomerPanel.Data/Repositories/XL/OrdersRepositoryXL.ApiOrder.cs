@@ -30,7 +30,7 @@ namespace CustomerPanel.Data.Repositories.XL
             // This runs before XLLogin, which must be called on the attached thread.
             new Helpers.Cdnsys().AttachThread();
 
-            var id = 0;
+            var sessionId = 0;
             var loginInfo = new cdn_api.XLLoginInfo_20182
             {
                 Wersja = ApiVersion,
@@ -45,19 +45,19 @@ namespace CustomerPanel.Data.Repositories.XL
                 PlikLog = HttpContext.Current.Server.MapPath("~\\App_Data\\") + "cdnxlapi.log"
             };
 
-            // On success, id holds the session handle that every later call and Logout uses.
-            var r = cdn_api.cdn_api.XLLogin(loginInfo, ref id);
-            if (r != 0)
-                throw new Exception(string.Format("Wystąpił błąd w XLLogin o numerze {0}", r));
+            // On success, sessionId holds the session handle that every later call and Logout uses.
+            var result = cdn_api.cdn_api.XLLogin(loginInfo, ref sessionId);
+            if (result != 0)
+                throw new Exception(string.Format("Wystąpił błąd w XLLogin o numerze {0}", result));
 
             // A failure after XLLogin (a missing or mistyped field, a quantity that does not parse) logs out
             // before it goes on, so the session and its open document are not left behind.
-            cdn_api.XLDokumentZamNagInfo_20182 x_zam2;
+            cdn_api.XLDokumentZamNagInfo_20182 orderHeader;
             try
             {
                 var headerRow = items.Set2[0];
 
-                x_zam2 = new cdn_api.XLDokumentZamNagInfo_20182
+                orderHeader = new cdn_api.XLDokumentZamNagInfo_20182
                 {
                     IgnorujRodzajKnt = 1,
                     Wersja = ApiVersion,
@@ -82,46 +82,46 @@ namespace CustomerPanel.Data.Repositories.XL
                     RabatyOdCenyBezKGO = -1,
                     MagNumer = (int)headerRow["WarehouseId"],
                 };
-                if (x_zam2.MagNumer > 0)
+                if (orderHeader.MagNumer > 0)
                 {
-                    x_zam2.MagTyp = 208;
-                    x_zam2.MagFirma = (int)headerRow["WarehouseGIDFirm"];
+                    orderHeader.MagTyp = 208;
+                    orderHeader.MagFirma = (int)headerRow["WarehouseGIDFirm"];
                 }
-                x_zam2.FlagaNB = headerRow["VatDirection"];
-                x_zam2.ExpoNorm = -1;
-                x_zam2.DokumentObcy = string.Format("{0}{1}", headerRow["SourcePrefix"], headerRow["SourceNumber"]);
-                x_zam2.ZamSeria = headerRow["OrderSerieName"];
-                x_zam2.OpeIdentM = headerRow["IssueOperator"];
-                x_zam2.OpeFirmaM = (int)headerRow["IssueOperatorGIDFirm"];
-                x_zam2.RezerwacjeNaNiepotwierdzonym = 0;
-                x_zam2.WspolnaWaluta = 0;
-                x_zam2.Waluta = headerRow["Currency"];
-                x_zam2.FormaPl = (int)headerRow["PaymentFormId"];
+                orderHeader.FlagaNB = headerRow["VatDirection"];
+                orderHeader.ExpoNorm = -1;
+                orderHeader.DokumentObcy = string.Format("{0}{1}", headerRow["SourcePrefix"], headerRow["SourceNumber"]);
+                orderHeader.ZamSeria = headerRow["OrderSerieName"];
+                orderHeader.OpeIdentM = headerRow["IssueOperator"];
+                orderHeader.OpeFirmaM = (int)headerRow["IssueOperatorGIDFirm"];
+                orderHeader.RezerwacjeNaNiepotwierdzonym = 0;
+                orderHeader.WspolnaWaluta = 0;
+                orderHeader.Waluta = headerRow["Currency"];
+                orderHeader.FormaPl = (int)headerRow["PaymentFormId"];
 
                 var documentHandle = 0;
-                r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref documentHandle, x_zam2);
+                result = cdn_api.cdn_api.XLNowyDokumentZam(sessionId, ref documentHandle, orderHeader);
                 // If the API returns 42 for the header with the warehouse set, the header is retried
                 // once with all warehouse fields cleared and the output reference reset to 0.
-                if (r == 42)
+                if (result == 42)
                 {
-                    x_zam2.MagTyp = 0;
-                    x_zam2.MagFirma = 0;
-                    x_zam2.MagNumer = 0;
+                    orderHeader.MagTyp = 0;
+                    orderHeader.MagFirma = 0;
+                    orderHeader.MagNumer = 0;
                     documentHandle = 0;
-                    r = cdn_api.cdn_api.XLNowyDokumentZam(id, ref documentHandle, x_zam2);
+                    result = cdn_api.cdn_api.XLNowyDokumentZam(sessionId, ref documentHandle, orderHeader);
                 }
                 // Each failure after login logs out before throwing, so the session is not left open.
-                if (r != 0)
+                if (result != 0)
                 {
-                    Logout(id);
-                    throw new Exception(string.Format("Wystąpił błąd w XLNowyDokumentZam o numerze {0}", r));
+                    Logout(sessionId);
+                    throw new Exception(string.Format("Wystąpił błąd w XLNowyDokumentZam o numerze {0}", result));
                 }
 
                 int stock = Convert.ToInt32(headerRow["StockFromWarehouse"]);
                 for (int i = 0; i < items.Set3.Count; i++)
                 {
                     var item = items.Set3[i];
-                    var x_zam3 = new cdn_api.XLDokumentZamElemInfo_20182();
+                    var orderLine = new cdn_api.XLDokumentZamElemInfo_20182();
                     // Spaces are stripped and a dot is swapped for the current culture's decimal
                     // separator before parsing. For example, "1 234.5" under a comma culture becomes
                     // "1234,5", which parses to 1234.5.
@@ -129,76 +129,76 @@ namespace CustomerPanel.Data.Repositories.XL
                     if (quantity == 0)
                         continue;
                     var price = Convert.ToDouble(item["FinalPrice"].ToString().Replace(" ", ""));
-                    x_zam3.RezMagPulpitKnt = stock;
-                    x_zam3.Wersja = ApiVersion;
+                    orderLine.RezMagPulpitKnt = stock;
+                    orderLine.Wersja = ApiVersion;
                     // When IsUnitTotal is true (a unit counted in whole pieces), the quantity is rounded
                     // down, so 2.7 is sent as 2. The line value below still multiplies the unrounded
                     // quantity by the price.
-                    x_zam3.Ilosc = Convert.ToBoolean(item["IsUnitTotal"]) ? Math.Floor(Convert.ToDecimal(quantity)).ToString() : quantity.ToString();
-                    x_zam3.CenaKatalogowa = Convert.ToDouble(item["BasePrice"].ToString().Replace(" ", "")).ToString();
-                    x_zam3.CenaOferowana = price.ToString();
-                    x_zam3.Wartosc = (quantity * price).ToString();
-                    x_zam3.Rabat = item["Discount"].ToString();
-                    x_zam3.RabatReq = 1;
-                    x_zam3.Waluta = item["Currency"];
-                    x_zam3.TwrNumer = (int)item["ArticleId"];
-                    x_zam3.JmZ = item["AuxiliaryUnit"];
-                    x_zam3.JmFormat = (int)item["UnitFormat"];
-                    x_zam3.TypJm = (int)item["UnitType"];
-                    x_zam3.PrzeliczM = (int)item["Denominator"];
-                    x_zam3.PrzeliczL = (int)item["Numerator"];
-                    x_zam3.TwrTyp = (int)ObjectType.Article;
-                    x_zam3.CChNumer = (int)item["FeatureClassId"];
-                    x_zam3.CChTyp = x_zam3.CChNumer > 0 ? 192 : 0;
-                    x_zam3.Cecha = item["Feature"];
+                    orderLine.Ilosc = Convert.ToBoolean(item["IsUnitTotal"]) ? Math.Floor(Convert.ToDecimal(quantity)).ToString() : quantity.ToString();
+                    orderLine.CenaKatalogowa = Convert.ToDouble(item["BasePrice"].ToString().Replace(" ", "")).ToString();
+                    orderLine.CenaOferowana = price.ToString();
+                    orderLine.Wartosc = (quantity * price).ToString();
+                    orderLine.Rabat = item["Discount"].ToString();
+                    orderLine.RabatReq = 1;
+                    orderLine.Waluta = item["Currency"];
+                    orderLine.TwrNumer = (int)item["ArticleId"];
+                    orderLine.JmZ = item["AuxiliaryUnit"];
+                    orderLine.JmFormat = (int)item["UnitFormat"];
+                    orderLine.TypJm = (int)item["UnitType"];
+                    orderLine.PrzeliczM = (int)item["Denominator"];
+                    orderLine.PrzeliczL = (int)item["Numerator"];
+                    orderLine.TwrTyp = (int)ObjectType.Article;
+                    orderLine.CChNumer = (int)item["FeatureClassId"];
+                    orderLine.CChTyp = orderLine.CChNumer > 0 ? 192 : 0;
+                    orderLine.Cecha = item["Feature"];
 
                     // The extra note is added only when the header allows ordering above available
                     // stock and the line is blocked.
                     if (Convert.ToByte(headerRow["AboveAvailableStockLevel"]) == 1 && Convert.ToBoolean(item["Block"]))
-                        x_zam3.Opis = string.Format("{0} {1}", item["Description"], "Informacje dodatkowe: Kontrahent potwierdził złożenie zamówienia pomimo przekroczonych dostępnych ilości towaru");
+                        orderLine.Opis = string.Format("{0} {1}", item["Description"], "Informacje dodatkowe: Kontrahent potwierdził złożenie zamówienia pomimo przekroczonych dostępnych ilości towaru");
                     else
-                        x_zam3.Opis = item["Description"].ToString();
-                    r = cdn_api.cdn_api.XLDodajPozycjeZam(documentHandle, x_zam3);
-                    if (r != 0)
+                        orderLine.Opis = item["Description"].ToString();
+                    result = cdn_api.cdn_api.XLDodajPozycjeZam(documentHandle, orderLine);
+                    if (result != 0)
                     {
-                        Logout(id);
-                        throw new Exception(string.Format("Wystąpił błąd w XLDodajPozycjeZam o numerze {0}", r));
+                        Logout(sessionId);
+                        throw new Exception(string.Format("Wystąpił błąd w XLDodajPozycjeZam o numerze {0}", result));
                     }
 
                     // lineAttributes was filled in the same order as items.Set3, so lineAttributes[i] holds the attributes
                     // for this line. Lines skipped for zero quantity get no attributes.
                     foreach (var attribute in lineAttributes[i].Set1)
                     {
-                        // These attributes use the line's GID fields, read from x_zam3 after
+                        // These attributes use the line's GID fields, read from orderLine after
                         // XLDodajPozycjeZam has filled them in.
-                        AddAttribute(id, x_zam3.GIDTyp, x_zam3.GIDNumer, x_zam3.GIDLp, attribute["Name"].ToString(), attribute["Value"].ToString());
+                        AddAttribute(sessionId, orderLine.GIDTyp, orderLine.GIDNumer, orderLine.GIDLp, attribute["Name"].ToString(), attribute["Value"].ToString());
                     }
                 }
 
                 foreach (var attribute in items.Set4)
                 {
-                    AddAttribute(id, x_zam2.GIDTyp, x_zam2.GIDNumer, 0, attribute["Name"].ToString(), attribute["Value"].ToString());
+                    AddAttribute(sessionId, orderHeader.GIDTyp, orderHeader.GIDNumer, 0, attribute["Name"].ToString(), attribute["Value"].ToString());
                 }
 
-                var x_zam4 = new cdn_api.XLZamkniecieDokumentuZamInfo_20182();
+                var orderClose = new cdn_api.XLZamkniecieDokumentuZamInfo_20182();
 
-                x_zam4.Wersja = ApiVersion;
+                orderClose.Wersja = ApiVersion;
                 // IsConfirm becomes the closing mode passed to the API.
-                x_zam4.TrybZamkniecia = Convert.ToInt32(headerRow["IsConfirm"]);
-                r = cdn_api.cdn_api.XLZamknijDokumentZam(documentHandle, x_zam4);
-                if (r != 0)
+                orderClose.TrybZamkniecia = Convert.ToInt32(headerRow["IsConfirm"]);
+                result = cdn_api.cdn_api.XLZamknijDokumentZam(documentHandle, orderClose);
+                if (result != 0)
                 {
-                    Logout(id);
-                    throw new Exception(string.Format("Wystąpił błąd w XLZamknijDokument o numerze {0}", r));
+                    Logout(sessionId);
+                    throw new Exception(string.Format("Wystąpił błąd w XLZamknijDokument o numerze {0}", result));
                 }
                 // Logout runs before the quote links and the cart close, which do not use the ERP
                 // session.
-                Logout(id);
+                Logout(sessionId);
             }
             catch
             {
                 // A failure that has already logged out gets an error code here, which is not checked.
-                cdn_api.cdn_api.XLLogout(id);
+                cdn_api.cdn_api.XLLogout(sessionId);
                 throw;
             }
 
@@ -217,14 +217,14 @@ namespace CustomerPanel.Data.Repositories.XL
                     if (quoteId > 0 && (previousQuoteId != quoteId || previousQuoteId == 0))
                     {
                         previousQuoteId = quoteId;
-                        await AddRelatedQuote(x_zam2.GIDNumer, quoteId);
+                        await AddRelatedQuote(orderHeader.GIDNumer, quoteId);
                     }
                 }
             }
 
-            // Closes the cart with the new order's GIDNumer, which the API set on x_zam2 when the
+            // Closes the cart with the new order's GIDNumer, which the API set on orderHeader when the
             // header was created.
-            return await CloseDocument(customerId, contactId, cartId, Dictionary.SalesOrderType, x_zam2.GIDNumer, true);
+            return await CloseDocument(customerId, contactId, cartId, Dictionary.SalesOrderType, orderHeader.GIDNumer, true);
         }
     }
 }
